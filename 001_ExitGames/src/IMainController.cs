@@ -1,0 +1,51 @@
+using UnityEngine;
+
+public interface IMainController
+{
+
+    TrackedBundleVersion BundleVersion { get; }
+
+    void StartGame();
+
+    void PrepareMultiplayerGame();
+
+    void StartMultiplayerGame();
+
+    void ShowMainMenu();
+
+    void ShowDeckDesigner(bool isSelectMode);
+
+    void ShowStore();
+
+    void HideAllViews();
+
+    void StopGame(bool showMainMenu);
+
+    void ReloadCurrentBattle();
+
+    void NextBattle();
+
+    string SelectedTestScenario { get; set; }
+
+    MainMenuController MainMenuController { get; }
+
+    System.Action OnDeckDesignerClosed { get; set; }
+
+    /// <summary>
+    /// Each Set method here has a Get counterpart returning a bool.
+    /// </summary>
+    void SetLevelUpOnWinState(bool state);
+
+    bool GetLevelUpOnWinState();
+
+    void SetTutorialWonState(bool state);
+
+    bool GetTutorialWonState();
+
+    /// <summary>
+    /// A mission is looked up by story id and battle id together.
+    /// </summary>
+    bool GetMissionState(int storyId, int battleId);
+
+    void WinCurrentGame();
+}

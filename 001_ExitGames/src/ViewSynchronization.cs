@@ -1,0 +1,10 @@
+public enum ViewSynchronization
+{
+	/// <summary>
+	/// Off is 0, so an unset field means no synchronization.
+	/// </summary>
+	Off,
+	ReliableDeltaCompressed,
+	Unreliable,
+	UnreliableOnChange
+}
