@@ -322,6 +322,11 @@ public class AudioController : MonoBehaviour
         PlayAudio(clipName, soundSource);
     }
 
+    public void PlaySound(AudioTitleEnum soundTitle)
+    {
+        PlaySound(soundTitle.ToString());
+    }
+
     public void PlayEffectSound(string effectName)
     {
         string clipName;

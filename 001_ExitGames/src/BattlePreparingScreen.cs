@@ -144,7 +144,7 @@ public class BattlePreparingScreen : MonoBehaviour
 	{
 		// The ready toggle is blocked unless a valid deck is selected. This also applies to
 		// un-readying.
-		if (!MainController.GameData.Player.SelectedDeck.IsCorrect || MainController.GameData.Player.SelectedDeckIndex < 0)
+		if (MainController.GameData.Player.SelectedDeckIndex < 0 || !MainController.GameData.Player.SelectedDeck.IsCorrect)
 		{
 			FailDeckPopup.Create(null);
 			return;
@@ -153,9 +153,8 @@ public class BattlePreparingScreen : MonoBehaviour
 		if (_isSelfReady)
 		{
 			_isSelfReady = false;
-			// This passes the opponent's flag, not the player's own, so the player indicator stays
-			// visible when the opponent is ready.
-			ShowReadyIndicator(_playerReadyIndicator, _isOpponentReady);
+			// The player's own indicator follows the player's own flag, whatever the opponent's is.
+			ShowReadyIndicator(_playerReadyIndicator, _isSelfReady);
 			MultiplayerManager.Instance.SendReadyRequest(_isSelfReady);
 		}
 		else

@@ -15,6 +15,7 @@ public class CampaignsData {
     }
 
     public List<CutSceneData> FirstStoryCutScenesList { get; set; }
+}
 
      public class CampaignData {
 
@@ -23,11 +24,12 @@ public class CampaignsData {
         public CampaignData(){
             // Every collection is created here so loaders can add to it at once. It stays non-null
             // unless a setter assigns null.
-            this.StoryDetailsCutSceneDic = new Dictionary<int,List<CutSceneData>> ();
+            this.CampaignDetailsCutSceneDic = new Dictionary<int,List<CutSceneData>> ();
             this.BattleStartScenesDic = new Dictionary<int,List<CutSceneData>> ();
             this.BattleEndScenesDic = new Dictionary<int,List<CutSceneData>> ();
             this.MissionsList = new List<CampaignMissionData>();
             this.MissionPositionsList = new List<Vector2>();
+            this.RestrictedCardTypes = new List<CardType>();
         }
 
         public string CampaignKey { get; set; }
@@ -43,7 +45,15 @@ public class CampaignsData {
             set{ _campaignTitle = value; }
         }
 
-        public Dictionary<int,List<CutSceneData>> StoryDetailsCutSceneDic { get; set; }
+        /// <summary>
+        /// Width of the campaign's node map in map pixels; the map is 1024 high.
+        /// </summary>
+        public int MapWidth { get; set; }
+
+        /// <summary>
+        /// Keyed by the campaign's index in its story.
+        /// </summary>
+        public Dictionary<int,List<CutSceneData>> CampaignDetailsCutSceneDic { get; set; }
 
         public Dictionary<int,List<CutSceneData>> BattleStartScenesDic { get; set; }
 
@@ -51,6 +61,13 @@ public class CampaignsData {
 
         public List<CampaignMissionData> MissionsList { get; set; }
         public List<Vector2> MissionPositionsList { get; set; }
+
+        /// <summary>
+        /// Card types a deck may not hold for this campaign's battles; the feedback is a
+        /// localization key shown when the deck breaks the rule.
+        /// </summary>
+        public List<CardType> RestrictedCardTypes { get; set; }
+        public string RestrictedCardTypesFeedback { get; set; }
 
      }
 
@@ -175,5 +192,3 @@ public class CampaignsData {
         public string CharacterTitle { get; set; }
 
      }
-
-}

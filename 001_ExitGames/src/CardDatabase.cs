@@ -250,7 +250,9 @@ public class CardDatabase
 
 	public static CardDefinition DragonCardForFaction(Series faction)
 	{
-		var name = string.Empty;
+		// The faction's dragon is the card of its series named as a dragon.
+		var dragonNames = CardNamesWith(definition => definition.Series == faction && definition.Name.Contains("Dragon"));
+		var name = dragonNames.Count > 0 ? dragonNames[0] : string.Empty;
 		if (!string.IsNullOrEmpty(name)) return CardDefinitionForName(name);
 
 		return null;

@@ -12,8 +12,7 @@ public class CardDefinition : IReadOnlyCardDefinition
     }
 
     /// <summary>
-    /// Copy constructor; ShieldNumber is not copied, so a copy always starts with ShieldNumber 0
-    /// whatever the source holds.
+    /// Copy constructor.
     /// </summary>
     public CardDefinition(IReadOnlyCardDefinition definition)
     {
@@ -39,6 +38,7 @@ public class CardDefinition : IReadOnlyCardDefinition
         this.DurationNumber = definition.DurationNumber;
         this.QuickNumber = definition.QuickNumber;
         this.ElusiveNumber = definition.ElusiveNumber;
+        this.ShieldNumber = definition.ShieldNumber;
         this.AnimationSelf = definition.AnimationSelf;
         this.AnimationMelee = definition.AnimationMelee;
         this.Animation = definition.Animation;

@@ -3,9 +3,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using CardGameDef;
-using ErrorCodes = CardGameDef.ErrorCodes;
-using Achievement;
 using System;
 using System.IO;
 using System.Text;

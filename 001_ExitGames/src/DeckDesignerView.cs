@@ -190,7 +190,7 @@ public class DeckDesignerView : MonoBehaviour
             return;
         }
         MainController.GameData.IsDDHintsShowed = true;
-        MainController.GameData.Save();
+        MainController.GameData.Save(false);
         StartCoroutine(WaitAndShowHints());
 
     }

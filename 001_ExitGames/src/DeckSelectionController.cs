@@ -260,7 +260,8 @@ public class DeckSelectionController : IDeckSelectionListener, IDeckDesignerList
         }
         else
         {
-            MainController.GameData.Player.SelectedDeckIndex = _selectedDeck;
+            // The deck just saved complete becomes the selected one.
+            MainController.GameData.Player.SelectedDeckIndex = _selectedDeck = deck.DeckId;
             correctDeckAction();
 
         }

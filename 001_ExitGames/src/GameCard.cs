@@ -385,7 +385,7 @@ public class GameCard
     {
         get
         {
-            return TypeOfCard == CardType.MegaZord || TypeOfCard == CardType.Zord || TypeOfCard == CardType.Symbol || TypeOfCard == CardType.Ranger;
+            return TypeOfCard == CardType.MegaZord || TypeOfCard == CardType.Zord || TypeOfCard == CardType.Ordinary || TypeOfCard == CardType.Ranger;
         }
     }
 
@@ -1250,7 +1250,7 @@ public class GameCard
             return true;
         // The trigger selectors are run with this card as the subject and filterCard as the
         // argument. No selectors means any card matches.
-        return filterSet.All(sel => RunFilterFunction(sel.SelectorName, filterCard));
+        return filterSet.All(sel => RunFilterFunction(sel.SelectorIsName, filterCard));
     }
 
     /// with it's stats and identifier.

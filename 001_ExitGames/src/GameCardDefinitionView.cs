@@ -140,7 +140,7 @@ public class GameCardDefinitionView : MonoBehaviour
             {
                 var name = _cardIconSprite.sprite2D.name;
                 _cardIconSprite.sprite2D = null;
-                DownloadAssetsController.Instance.AssetRemoved(name, AssetType.DefinitionCard);
+                DownloadAssetsController.Instance.AssetRemoved(name, AssetType.DefinitionCard, 0f);
             }
         }
         

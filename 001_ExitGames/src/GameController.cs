@@ -116,7 +116,7 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
 
     public void StartGameWithAi(IReadOnlyCardDeck playerDeck, IReadOnlyCardDeck aiPlayerDeck)
     {
-        _engine.InitGame(playerDeck, aiPlayerDeck, aiOpponent:true, player:MainController.GameData.Player);
+        _engine.InitGame(playerDeck, aiPlayerDeck, isPlayer1:true, storedPlayer:MainController.GameData.Player);
     }
 
     public void StartGameWithAi(int storyId, int campaignId, BattleData battleData, IReadOnlyCardDeck selfDeck)
@@ -135,7 +135,7 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
 
     public void StartGameWithTestConfiguration(IReadOnlyCardDeck playerDeck, IReadOnlyCardDeck aiPlayerDeck, Dictionary<string, object> config)
     {
-        _engine.InitTestGameWithAi(playerDeck, aiPlayerDeck, config, aiOpponent: true, player: MainController.GameData.Player);
+        _engine.InitTestGameWithAi(playerDeck, aiPlayerDeck, config, isPlayer1: true, storedPlayer: MainController.GameData.Player);
     }
 
     public void WinCurrentGame()
@@ -311,7 +311,7 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
 
             // Runs after every successful cast so continuous abilities with a cost are
             // re-evaluated against the new board.
-            _engine.ResetContinuousAbilitiesWithCost();
+            _engine.ResetContinuousAbilitiesWithCost(false);
             card.MarkCardAsChanged();
         }
         
@@ -365,7 +365,7 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
     {
         if (!_engine.IsMyTurn())
             return;
-        _engine.DrawCardForPlayerWithCost(_engine.PlayerSelf);
+        _engine.DrawCardForPlayerWithCost(_engine.PlayerSelf, true);
         UpdateTurnButton();
     }
 

@@ -68,14 +68,10 @@ public class GameEngine
 
     public GameCard CardForCast { get; set; }
 
-    /// <summary>
-    /// The setter ignores the assigned value and always writes true, so assigning false does not
-    /// turn observe-only off.
-    /// </summary>
     public bool ObserveOnly
     {
         get { return _listener.ObserveOnly; }
-        set { _listener.ObserveOnly = true; }
+        set { _listener.ObserveOnly = value; }
     }
 
     public bool IsGameStarted { get; private set; }
@@ -300,12 +296,11 @@ public class GameEngine
             return;
         }
 
-        // Decking out is a loss for this engine's local side unless the player has
-        // WinWhenNoCardsLeft. The result is reported from PlayerSelf's view whichever player was
-        // passed.
+        // Decking out loses the game for the player who decked out unless that player has
+        // WinWhenNoCardsLeft. The result is reported from PlayerSelf's view.
         if (player.Deck.Count <= 0)
         {
-            if (player.WinWhenNoCardsLeft)
+            if (player.WinWhenNoCardsLeft == (player == PlayerSelf))
             {
                 EndScene(EndReason.Win);
             }

@@ -254,7 +254,7 @@ public class GamePlayer {
 					AnimationController.Instance.AddNewAnimationEffect(animationEffect2);
 					
 					Engine.TriggerEvent(GameTrigger.DamagingSelf, card, this.Opponent);
-					Engine.TriggerEvent(GameTrigger.DamagingOpponent, card);	
+					Engine.TriggerEvent(GameTrigger.DamagingOpponent, card, this);	
 					
 					// Only runs when the card's Strength is above 0 and this player is not immune.
 					// A blocked or zero-strength hit returns no damage.
@@ -421,7 +421,7 @@ public class GamePlayer {
 
 						// Only forces facing an empty slot take part. Each one lowers the score by
 						// its Strength, so Life 10 with one unblocked strength-4 force gives 6.
-						if (slot.Card.IsOpposingEmptySlot ()) {
+						if (slot.Card.IsOpposingEmptySlot (slot.Card)) {
 								score -= slot.Card.Strength;
 						}
 				}

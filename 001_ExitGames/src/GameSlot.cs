@@ -18,7 +18,7 @@ public class GameSlot : GameCardContainer {
 	public bool IsFrontRowType { get { return TypeOfSlot == SlotType.OurFront || TypeOfSlot == SlotType.OpponentFront; } }
 	public bool IsBackRowType { get { return TypeOfSlot == SlotType.OurBack || TypeOfSlot == SlotType.OpponentBack; } }
 	
-	public bool IsOpponentSlot { get { return TypeOfSlot == SlotType.Opponent || TypeOfSlot == SlotType.OpponentFront; } }
+	public bool IsOpponentSlot { get { return TypeOfSlot == SlotType.OpponentBack || TypeOfSlot == SlotType.OpponentFront; } }
 	
 	public bool IsEmpty { get { return Card == null; } }
 	
@@ -106,7 +106,7 @@ public class GameSlot : GameCardContainer {
 	}
 	
 	private bool MatchesSideOwnershipForCard(GameCard someCard) {
-		// The active player owns OurBack and OurFront. The other player owns Opponent and
+		// The active player owns OurBack and OurFront. The other player owns OpponentBack and
 		// OpponentFront.
 		bool activePlayer = someCard.Player.IsTheActivePlayer;
 		
@@ -117,7 +117,7 @@ public class GameSlot : GameCardContainer {
 		}
 		
 		if(!activePlayer) {
-			if(TypeOfSlot == SlotType.Opponent || TypeOfSlot == SlotType.OpponentFront) {
+			if(TypeOfSlot == SlotType.OpponentBack || TypeOfSlot == SlotType.OpponentFront) {
 				return true;
 			}
 		}

@@ -198,7 +198,7 @@ public class GameView : MonoBehaviour
         _turnButton.GetComponent<UIButton>().isEnabled = enable;
     }
 
-    public void SetTurnButtonAction(string buttonText, Action action)
+    public void SetTurnButtonAction(string buttonText, Action action = null)
     {
         _turnButtonText.text = buttonText;
         _turnButtonAction = action;

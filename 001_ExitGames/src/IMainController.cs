@@ -19,7 +19,7 @@ public interface IMainController
 
     void HideAllViews();
 
-    void StopGame(bool showMainMenu);
+    void StopGame(bool showMainMenu = true);
 
     void ReloadCurrentBattle();
 

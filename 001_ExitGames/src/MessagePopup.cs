@@ -19,7 +19,7 @@ public class MessagePopup : MonoBehaviour
         _backgroundButton.onClick = OnBackgroundButtonClick;
     }
 
-    public static void Create(string message, Action clickAction)
+    public static void Create(string message, Action clickAction = null)
     {
         var go = Resources.Load<GameObject>("Prefabs/MessagePopup");
         // Parents the popup under the first UIRoot; at least one UIRoot must already exist.

@@ -121,7 +121,7 @@ public class MissionStartView : MonoBehaviour
 		}
 		else
 		{
-			FailDeckPopup.Create();
+			FailDeckPopup.Create(null);
 		}
 	}
 

@@ -88,8 +88,8 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 
 	/// <summary>
 	/// Both sides draw a number from 0 to 999. The opponent is told it is player 1 when its number
-	/// is at least ours, and ours becomes player 1 when ours is at least its number, so on a tie
-	/// both are player 1. The same seed goes to both so GameRandom matches.
+	/// is above ours, and ours becomes player 1 when ours is at least its number, so on a tie this
+	/// side is player 1. The same seed goes to both so GameRandom matches.
 	/// </summary>
 	void IMultiplayerGame.SetRandomOpponentNumber(int rndNumber)
 	{
@@ -97,7 +97,7 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		int selfRndNumber = Random.Range(0, 1000);
 		int seed = Random.Range(0, 100);
 
-		MultiplayerManager.Instance.SendStartGameRequest(opponentNumber >= selfRndNumber, seed);
+		MultiplayerManager.Instance.SendStartGameRequest(opponentNumber > selfRndNumber, seed);
 
 		StartGame(selfRndNumber >= opponentNumber, seed);
 
@@ -447,7 +447,7 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		MultiplayerManager.Instance.OnDisconnected = null;
 		base.FinishGame(finishGameResult);
 		MainController.GameData.Player.ResetMultiplayerBattleData();
-		MainController.GameData.Save();
+		MainController.GameData.Save(true);
 	}
 
 	protected override void UpdateTurnButton()
@@ -563,7 +563,7 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		AnimationController.Instance.SetGameView(_gameView);
 
 		MainController.GameData.Player.SetMultiplayerOpponentRank(_opponentRank);
-		MainController.GameData.Save();
+		MainController.GameData.Save(true);
 
 		string eventName = "MP";
 		var eventArgs = new Dictionary<string, object>
@@ -638,7 +638,7 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 
 	private IEnumerator AssetsPreparation()
 	{
-		_gameView.BlockAllActions();
+		_gameView.BlockAllActions(true);
 		var cardsAnimations = new List<string>();
 
 		UIHelper.Instance.ShowPreloadPanel(true);

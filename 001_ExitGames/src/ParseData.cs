@@ -190,11 +190,12 @@ public static class ParseData
         return x;
     }
 
-    public static IEnumerator LoadData(int curConfigVer, System.Action<int, List<CardDefinition>> successAction, System.Action failAction)
+    public static IEnumerator LoadData(int curConfigVer, System.Action<int, List<CardDefinition>> successAction, System.Action failAction = null)
     {
         ServerURL = string.Empty;
         ForumURL = string.Empty;
         ReportProblemURL = string.Empty;
+        _languagesConfigsFilesUris.Clear();
 
         int loadedConfigVersion = -1;
         string data = string.Empty;

@@ -33,7 +33,7 @@ public class PlaceCardCommand : BaseCommand
         // player's, so they are looked up on PlayerSelf and converted with GetOpposingSlotType.
         SlotType slotType = (SlotType)_slot;
         GameSlot gameSlot;
-        if (slotType == SlotType.Opponent || slotType == SlotType.OpponentFront)
+        if (slotType == SlotType.OpponentBack || slotType == SlotType.OpponentFront)
         {
             gameSlot = _engine.PlayerSelf.Board.SlotOfTypeInIndex(_bridge.GetOpposingSlotType(slotType), _index);
         }

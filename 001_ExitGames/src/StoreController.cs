@@ -229,7 +229,7 @@ public class StoreController : IStoreListener
         List<UnwrappedCardInfo> cardsInside = new List<UnwrappedCardInfo>(GenerateAndIncreaseCardsForRarity(series, CardRarity.Common, packDescr.CommonNumber));
         cardsInside.AddRange(GenerateAndIncreaseCardsForRarity(series, CardRarity.Uncommon, packDescr.UncommonNumber));
         cardsInside.AddRange(GenerateAndIncreaseCardsForRarity(series, CardRarity.Rare, packDescr.RareNumber));        
-        MainController.GameData.Save();
+        MainController.GameData.Save(true);
         return cardsInside;
     }
 

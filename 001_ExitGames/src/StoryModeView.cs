@@ -134,13 +134,14 @@ public class StoryModeView : MonoBehaviour
         SetStoriesParameters();
 
         // If the stored battle is the campaign's last one (5 missions give index 4), the view
-        // moves to the next campaign at battle 0. CampaignId can then equal the campaign count;
-        // CenterOnCampaign ignores an id that is not below the count.
+        // moves to the next campaign at battle 0; after the story's last campaign it stays on
+        // that campaign.
         int campaignLastBattleIndex = ConfigsReader.Instance.StoriesData.Stories[StoryId].CampaignsDatas[CampaignId].MissionsList.Count - 1;
         bool isLastBattle = false;
         if (MainController.CurrentBattleNumber == campaignLastBattleIndex)
         {
-            CampaignId++;
+            if (CampaignId < ConfigsReader.Instance.StoriesData.Stories[StoryId].CampaignsDatas.Count - 1)
+                CampaignId++;
             MainController.CurrentBattleNumber = 0;
             isLastBattle = true;
         }
@@ -338,6 +339,7 @@ public class StoryModeView : MonoBehaviour
 
     void CenterOnCampaignHandler(GameObject go)
     {
+        CampaignId = Convert.ToInt32(go.GetComponent<UIEventListener>().parameter);
         ShowSwitchCampaignButtons(true);
         SetSwitchCampaignButtonsVisibility();
     }

@@ -32,7 +32,7 @@ public class TargetCardCommand : BaseCommand
         // PlayerSelf.
         SlotType slotType = (SlotType)_slot;
         GameSlot slot;
-        if (slotType == SlotType.Opponent || slotType == SlotType.OpponentFront)
+        if (slotType == SlotType.OpponentBack || slotType == SlotType.OpponentFront)
         {
             slot = _engine.PlayerSelf.Board.SlotOfTypeInIndex(_bridge.GetOpposingSlotType(slotType), _index);
         }

@@ -1036,7 +1036,7 @@ public class TutorialScreenView : MonoBehaviour
 		}
 
         SetDarkenBackgroundVisibility(true);
-		side = _tutorialMission.ActionSequence[1].Side;
+		side = _tutorialMission.ActionSequence[2].Side;
 
 		var opponentFullDeckGo = _gameView.GetGameViewObjByName(TutorialGameViewObjects.OpponentFullDeck).transform.GetChild(0).gameObject;
 		GameTools.AdjustDepth(opponentFullDeckGo, DepthForShownGameObj);
@@ -1473,6 +1473,23 @@ public class TutorialScreenView : MonoBehaviour
 
         yield return StartCoroutine(ShowTurnButtonTipCoroutine());
     }
+
+	/// <summary>
+	/// Values of TutorialActionId (the number of the tutorial dialogue) at which the AI's turn shows
+	/// one: Mavros mocks the player when his turn starts; when it ends, the player is told to long
+	/// tap a card to read it, or to double tap a card to use it.
+	/// </summary>
+	public static class TutorialTipIds
+	{
+		public const int onMavrosToFirstAttack = 6;
+		public const int AfterMavrosFirstTurn_NeedLongTap1 = 7;
+		public const int AfterPayToDraw_Blocker = 12;
+		public const int AfterMavrosFifthTurn_NeedLongTap2 = 13;
+		public const int onMavrosToOpenMillPile = 18;
+		public const int AfterTheNextMavrosTurn_AfterLongTap1 = 19;
+		public const int OnMavrosStartNextSix = 26;
+		public const int AfterMavrosSecondSixTurns_NeedLongTap3 = 27;
+	}
 
 	public class ArrowInfo
 	{

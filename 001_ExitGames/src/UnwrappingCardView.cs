@@ -156,7 +156,7 @@ public class UnwrappingCardView : MonoBehaviour
             var name = _cardImage.sprite2D.name;
             _cardImage.sprite2D = null;
             _cardImage.sprite2D = _artPendingSprite;
-            DownloadAssetsController.Instance.AssetRemoved(name, _loadedAssetType);
+            DownloadAssetsController.Instance.AssetRemoved(name, _loadedAssetType, 0f);
         }
     }
 
