@@ -33,13 +33,13 @@ public static class Commands
 				EngineHost.Frame();
 				break;
 			case "drag":
-				var ends = rest.Split(new[] { ' ' }, 2);
-				Drag(Find(ends[0]), Find(ends[1].Trim()));
+				var ends = SplitAfterPath(rest);
+				Drag(Find(ends[0]), Find(ends[1]));
 				break;
 			case "type":
-				var words = rest.Split(new[] { ' ' }, 2);
+				var words = SplitAfterPath(rest);
 				var input = Find(words[0]).GetComponent<UIInput>();
-				input.value = words.Length > 1 ? words[1] : string.Empty;
+				input.value = words[1];
 				input.Submit();
 				EngineHost.Frame();
 				break;
@@ -54,6 +54,19 @@ public static class Commands
 				break;
 		}
 		return !EngineHost.QuitRequested;
+	}
+
+	/// <summary>Paths may hold spaces: splits after the longest leading path that names an object.</summary>
+	private static string[] SplitAfterPath(string text)
+	{
+		for (int i = text.LastIndexOf(' '); i > 0; i = text.LastIndexOf(' ', i - 1))
+		{
+			if (TryFind(text.Substring(0, i)) != null)
+			{
+				return new[] { text.Substring(0, i), text.Substring(i + 1).Trim() };
+			}
+		}
+		return new[] { text, string.Empty };
 	}
 
 	/// <summary>Drags an item onto a target the way the touch input does.</summary>
@@ -161,13 +174,19 @@ public static class Commands
 	/// <summary>Finds an active object by the path that <see cref="Screen"/> prints.</summary>
 	public static GameObject Find(string path)
 	{
-		var found = All().FirstOrDefault(t => t.gameObject.activeInHierarchy && PathOf(t) == path)
-		            ?? All().FirstOrDefault(t => PathOf(t) == path);
+		var found = TryFind(path);
 		if (found == null)
 		{
 			throw new ArgumentException("no object at " + path);
 		}
-		return found.gameObject;
+		return found;
+	}
+
+	private static GameObject TryFind(string path)
+	{
+		var found = All().FirstOrDefault(t => t.gameObject.activeInHierarchy && PathOf(t) == path)
+		            ?? All().FirstOrDefault(t => PathOf(t) == path);
+		return found != null ? found.gameObject : null;
 	}
 
 	private static IEnumerable<Transform> All()

@@ -64,6 +64,12 @@ public class BattleButtonView : MonoBehaviour
         NGUITools.SetActive(_rewardIcon, missionType == MissionType.Reward);
 
         UIEventListener.Get(gameObject).onClick = OnBattleButtonClick;
+        // A locked node cannot be touched, as locked campaigns on the campaign screen.
+        var battleCollider = GetComponent<Collider>();
+        if (battleCollider != null)
+        {
+            battleCollider.enabled = _isOpened;
+        }
     }
 
     private void OnBattleButtonClick(GameObject go)

@@ -124,10 +124,12 @@ public class CardDefinitionView : MonoBehaviour
         _card = GameCard.CardWithDefinition(cardDefinition);
         SetCardProperties();
         // Same mask scale as the other card views: 256/180 by 256/255.
-        float x = 256f / 180f;
-        float y = 256f / 255f;
-
-        _cardIconSprite.material.SetTextureScale("_Mask", new Vector2(x, y));
+        if (_cardIconSprite.material != null)
+        {
+            float x = 256f / 180f;
+            float y = 256f / 255f;
+            _cardIconSprite.material.SetTextureScale("_Mask", new Vector2(x, y));
+        }
     }
 
     /// <summary>
@@ -257,7 +259,7 @@ public class CardDefinitionView : MonoBehaviour
         // Villain cards use their own rarity sprite set, indexed by the same enum.
         var raritySprites = _card.Series == Series.Villain ? _villianRaritySprites : _raritySprites;
         var rarity = (int)_card.Rarity;
-        _rarityCardSprite.sprite2D = rarity < raritySprites.Length ? raritySprites[rarity] : null;
+        _rarityCardSprite.sprite2D = raritySprites != null && rarity < raritySprites.Length ? raritySprites[rarity] : null;
 
         NGUITools.SetActive(_damageLabel.gameObject, critter);
         NGUITools.SetActive(_healthPointsLabel.gameObject, critter);

@@ -168,7 +168,7 @@ public class DeckSelectionView : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         Vector4 panelBaseClipRegion = _scrollView.panel.baseClipRegion;
         Vector2 scrollFieldSize = new Vector2(panelBaseClipRegion.z, _scrollView.panel.baseClipRegion.w);
-        GameLogger.Log(scrollFieldSize.ToString());
+        GameLogger.Log(scrollFieldSize);
 
         // Sizes cells so 4 columns by 3 rows fill the scroll area, matching 12 deck slots.
         _deckGrid.cellWidth = scrollFieldSize.x / 4;

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public static class GameLogger
 {
-    public static void Log(string message)
+    public static void Log(object message)
     {
         Debug.Log(message);
     }
