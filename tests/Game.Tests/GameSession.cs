@@ -18,7 +18,6 @@ public sealed class GameSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DIR", Folder);
 		Environment.SetEnvironmentVariable("GAME_LOG", "0");
 		EngineHost.Reset();
-		EngineHost.Exceptions.Clear();
 		Scene.Load();
 		EngineHost.Frame();
 	}
