@@ -140,7 +140,10 @@ public static class Commands
 		       go.GetComponent<UIInput>() != null || go.GetComponent<UIPopupList>() != null;
 	}
 
-	/// <summary>A path of names from the root; a repeated name among siblings gets #2, #3...</summary>
+	/// <summary>
+	/// A path of names from the root; a name repeated among siblings (active ones counted apart from
+	/// inactive ones) gets #2, #3...
+	/// </summary>
 	public static string PathOf(Transform node)
 	{
 		var names = new List<string>();
@@ -163,7 +166,7 @@ public static class Commands
 			{
 				break;
 			}
-			if (s.name == t.name)
+			if (s.name == t.name && s.gameObject.activeSelf == t.gameObject.activeSelf)
 			{
 				index++;
 			}

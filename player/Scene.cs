@@ -47,6 +47,8 @@ public static class Scene
 		Make("StoreSelector", typeof(StoreSelector));
 		Make("AudioController", typeof(AudioController));
 		Make("AnimationController", typeof(AnimationController));
+		Make("DebugLogWriter", typeof(DebugLogWriter));
+		Make("MultiplayerManager", typeof(MultiplayerManager));
 		Make("MainController", typeof(ParseInitializeBehaviour), typeof(MainController));
 	}
 
