@@ -18,6 +18,7 @@ public sealed class GameSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DIR", Folder);
 		Environment.SetEnvironmentVariable("GAME_LOG", "0");
 		EngineHost.Reset();
+		Parse.ParsePush.ResetForTest();
 		Scene.Load();
 		EngineHost.Frame();
 	}
