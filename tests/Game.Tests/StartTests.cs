@@ -53,4 +53,25 @@ public class StartTests
 		Assert.Contains("HomeScreen(Clone)/Buttons/StoryModeButton", screen);
 		Assert.DoesNotContain("AgeSelectionPopup", screen);
 	}
+
+	[Fact]
+	public void NewGameVersionReloadsConfigsFromStreamingAssets()
+	{
+		string folder;
+		using (var game = new GameSession().ToMainMenu())
+		{
+			folder = game.Folder;
+		}
+		var data = DataSaver.LoadData(string.Empty);
+		data.GameVersion = "0.0.1";
+		DataSaver.SaveData(data);
+		SecurePlayerPrefs.SetString("PurchaseConfig.plist", "stale");
+
+		using (var game = new GameSession(folder).ToMainMenu())
+		{
+			Assert.Equal(MainController.GameVersion, MainController.GameData.GameVersion);
+			Assert.NotEqual("stale", SecurePlayerPrefs.GetString("PurchaseConfig.plist"));
+			Assert.True(ConfigsReader.Instance.StoreData.PlayerStartCoins > 0);
+		}
+	}
 }
