@@ -74,7 +74,8 @@ public static class Commands
 	{
 		UICamera.Notify(item, "OnPress", true);
 		UICamera.Notify(item, "OnDragStart", null);
-		EngineHost.Frame();
+		// A finger takes about a second to carry a card across the board: frames pass before the drop.
+		EngineHost.Run(1f);
 		UICamera.hoveredObject = target;
 		UICamera.Notify(item, "OnDragEnd", null);
 		UICamera.Notify(target, "OnDrop", item);

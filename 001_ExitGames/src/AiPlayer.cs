@@ -97,7 +97,7 @@ public class AiPlayer
     moveEffect.MoveTo = slot;
     moveEffect.AnimationCompleteAction = () => {
       Engine.CastCard (card, slot, Engine.PlayerOpponent);
-      Engine.TriggerOnCastOfCard (card);
+      if (!card.IsAction) Engine.TriggerOnCastOfCard (card);
       Engine.ResetContinuousAbilitiesWithCost(false);
       card.AdjustReadyIfNeeded();
     };

@@ -102,9 +102,8 @@ public class DebugLogWriter : MonoBehaviour
             var debugLogFiles = GetDebugLogFiles("*debuglog.*");
             int debugloop = 0;
         
-            // Deletes the first (count - 3) entries in the order Directory.GetFiles returns them,
-            // which is not guaranteed to be oldest first. All .zip files in the folder are deleted
-            // too.
+            // Deletes the first (count - 3) entries, oldest first. All .zip files in the folder are
+            // deleted too.
             for (int i = debugLogFiles.Length; i > LogFilesCount; i--) {
                 File.Delete(debugLogFiles[debugloop]);
                 debugloop++;
@@ -123,6 +122,8 @@ public class DebugLogWriter : MonoBehaviour
     private static string[] GetDebugLogFiles(string searchPattern)
     {
         var debugLogFiles = Directory.GetFiles(Application.persistentDataPath, searchPattern);
+        // Oldest first by last write, so the open current file (written last) comes last.
+        Array.Sort(debugLogFiles, (a, b) => File.GetLastWriteTimeUtc(a).CompareTo(File.GetLastWriteTimeUtc(b)));
         return debugLogFiles;
     }
     
@@ -135,8 +136,8 @@ public class DebugLogWriter : MonoBehaviour
     public static Dictionary<string, string> GetDebugFilesText(){
         Dictionary<string,string> logFiles = new Dictionary<string, string>();
         string[] paths = GetDebugLogFiles("*debuglog.*");
-        // Skips the last path returned, taking it to be the open current file, and adds the
-        // in-memory log as "current.log" instead.
+        // Skips the last path, the open current file, and adds the in-memory log as "current.log"
+        // instead.
         if (paths.Length > 1){ 
             for (int i=0; i < paths.Length -1 ; ++i){
                 string file = File.ReadAllText(paths[i]);

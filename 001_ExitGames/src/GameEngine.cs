@@ -369,7 +369,7 @@ public class GameEngine
         {
             // Outcomes are from PlayerSelf's view: an opponent decking out is a win for self
             // unless that opponent has WinWhenNoCardsLeft, which turns it into a loss for self.
-            // Self decking out is always a loss here and ignores its own WinWhenNoCardsLeft.
+            // Self decking out is a loss unless self has WinWhenNoCardsLeft.
             if (player == PlayerSelf.Opponent)
             {
                 if (player.WinWhenNoCardsLeft)
@@ -383,7 +383,7 @@ public class GameEngine
             }
             else
             {
-                EndScene(EndReason.Lose);
+                EndScene(player.WinWhenNoCardsLeft ? EndReason.Win : EndReason.Lose);
             }
 
             return 3;

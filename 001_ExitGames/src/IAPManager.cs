@@ -31,7 +31,7 @@ public static class IAPManager
     {
         get 
         {
-            return _iapManager.IsInited;
+            return _iapManager != null && _iapManager.IsInited;
         }
     }
 

@@ -26,9 +26,8 @@ public class MLRankELO
     }
 
     /// <summary>
-    /// Not serialized, so after load it holds 1000 until the next win or loss calls Refresh.
+    /// Saved with the totals, so after load it holds the rating last computed.
     /// </summary>
-    [NonSerialized]
     public decimal CurrentRating;
 
 	public decimal Wins { get; private set; }

@@ -52,7 +52,7 @@ public class PlaceCardCommand : BaseCommand
             AnimationCompleteAction = () =>
             {
                 _engine.CastCard(card, gameSlot, card.Player);
-                _engine.TriggerOnCastOfCard(card);
+                if (!card.IsAction) _engine.TriggerOnCastOfCard(card);
                 _engine.ResetContinuousAbilitiesWithCost(false);
                 card.AdjustReadyIfNeeded();
                 card.MarkCardAsChanged();

@@ -117,7 +117,7 @@ public class StoreController : IStoreListener
         MainController.OnHWBackButton -= OnHwBackButton;
         if (MainController.GameData.Player.Gold < coins)
         {
-            MessageBox.Create(title, "Not enough coins");
+            MessageBox.Create(title, "Not enough coins").OnCloseAction = () => MainController.OnHWBackButton += OnHwBackButton;
         }
         else
         {
@@ -196,6 +196,7 @@ public class StoreController : IStoreListener
             () =>
             {
                 _storeView.ShowTextPanel(false, null, null);
+                MainController.OnHWBackButton -= OnHwBackButton;
                 Hide();
                 _mainController.ShowMainMenu();
             }

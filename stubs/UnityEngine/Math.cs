@@ -174,6 +174,12 @@ namespace UnityEngine
         static System.Random _rng = new System.Random();
         static readonly object _lock = new object();
 
+        /// <summary>Seeds the generator (Unity's Random.InitState), so a test can replay the same game.</summary>
+        public static void InitState(int seed)
+        {
+            lock (_lock) _rng = new System.Random(seed);
+        }
+
         // Integer range: max exclusive (min returned when min == max); float range: both inclusive.
         public static int Range(int min, int max)
         {
