@@ -36,7 +36,9 @@ public static class Scene
 		var helper = helperObject.AddComponent<UIHelper>();
 		Set(helper, "_canvasTransform", canvas.transform);
 		Set(helper, "PreloadPanel", preload);
-		Set(helper, "Menus", new List<UIHelper.MenuItem>());
+		// The screens the scene lists in UIHelper's Menus (its inspector), which GetScreen reuses: the story
+		// mode screen is asked for again by a battle's "next battle" while the first one is still shown.
+		Set(helper, "Menus", new List<UIHelper.MenuItem> { Menu(uiRoot, PrefabName.StoryModeScreen, "StoryModeScreen") });
 		Set(helper, "DeckSelectionSprites", Blanks(5).ToArray());
 		Set(helper, "_smallCardTypeSprites", Blanks(5));
 		Set(helper, "_largeCardTypeSprites", Blanks(5));
@@ -64,6 +66,17 @@ public static class Scene
 		EngineHost.FillPlaceholders(go);
 		go.SetActive(true);
 		return go;
+	}
+
+	/// <summary>A screen the scene holds, inactive under UI Root until GetScreen shows it.</summary>
+	private static UIHelper.MenuItem Menu(GameObject uiRoot, PrefabName name, string prefabName)
+	{
+		var prefab = Resources.Load<GameObject>("Prefabs/" + prefabName);
+		prefab.SetActive(false);
+		var screen = Object.Instantiate(prefab);
+		prefab.SetActive(true);
+		screen.transform.SetParent(uiRoot.transform, false);
+		return new UIHelper.MenuItem { PrefabName = name, MenuObject = screen };
 	}
 
 	private static List<Sprite> Blanks(int count)

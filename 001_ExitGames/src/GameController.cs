@@ -494,8 +494,9 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
     protected virtual void LoseGame()
     {
         _engine.EndScene(EndReason.Lose);
-        // Cleared after surrendering so a second click cannot end the scene again.
-        _settings.OnSurrenderButtonClicked = null;
+        // Cleared after surrendering so a second click cannot end the scene again. A multiplayer
+        // turn that runs out loses with no settings panel open.
+        if (_settings != null) _settings.OnSurrenderButtonClicked = null;
     }
     #endregion
 }

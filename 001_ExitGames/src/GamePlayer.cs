@@ -253,7 +253,7 @@ public class GamePlayer {
 					};
 					AnimationController.Instance.AddNewAnimationEffect(animationEffect2);
 					
-					Engine.TriggerEvent(GameTrigger.DamagingSelf, card, this.Opponent);
+					Engine.TriggerEvent(GameTrigger.DamagingSelf, card, this);
 					Engine.TriggerEvent(GameTrigger.DamagingOpponent, card, this);	
 					
 					// Only runs when the card's Strength is above 0 and this player is not immune.

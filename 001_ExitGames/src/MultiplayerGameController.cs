@@ -653,9 +653,7 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		_gameView.PrepareCardViewForDraw(_engine.PlayerOpponent.Deck.Cards[opponentCardsCount - 1]);
 		_gameView.PrepareCardViewForDraw(_engine.PlayerOpponent.Deck.Cards[opponentCardsCount - 2]);
 
-		GameLogger.Log("DBG before wait " + Time.time);
 		yield return new WaitForSeconds(2);
-		GameLogger.Log("DBG after wait");
 
 		UIHelper.Instance.ShowPreloadPanel(false);
 

@@ -26,14 +26,6 @@ namespace Parse
                 handler(null, new ParsePushNotificationEventArgs(stringPayload));
             }
         }
-
-        /// <summary>
-        /// For tests only: drops the subscribers left by an earlier game start in the same process.
-        /// </summary>
-        public static void ResetForTest()
-        {
-            ParsePushNotificationReceived = null;
-        }
     }
 
     public class ParsePushNotificationEventArgs : EventArgs

@@ -86,7 +86,13 @@ namespace UnityEngine
         // Destroys every object and clears the stand-in's static state (for tests).
         public static void Reset()
         {
-            foreach (var go in RootObjects)
+            // As a scene unload: every object is disabled first (OnDisable while all still exist), then destroyed.
+            var roots = RootObjects;
+            foreach (var go in roots)
+            {
+                try { go.SetActive(false); } catch (Exception e) { Debug.LogException(e); }
+            }
+            foreach (var go in roots)
             {
                 try { go.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }
             }

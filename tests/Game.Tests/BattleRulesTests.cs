@@ -404,20 +404,25 @@ public class BattleRulesTests
 	}
 
 	[Fact]
-	public void TurnStartTriggersActForTheirOwnerOnly()
+	public void ATurnStartRefillsThePowerAndSetsOffTheOwnersStartCards()
 	{
 		using (var game = new GameSession().ToMainMenu())
 		{
 			var b = Battle.Start(game);
-			b.Arrange(b.Self, "Gosei Sentry");
-			b.Arrange(b.Ai, "", "Shadow Cannon");
+			Assert.Equal(b.Self.StartedFirst ? 3 : 5, b.Self.PowerPoints);
+			b.Arrange(b.Self, "Gosei Sentry,Mighty Morphin Green");
+			b.Arrange(b.Ai, "Rust Brute", "Shadow Cannon");
 			var sentry = b.Self.Board.FrontRow[0].Card;
+			var brute = b.Ai.Board.FrontRow[0].Card;
+			b.Self.SetPowerPoints(0);
 
 			b.EndTurn();
 
+			Assert.Equal(GamePlayer.DefaultMaxPowerPoints, b.Self.PowerPoints);
 			Assert.Equal(19, b.Self.Life);
 			Assert.Equal(20, b.Ai.Life);
 			Assert.Equal(4, sentry.Health);
+			Assert.Equal(3, brute.Health);
 		}
 	}
 
@@ -442,6 +447,31 @@ public class BattleRulesTests
 			b.EndTurn();
 			Assert.True(b.Self.DiscardPile.ContainsCard(shield));
 			Assert.Equal(2, vivix.Health);
+		}
+	}
+
+	[Fact]
+	public void CardsTurnIntoOthersByTheirEffects()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			b.Arrange(b.Self, "Tommy,Putty Patroller", "", "Unmorph Beam,Dragon Call");
+			b.Arrange(b.Ai, "Mighty Morphin Red");
+			b.Self.Board.ReadyYourCards();
+			b.Self.SetPowerPoints(5);
+			var tommy = b.Self.Board.FrontRow[0].Card;
+
+			b.View.CardActivated(tommy);
+			Assert.True(b.View.CardPlaced(Battle.InHand(b.Self, "Unmorph Beam"), 0, SlotType.OpponentFront));
+			Assert.True(b.View.CardPlaced(Battle.InHand(b.Self, "Dragon Call"), 1, SlotType.OurFront));
+			game.Wait(4);
+
+			Assert.Equal("Mighty Morphin Green", tommy.Name);
+			Assert.Equal(4, tommy.Strength);
+			Assert.Equal("Jason", b.Ai.Board.FrontRow[0].Card.Name);
+			Assert.Equal("Ember Dragon", b.Self.Board.FrontRow[1].Card.Name);
+			Assert.Equal(0, b.Self.PowerPoints);
 		}
 	}
 

@@ -3,6 +3,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +20,32 @@ public sealed class GameSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DIR", Folder);
 		Environment.SetEnvironmentVariable("GAME_LOG", "0");
 		EngineHost.Reset();
-		Parse.ParsePush.ResetForTest();
+		AsInAFreshProcess();
 		Scene.Load();
 		EngineHost.Frame();
+	}
+
+	private static (FieldInfo field, object value)[] _freshStatics;
+
+	/// <summary>
+	/// Puts the game's static fields back to the values they had before the first start, as a new process
+	/// would have them (a start in the same process would otherwise see the last one's flags and handlers).
+	/// </summary>
+	private static void AsInAFreshProcess()
+	{
+		if (_freshStatics == null)
+		{
+			_freshStatics = typeof(MainController).Assembly.GetTypes()
+				.Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsInitOnly && !f.IsLiteral)
+				.Select(f => (f, f.GetValue(null)))
+				.ToArray();
+		}
+		foreach (var (field, value) in _freshStatics)
+		{
+			field.SetValue(null, value);
+		}
 	}
 
 	public static string NewFolder()

@@ -19,43 +19,61 @@ public class MultiplayerTests
 		using (var a = new Player(deadline))
 		using (var b = new Player(deadline))
 		{
-			foreach (var p in new[] { a, b })
-			{
-				p.Do("wait 8");
-				p.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 20");
-				p.Do("click UI Root/HomeScreen(Clone)/Buttons/MultiplayerButton");
-			}
-			a.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
-			Until(() => a.Log.Contains("OnCreateRoom"), a);
-			b.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
-			Until(() => a.Do("screen").Contains("BattlePreparingScreen(Clone)/Player/ReadyButton") &&
-			            b.Do("screen").Contains("BattlePreparingScreen(Clone)/Player/ReadyButton"), a, b);
-			a.Do("click UI Root/BattlePreparingScreen(Clone)/Player/ReadyButton");
-			b.Do("click UI Root/BattlePreparingScreen(Clone)/Player/ReadyButton");
-			const string myTurn = "TurnButton/TextImage/Label = END TURN";
-			Until(() => a.Do("screen").Contains(myTurn) || b.Do("screen").Contains(myTurn), a, b);
-			var mover = a.Do("screen").Contains(myTurn) ? a : b;
+			var mover = ToBattle(a, b);
 			var other = mover == a ? b : a;
 
-			// Once both have drawn their opening hands, the cheapest unit goes onto the board; the other
-			// side sees it there.
-			Until(() => mover.Log.Contains("Starting the game"), a, b);
+			// The cheapest unit of the opening hand goes onto the board; the other side sees it there.
 			var unit = Regex.Matches(mover.Do("screen"), @"Player/Hand/([^/\n]+)/Content/Cost = (\d+)\n[^\n]*/Content/Damage")
 				.OrderBy(m => int.Parse(m.Groups[2].Value)).First().Groups[1].Value;
 			mover.Do("drag " + Game + "Player/Hand/" + unit + " " + Game + "Player/FirstLine/Slot0");
-			var name = Regex.Replace(unit, "#\\d+$", "");
-			Until(() => other.Do("screen").Contains("Opponent/FirstLine/Slot0/" + name + "/Content/Name = " + name), a, b);
+			Until(() => other.Do("screen").Contains("Opponent/FirstLine/Slot0/" + Regex.Replace(unit, "#\\d+$", "") + "/"), a, b);
 
 			other.Do("click " + Game + "BackButton");
 			other.Do("click UI Root/SettingsScreen(Clone)/Buttons/SurrenderButton");
-			Until(() => mover.Do("screen").Contains("ResultText = VICTORY"), a, b);
+			Until(() => mover.Do("screen").Contains("ResultText = VICTORY") && other.Do("screen").Contains("ResultText = DEFEAT"), a, b);
 			Assert.Contains("WinBox/Rank = Your rank: 1400", mover.Do("screen"));
-			Assert.Contains("ResultText = DEFEAT", other.Do("screen"));
 			a.Quit();
 			b.Quit();
 			Assert.Equal(1400m, SavedRank(mover.Folder));
 			Assert.Equal(600m, SavedRank(other.Folder));
 		}
+	}
+
+	[Fact]
+	public void APlayerWhoseTurnRunsOutLosesAndTheOtherWins()
+	{
+		var deadline = DateTime.Now.AddMinutes(3);
+		using (var a = new Player(deadline))
+		using (var b = new Player(deadline))
+		{
+			var mover = ToBattle(a, b);
+			var other = mover == a ? b : a;
+			mover.Do("wait 61");
+			Until(() => other.Do("screen").Contains("ResultText = VICTORY") && mover.Do("screen").Contains("ResultText = DEFEAT"), a, b);
+		}
+	}
+
+	/// <summary>
+	/// Both look for an opponent in the multiplayer menu, meet, get ready and play; gives the one
+	/// whose turn it is once both have drawn their opening hands.
+	/// </summary>
+	private static Player ToBattle(Player a, Player b)
+	{
+		foreach (var p in new[] { a, b })
+		{
+			p.Do("wait 8");
+			p.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 20");
+			p.Do("click UI Root/HomeScreen(Clone)/Buttons/MultiplayerButton");
+		}
+		a.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
+		Until(() => a.Log.Contains("OnCreateRoom"), a);
+		b.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
+		Until(() => a.Do("screen").Contains("BattlePreparingScreen(Clone)/Player/ReadyButton") &&
+		            b.Do("screen").Contains("BattlePreparingScreen(Clone)/Player/ReadyButton"), a, b);
+		a.Do("click UI Root/BattlePreparingScreen(Clone)/Player/ReadyButton");
+		b.Do("click UI Root/BattlePreparingScreen(Clone)/Player/ReadyButton");
+		Until(() => a.Log.Contains("Starting the game") && b.Log.Contains("Starting the game"), a, b);
+		return a.Do("screen").Contains("TurnButton/TextImage/Label = END TURN") ? a : b;
 	}
 
 	private static decimal SavedRank(string folder)

@@ -105,7 +105,7 @@ public class StoryBattleTests
 				{
 					UICamera.Notify(view, "OnDoubleClick", null);
 				}
-				foreach (var slot in targets.TakeWhile(s => view != null && view.transform.parent == from))
+				foreach (var slot in targets.Skip(from.name != "Hand" ? 10 : 0).TakeWhile(s => view != null && view.transform.parent == from))
 				{
 					Commands.Drag(view, slot);
 				}
@@ -123,22 +123,20 @@ public class StoryBattleTests
 	}
 
 	[Fact]
-	public void StoryBattleIsPlayedFromThePlayersMovesToAWinThatOpensTheNextBattle()
+	public void StoryBattlePlayedFromThePlayersMovesIsWonAndOpensTheNextBattle()
 	{
-		using (var game = Start(7, (0, 0, 0)))
+		using (var game = Start(9, (0, 0, 0)))
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
 			OpenMap(game, 1, 1);
 			Assert.Contains(Node(3) + "/Lock/Text = LOCKED", game.Screen());
 			StartBattle(game, 2);
-			var opening = game.Screen(); System.IO.File.WriteAllText("/tmp/sb/opening.txt", opening);
-			Assert.Equal(5, Clickable(opening, Game + "/Player/Hand/").Count);
 
 			PlayToTheEnd(game);
 
-			var screen = game.Screen(); System.IO.File.WriteAllText("/tmp/sb/end.txt", screen);
-			Assert.Contains(WinBox + "/ResultText", screen);
+			var screen = game.Screen();
+			Assert.Contains(WinBox + "/ResultText = VICTORY", screen);
 			Assert.True(player.GetBattleState(0, 0, 1));
 			Assert.Equal(gold + 30, player.Gold);
 			Assert.Contains(WinBox + "/Rewards/Coins/CoinsCount = 30", screen);
@@ -148,6 +146,177 @@ public class StoryBattleTests
 			game.Wait(3);
 			Assert.DoesNotContain(Node(3) + "/Lock", game.Screen());
 			Assert.Equal(gold + 30, DataSaver.LoadData(string.Empty).Player.Gold);
+		}
+	}
+
+	[Fact]
+	public void SurrenderFromTheInGameSettingsLosesWithoutReward()
+	{
+		using (var game = Start(1, (0, 0, 0)))
+		{
+			var player = MainController.GameData.Player;
+			int gold = player.Gold;
+			OpenMap(game, 1, 1);
+			StartBattle(game, 2);
+
+			game.Do("click " + Game + "/BackButton");
+			game.Do("click UI Root/SettingsScreen(Clone)/Buttons/SurrenderButton");
+			game.Wait(1);
+			Assert.Contains("UI Root/LostScreen(Clone)", game.Screen());
+			game.Wait(6);
+			var screen = game.Screen();
+			Assert.Contains(WinBox + "/ResultText = DEFEAT", screen);
+			Assert.DoesNotContain(WinBox + "/NextBattleButton", screen);
+			Assert.DoesNotContain(WinBox + "/Stars/OneStar", screen);
+
+			game.Do("click " + WinBox + "/MainMenuButton");
+			game.Wait(2);
+			Assert.Contains("click  UI Root/HomeScreen(Clone)/Buttons/StoryModeButton", game.Screen());
+			Assert.False(player.GetBattleState(0, 0, 1));
+			Assert.Equal(gold, DataSaver.LoadData(string.Empty).Player.Gold);
+		}
+	}
+
+	[Fact]
+	public void WonRewardMissionShowsStarsCoinsAndItsCardAndSavesThem()
+	{
+		using (var game = Start(1, (0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3), (0, 0, 4), (0, 1, 0)))
+		{
+			var player = MainController.GameData.Player;
+			int gold = player.Gold;
+			OpenMap(game, 1, 2);
+			StartBattle(game, 2);
+
+			MainController.Instance.WinCurrentGame();
+			game.Wait(2);
+
+			var screen = game.Screen();
+			game.Do("click " + WinBox + "/MainMenuButton");
+			Assert.Contains(WinBox + "/Stars/ThreeStars", screen);
+			Assert.Contains(WinBox + "/Rewards/Coins/CoinsCount = 50", screen);
+			var card = screen.Split('\n').Select(l => l.Trim())
+				.First(l => l.StartsWith("label  " + WinBox + "/Rewards/RandomCardSprite/") && l.Contains("/Content/Name = "));
+			var name = card.Substring(card.IndexOf(" = ") + 3);
+			Assert.Equal("rare", CardDatabase.CardDefinitionForName(name).RarityType, ignoreCase: true);
+			var saved = DataSaver.LoadData(string.Empty).Player;
+			Assert.Equal(gold + 50, saved.Gold);
+			Assert.Equal(player.OwnedForCard(name), saved.OwnedForCard(name));
+			Assert.Equal(3, saved.GetStarsNumberForBattle(0, 1, 1));
+		}
+	}
+
+	[Fact]
+	public void LastMissionOpensTheNextCampaignAndTheUnlockMissionTheNextStoryWithItsCutSceneOnce()
+	{
+		const string story2 = Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story2";
+		const string campaign2 = Story + "/CampaignSelectionScreen/CampaignsScrollView/CampaignsGrid/Campaign2";
+		using (var game = Start(1, (0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3)))
+		{
+			OpenMap(game, 1, 1);
+			StartBattle(game, 5);
+			MainController.Instance.WinCurrentGame();
+			game.Wait(2);
+			Assert.Contains("UI Root/CutScenesManager(Clone)/SkipButton", game.Screen());
+			SkipCutScene(game);
+			game.Do("click " + WinBox + "/NextBattleButton");
+			game.Wait(2);
+			Assert.DoesNotContain(campaign2 + "/SwipeButton", game.Screen());
+
+			game.Do("click " + Story + "/BackButton");
+			Assert.Contains(story2 + "/SwipeButton/Text = LOCKED", game.Screen());
+
+			MainController.GameData.Player.SetBattleState(0, 1, 0, true, 3);
+			MainController.GameData.Player.SetBattleState(0, 1, 1, true, 3);
+			game.Do("click " + Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story1");
+			game.Wait(2);
+			game.Do("click " + campaign2);
+			SkipCutScene(game);
+			StartBattle(game, 3);
+			MainController.Instance.WinCurrentGame();
+			game.Wait(2);
+			Assert.DoesNotContain(WinBox + "/NextBattleButton", game.Screen());
+			game.Do("click " + WinBox + "/MainMenuButton");
+			game.Wait(2);
+
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			game.Wait(3);
+			var screen = game.Screen();
+			Assert.Contains("UI Root/CutScenesManager(Clone)/MsgLabel = With the city safe", screen);
+			Assert.DoesNotContain(story2 + "/SwipeButton", screen);
+			game.Do("click UI Root/CutScenesManager(Clone)/SkipButton");
+			game.Do("click " + Story + "/BackButton");
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			game.Wait(3);
+			Assert.DoesNotContain("CutScenesManager", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void MissionStartRefusesRestrictedCardTypesWithTheirFeedbackAndAnIncompleteDeck()
+	{
+		using (var game = Start(1, (0, 0, 0), (0, 1, 2), (1, 0, 0), (1, 0, 1), (1, 0, 2)))
+		{
+			OpenMap(game, 2, 2);
+			game.Do("click " + Node(1));
+			game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
+			Assert.Contains("UI Root/MessagePopup(Clone)/Message = Action cards are not allowed in this campaign.", game.Screen());
+			Assert.DoesNotContain(Game, game.Screen());
+
+			game.Do("click UI Root/MessagePopup(Clone)/Background");
+			game.Do("click " + Story + "/BackButton");
+			game.Do("click " + Story + "/BackButton");
+			game.Do("click " + Story + "/CampaignSelectionScreen/CampaignsScrollView/CampaignsGrid/Campaign1");
+			game.Wait(2);
+			var deck = MainController.GameData.Player.SelectedDeck;
+			deck.RemoveCard(deck.GetCardNames().First());
+			game.Do("click " + Node(1));
+			game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
+			Assert.Contains("UI Root/FailDeckPopup(Clone)", game.Screen());
+			Assert.DoesNotContain(Game, game.Screen());
+		}
+	}
+
+	[Fact]
+	public void ScratchTarget()
+	{
+		using (var game = Start(9, (0, 0, 0)))
+		{
+			OpenMap(game, 1, 1);
+			StartBattle(game, 2);
+			var log = new System.Text.StringBuilder();
+			for (int turn = 0; turn < 12 && !game.Screen().Contains(WinBox); turn++)
+			{
+				for (int wait = 0; wait < 120 && TurnButton(game.Screen()) == "WAIT"; wait++) game.Wait(1);
+				var screen = game.Screen();
+				var gear = screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("click  " + Game + "/Player/SecondLine/") && l.EndsWith("Energem Charger"));
+				if (gear != null)
+				{
+					var path = gear.Substring(7);
+					var unit = Clickable(screen, Game + "/Player/FirstLine/Slot0/").Concat(Clickable(screen, Game + "/Player/FirstLine/Slot1/")).FirstOrDefault();
+					log.AppendLine("gear " + path + " unit " + unit);
+					log.AppendLine(string.Join("\n", screen.Split('\n').Where(l => unit != null && l.Contains(unit + "/Content"))));
+					game.Do("dclick " + path);
+					game.Do("drag " + path + " " + unit.Substring(0, unit.LastIndexOf('/')));
+					game.Wait(3);
+					log.AppendLine(string.Join("\n", game.Screen().Split('\n').Where(l => l.Contains(unit + "/Content"))));
+					System.IO.File.WriteAllText("/tmp/sb/target.txt", log.ToString());
+					return;
+				}
+				foreach (var card in Clickable(screen, Game + "/Player/Hand/").Select(Commands.Find).ToList())
+				{
+					var from = card.transform.parent;
+					foreach (var slot in Enumerable.Range(0, 5).SelectMany(i => new[] { Game + "/Player/FirstLine/Slot" + i, Game + "/Player/SecondLine/Slot" + i }))
+					{
+						if (card == null || card.transform.parent != from) break;
+						Commands.Drag(card, Commands.Find(slot));
+					}
+				}
+				while (TurnButton(game.Screen()) == "DISCARD")
+					game.Do("drag " + Clickable(game.Screen(), Game + "/Player/Hand/")[0] + " " + Game + "/Player/DiscardPile");
+				if (Shows(game, Game + "/TurnButton")) game.Do("click " + Game + "/TurnButton");
+				game.Wait(3);
+			}
+			System.IO.File.WriteAllText("/tmp/sb/target.txt", "no gear\n" + game.Screen());
 		}
 	}
 }

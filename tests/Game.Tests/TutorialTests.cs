@@ -35,6 +35,7 @@ public class TutorialTests
 		using (var game = new GameSession().ToMainMenu())
 		{
 			game.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 20");
+			Assert.False(MainController.Instance.GetTutorialWonState());
 			const string Story = "UI Root/StoryModeScreen(Clone)/";
 			foreach (var click in new[] { "UI Root/HomeScreen(Clone)/Buttons/StoryModeButton",
 				Story + "StorySelectionScreen/StoriesScrollView/StoriesGrid/Story1", "UI Root/CutScenesManager(Clone)/SkipButton",
@@ -59,8 +60,6 @@ public class TutorialTests
 				game.Do(Moves[i].Replace("ENEMY", enemy));
 			}
 
-			game.Wait(3);
-			foreach (UnityEngine.Transform c in TutorialScreenView.Instance.transform) System.Console.Error.WriteLine("TUTSTATE " + c.name + " " + c.gameObject.activeSelf);
 			// The last tip leaves the battle to the player: attack until it is won.
 			for (int turn = 0; turn < 20 && !game.Screen().Contains("WinScreenPanel(Clone)"); turn++)
 			{
