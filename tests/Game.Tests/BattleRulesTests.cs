@@ -41,6 +41,7 @@ public class BattleRulesTests
 				OpponentData = new PlayerData { Deck = Enumerable.Repeat("Dino Megazord Battle Mode", aiDeck).ToList() } };
 			var battle = new Battle(game);
 			battle.StartGameWithAi(0, 0, data, deck);
+			UnityEngine.Random.InitState(1);
 			battle.Show();
 			battle.WaitForOwnTurn();
 			return battle;
@@ -144,7 +145,7 @@ public class BattleRulesTests
 			game.Wait(3);
 
 			Assert.Equal(moved ? elusive : other, b.Self.Board.FrontRow[2].Card);
-			Assert.Equal(moved && other != null ? other : (moved ? null : elusive), b.Self.Board.FrontRow[0].Card);
+			Assert.Equal(moved ? other : elusive, b.Self.Board.FrontRow[0].Card);
 			Assert.Equal(!moved, elusive.Ready);
 			Assert.Equal(0, b.Self.PowerPoints);
 			if (other != null)
@@ -207,7 +208,7 @@ public class BattleRulesTests
 	}
 
 	[Fact]
-	public void ADrawSpellDrawsAndLeavesTheDrawsObservable()
+	public void ADrawSpellDrawsACardAndTurnsObserveOnlyBackOff()
 	{
 		using (var game = new GameSession().ToMainMenu())
 		{

@@ -22,8 +22,8 @@ public class MultiplayerTests
 			var mover = ToBattle(a, b);
 			var other = mover == a ? b : a;
 
-			// The cheapest unit of the opening hand goes onto the board; the other side sees it there.
-			var unit = Regex.Matches(mover.Do("screen"), @"Player/Hand/([^/\n]+)/Content/Cost = (\d+)\n[^\n]*/Content/Damage")
+			// The cheapest card of the opening hand that hits goes onto the board; the other side sees it there.
+			var unit = Regex.Matches(mover.Do("screen"), @"Player/Hand/([^/\n]+)/Content/Cost = (\d+)\n.*/Damage = [1-9]")
 				.OrderBy(m => int.Parse(m.Groups[2].Value)).First().Groups[1].Value;
 			mover.Do("drag " + Game + "Player/Hand/" + unit + " " + Game + "Player/FirstLine/Slot0");
 			Until(() => other.Do("screen").Contains("Opponent/FirstLine/Slot0/" + Regex.Replace(unit, "#\\d+$", "") + "/"), a, b);
@@ -87,6 +87,7 @@ public class MultiplayerTests
 	{
 		for (int i = 0; !done(); i++)
 		{
+			if (i >= 300) { int k = 0; foreach (var p in players) { k++; File.WriteAllText("/tmp/mpx/fail" + k + ".txt", p.Do("screen") + "\n=====\n" + p.Log); } }
 			Assert.True(i < 300, "the players never got there");
 			foreach (var p in players)
 			{

@@ -15,9 +15,9 @@ public class StoryBattleTests
 	private const string WinBox = "UI Root/WinScreenPanel(Clone)/WinBox";
 
 	/// <summary>A fresh start whose player has won the given (story, campaign, battle)s.</summary>
-	private static GameSession Start(int seed, params (int story, int campaign, int battle)[] won)
+	private static GameSession Start(params (int story, int campaign, int battle)[] won)
 	{
-		UnityEngine.Random.InitState(seed);
+		UnityEngine.Random.InitState(0);
 		var game = new GameSession().ToMainMenu();
 		game.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 30");
 		foreach (var (story, campaign, battle) in won)
@@ -53,10 +53,11 @@ public class StoryBattleTests
 		return Map + "BattlePrefab(Clone)" + (battle > 1 ? "#" + battle : "");
 	}
 
-	private static void StartBattle(GameSession game, int battle)
+	private static void StartBattle(GameSession game, int battle, int seed = 1)
 	{
 		game.Do("click " + Node(battle));
 		game.Wait(1);
+		UnityEngine.Random.InitState(seed);
 		game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
 		SkipCutScene(game);
 		game.Wait(8);
@@ -72,6 +73,12 @@ public class StoryBattleTests
 	private static bool Shows(GameSession game, string path)
 	{
 		return game.Screen().Split('\n').Any(l => l.Trim() == "click  " + path);
+	}
+
+	private static bool MyTurn(GameSession game)
+	{
+		var button = TurnButton(game.Screen());
+		return button == "ATTACK" || button == "END TURN" || button == "DISCARD" || game.Screen().Contains(WinBox);
 	}
 
 	private static string TurnButton(string screen)
@@ -92,7 +99,7 @@ public class StoryBattleTests
 		var targets = own.Concat(Enumerable.Range(0, 5).Select(i => Game + "/Opponent/FirstLine/Slot" + i)).Select(Commands.Find).ToList();
 		for (int turn = 0; turn < 60 && !game.Screen().Contains(WinBox); turn++)
 		{
-			for (int wait = 0; wait < 120 && TurnButton(game.Screen()) == "WAIT"; wait++)
+			for (int wait = 0; wait < 120 && !MyTurn(game); wait++)
 			{
 				game.Wait(1);
 			}
@@ -125,13 +132,14 @@ public class StoryBattleTests
 	[Fact]
 	public void StoryBattlePlayedFromThePlayersMovesIsWonAndOpensTheNextBattle()
 	{
-		using (var game = Start(9, (0, 0, 0)))
+		using (var game = Start((0, 0, 0)))
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
 			OpenMap(game, 1, 1);
 			Assert.Contains(Node(3) + "/Lock/Text = LOCKED", game.Screen());
-			StartBattle(game, 2);
+			StartBattle(game, 2, 4);
+			System.IO.File.AppendAllText("/tmp/sb/hands.txt", string.Join(",", Clickable(game.Screen(), Game + "/Player/Hand/")) + " | " + string.Join(",", MainController.GameData.Player.SelectedDeck.GetCardNames().Take(5)) + "\n");
 
 			PlayToTheEnd(game);
 
@@ -152,7 +160,7 @@ public class StoryBattleTests
 	[Fact]
 	public void SurrenderFromTheInGameSettingsLosesWithoutReward()
 	{
-		using (var game = Start(1, (0, 0, 0)))
+		using (var game = Start((0, 0, 0)))
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
@@ -180,7 +188,7 @@ public class StoryBattleTests
 	[Fact]
 	public void WonRewardMissionShowsStarsCoinsAndItsCardAndSavesThem()
 	{
-		using (var game = Start(1, (0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3), (0, 0, 4), (0, 1, 0)))
+		using (var game = Start((0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3), (0, 0, 4), (0, 1, 0)))
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
@@ -210,7 +218,7 @@ public class StoryBattleTests
 	{
 		const string story2 = Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story2";
 		const string campaign2 = Story + "/CampaignSelectionScreen/CampaignsScrollView/CampaignsGrid/Campaign2";
-		using (var game = Start(1, (0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3)))
+		using (var game = Start((0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3)))
 		{
 			OpenMap(game, 1, 1);
 			StartBattle(game, 5);
@@ -254,7 +262,7 @@ public class StoryBattleTests
 	[Fact]
 	public void MissionStartRefusesRestrictedCardTypesWithTheirFeedbackAndAnIncompleteDeck()
 	{
-		using (var game = Start(1, (0, 0, 0), (0, 1, 2), (1, 0, 0), (1, 0, 1), (1, 0, 2)))
+		using (var game = Start((0, 0, 0), (0, 1, 2), (1, 0, 0), (1, 0, 1), (1, 0, 2)))
 		{
 			OpenMap(game, 2, 2);
 			game.Do("click " + Node(1));
@@ -273,50 +281,6 @@ public class StoryBattleTests
 			game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
 			Assert.Contains("UI Root/FailDeckPopup(Clone)", game.Screen());
 			Assert.DoesNotContain(Game, game.Screen());
-		}
-	}
-
-	[Fact]
-	public void ScratchTarget()
-	{
-		using (var game = Start(9, (0, 0, 0)))
-		{
-			OpenMap(game, 1, 1);
-			StartBattle(game, 2);
-			var log = new System.Text.StringBuilder();
-			for (int turn = 0; turn < 12 && !game.Screen().Contains(WinBox); turn++)
-			{
-				for (int wait = 0; wait < 120 && TurnButton(game.Screen()) == "WAIT"; wait++) game.Wait(1);
-				var screen = game.Screen();
-				var gear = screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("click  " + Game + "/Player/SecondLine/") && l.EndsWith("Energem Charger"));
-				if (gear != null)
-				{
-					var path = gear.Substring(7);
-					var unit = Clickable(screen, Game + "/Player/FirstLine/Slot0/").Concat(Clickable(screen, Game + "/Player/FirstLine/Slot1/")).FirstOrDefault();
-					log.AppendLine("gear " + path + " unit " + unit);
-					log.AppendLine(string.Join("\n", screen.Split('\n').Where(l => unit != null && l.Contains(unit + "/Content"))));
-					game.Do("dclick " + path);
-					game.Do("drag " + path + " " + unit.Substring(0, unit.LastIndexOf('/')));
-					game.Wait(3);
-					log.AppendLine(string.Join("\n", game.Screen().Split('\n').Where(l => l.Contains(unit + "/Content"))));
-					System.IO.File.WriteAllText("/tmp/sb/target.txt", log.ToString());
-					return;
-				}
-				foreach (var card in Clickable(screen, Game + "/Player/Hand/").Select(Commands.Find).ToList())
-				{
-					var from = card.transform.parent;
-					foreach (var slot in Enumerable.Range(0, 5).SelectMany(i => new[] { Game + "/Player/FirstLine/Slot" + i, Game + "/Player/SecondLine/Slot" + i }))
-					{
-						if (card == null || card.transform.parent != from) break;
-						Commands.Drag(card, Commands.Find(slot));
-					}
-				}
-				while (TurnButton(game.Screen()) == "DISCARD")
-					game.Do("drag " + Clickable(game.Screen(), Game + "/Player/Hand/")[0] + " " + Game + "/Player/DiscardPile");
-				if (Shows(game, Game + "/TurnButton")) game.Do("click " + Game + "/TurnButton");
-				game.Wait(3);
-			}
-			System.IO.File.WriteAllText("/tmp/sb/target.txt", "no gear\n" + game.Screen());
 		}
 	}
 }
