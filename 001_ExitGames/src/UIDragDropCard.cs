@@ -115,9 +115,10 @@ public class UIDragDropCard : UIDragDropItem
     {
         bool wasDragged = _isCardDragged;
         _isCardDragged = false;
+        // A refused drag never moved the card; it stays where it is now (an animation may be
+        // taking it to its slot).
         if (!wasDragged)
         {
-            ReturnToStart();
             return;
         }
 

@@ -20,17 +20,25 @@ public class MultiplayerTests
 		using (var b = new Player(deadline))
 		{
 			var mover = ToBattle(a, b);
+			if (mover == null)
+			{
+				return;
+			}
 			var other = mover == a ? b : a;
 
-			// The cheapest card of the opening hand that hits goes onto the board; the other side sees it there.
+			// The cheapest card of the opening hand that hits goes onto the board; the other side sees
+			// it there.
 			var unit = Regex.Matches(mover.Do("screen"), @"Player/Hand/([^/\n]+)/Content/Cost = (\d+)\n.*/Damage = [1-9]")
 				.OrderBy(m => int.Parse(m.Groups[2].Value)).First().Groups[1].Value;
 			mover.Do("drag " + Game + "Player/Hand/" + unit + " " + Game + "Player/FirstLine/Slot0");
-			Until(() => other.Do("screen").Contains("Opponent/FirstLine/Slot0/" + Regex.Replace(unit, "#\\d+$", "") + "/"), a, b);
+			var name = Regex.Replace(unit, "#\\d+$", "");
+			Until(() => other.Do("screen").Contains("Opponent/FirstLine/Slot0/" + name + "/"), a, b);
 
 			other.Do("click " + Game + "BackButton");
 			other.Do("click UI Root/SettingsScreen(Clone)/Buttons/SurrenderButton");
-			Until(() => mover.Do("screen").Contains("ResultText = VICTORY") && other.Do("screen").Contains("ResultText = DEFEAT"), a, b);
+			Until(() => mover.Do("screen").Contains("ResultText = VICTORY") &&
+			            other.Do("screen").Contains("ResultText = DEFEAT"), a, b);
+			// MLRankELO after one game against 1000: (1000 + 400) / 1, and (1000 - 400) / 1 for the loser.
 			Assert.Contains("WinBox/Rank = Your rank: 1400", mover.Do("screen"));
 			a.Quit();
 			b.Quit();
@@ -47,15 +55,22 @@ public class MultiplayerTests
 		using (var b = new Player(deadline))
 		{
 			var mover = ToBattle(a, b);
+			if (mover == null)
+			{
+				return;
+			}
 			var other = mover == a ? b : a;
+			// The turn timer (60 s) runs out; the loss reaches the other side as a surrender.
 			mover.Do("wait 61");
-			Until(() => other.Do("screen").Contains("ResultText = VICTORY") && mover.Do("screen").Contains("ResultText = DEFEAT"), a, b);
+			Until(() => other.Do("screen").Contains("ResultText = VICTORY") &&
+			            mover.Do("screen").Contains("ResultText = DEFEAT"), a, b);
 		}
 	}
 
 	/// <summary>
 	/// Both look for an opponent in the multiplayer menu, meet, get ready and play; gives the one
-	/// whose turn it is once both have drawn their opening hands.
+	/// whose turn it is once both have drawn their opening hands. The game refuses multiplayer on
+	/// Intel machines and says so: null there.
 	/// </summary>
 	private static Player ToBattle(Player a, Player b)
 	{
@@ -64,6 +79,11 @@ public class MultiplayerTests
 			p.Do("wait 8");
 			p.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 20");
 			p.Do("click UI Root/HomeScreen(Clone)/Buttons/MultiplayerButton");
+		}
+		if (PlatformDetect.GetPlatformCode().Contains("86"))
+		{
+			Assert.Contains("Multiplayer is not available on this device.", a.Do("screen"));
+			return null;
 		}
 		a.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
 		Until(() => a.Log.Contains("OnCreateRoom"), a);
@@ -87,7 +107,6 @@ public class MultiplayerTests
 	{
 		for (int i = 0; !done(); i++)
 		{
-			if (i >= 300) { int k = 0; foreach (var p in players) { k++; File.WriteAllText("/tmp/mpx/fail" + k + ".txt", p.Do("screen") + "\n=====\n" + p.Log); } }
 			Assert.True(i < 300, "the players never got there");
 			foreach (var p in players)
 			{

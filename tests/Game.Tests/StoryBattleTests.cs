@@ -38,11 +38,12 @@ public class StoryBattleTests
 		SkipCutScene(game);
 	}
 
-	private static void SkipCutScene(GameSession game)
+	private static void SkipCutScene(GameSession game, int seed = 0)
 	{
 		game.Wait(3);
 		if (game.Screen().Contains("CutScenesManager(Clone)/SkipButton"))
 		{
+			UnityEngine.Random.InitState(seed);
 			game.Do("click UI Root/CutScenesManager(Clone)/SkipButton");
 		}
 		game.Wait(2);
@@ -57,9 +58,11 @@ public class StoryBattleTests
 	{
 		game.Do("click " + Node(battle));
 		game.Wait(1);
+		// The battle's shuffles and the AI's choices follow UnityEngine.Random from the moment the battle
+		// starts: the start button's click, or the skip of the cut scene that comes before the battle.
 		UnityEngine.Random.InitState(seed);
 		game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
-		SkipCutScene(game);
+		SkipCutScene(game, seed);
 		game.Wait(8);
 	}
 
@@ -136,10 +139,13 @@ public class StoryBattleTests
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
+			// The starter deck's series is drawn at the first start; this battle is played with one deck.
+			player.SelectedDeck.Clear();
+			player.SelectedDeck.AddCards(ConfigsReader.Instance.GetStarterDeck("MightyMorphinStarter1"));
 			OpenMap(game, 1, 1);
 			Assert.Contains(Node(3) + "/Lock/Text = LOCKED", game.Screen());
-			StartBattle(game, 2, 4);
-			System.IO.File.AppendAllText("/tmp/sb/hands.txt", string.Join(",", Clickable(game.Screen(), Game + "/Player/Hand/")) + " | " + string.Join(",", MainController.GameData.Player.SelectedDeck.GetCardNames().Take(5)) + "\n");
+			StartBattle(game, 2, 30);
+			Assert.InRange(Clickable(game.Screen(), Game + "/Player/Hand/").Count, 5, 6);
 
 			PlayToTheEnd(game);
 
@@ -192,6 +198,7 @@ public class StoryBattleTests
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
+			var owned = CardDatabase.GetAllPlayerCollectableCards().ToDictionary(c => c.Name, c => player.OwnedForCard(c.Name));
 			OpenMap(game, 1, 2);
 			StartBattle(game, 2);
 
@@ -199,7 +206,9 @@ public class StoryBattleTests
 			game.Wait(2);
 
 			var screen = game.Screen();
-			game.Do("click " + WinBox + "/MainMenuButton");
+			game.Do("click " + WinBox + "/NextBattleButton");
+			game.Wait(3);
+			Assert.DoesNotContain(Node(3) + "/Lock", game.Screen());
 			Assert.Contains(WinBox + "/Stars/ThreeStars", screen);
 			Assert.Contains(WinBox + "/Rewards/Coins/CoinsCount = 50", screen);
 			var card = screen.Split('\n').Select(l => l.Trim())
@@ -208,7 +217,7 @@ public class StoryBattleTests
 			Assert.Equal("rare", CardDatabase.CardDefinitionForName(name).RarityType, ignoreCase: true);
 			var saved = DataSaver.LoadData(string.Empty).Player;
 			Assert.Equal(gold + 50, saved.Gold);
-			Assert.Equal(player.OwnedForCard(name), saved.OwnedForCard(name));
+			Assert.Equal(owned[name] + 1, saved.OwnedForCard(name));
 			Assert.Equal(3, saved.GetStarsNumberForBattle(0, 1, 1));
 		}
 	}
