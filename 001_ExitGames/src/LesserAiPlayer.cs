@@ -223,23 +223,8 @@ public class LesserAiPlayer : AiPlayer
             return;
         }
 
-        GameSlot bestSlot = null;
-        int bestValue = 0;
-        foreach (GameSlot slot in AllSlots())
-        {
-            if (slot.Card == null || !Engine.CanPlaceCard(card, slot))
-            {
-                continue;
-            }
-
-            int value = TargetsValue(card, Engine.ViableTargetsForCard(card, slot));
-            if (value > bestValue)
-            {
-                bestValue = value;
-                bestSlot = slot;
-            }
-        }
-
+        int bestValue;
+        GameSlot bestSlot = BestTargetSlot(card, slot => Engine.CanPlaceCard(card, slot), out bestValue);
         if (bestSlot != null)
         {
             actions.Add(new AiAction(card, AiActionType.Cast, Player, bestSlot, 1 + card.CastCost / 2 + card.EnemyRatingAdjustment + bestValue));
@@ -279,23 +264,8 @@ public class LesserAiPlayer : AiPlayer
             return;
         }
 
-        GameSlot bestSlot = null;
-        int bestValue = 0;
-        foreach (GameSlot slot in AllSlots())
-        {
-            if (slot.Card == null || !Engine.CanTargetPrimariesForCard(card, slot))
-            {
-                continue;
-            }
-
-            int value = TargetsValue(card, Engine.ViableTargetsForCard(card, slot));
-            if (value > bestValue)
-            {
-                bestValue = value;
-                bestSlot = slot;
-            }
-        }
-
+        int bestValue;
+        GameSlot bestSlot = BestTargetSlot(card, slot => Engine.CanTargetPrimariesForCard(card, slot), out bestValue);
         if (bestSlot != null)
         {
             var action = new AiAction().InitActivateOnTargetActionForCard(card);
@@ -392,6 +362,32 @@ public class LesserAiPlayer : AiPlayer
         }
 
         return true;
+    }
+
+    /// <summary>
+    /// The occupied slot that the card may aim at whose viable targets are worth the most, or null
+    /// when none is worth anything.
+    /// </summary>
+    private GameSlot BestTargetSlot(GameCard card, System.Func<GameSlot, bool> canAim, out int bestValue)
+    {
+        GameSlot bestSlot = null;
+        bestValue = 0;
+        foreach (GameSlot slot in AllSlots())
+        {
+            if (slot.Card == null || !canAim(slot))
+            {
+                continue;
+            }
+
+            int value = TargetsValue(card, Engine.ViableTargetsForCard(card, slot));
+            if (value > bestValue)
+            {
+                bestValue = value;
+                bestSlot = slot;
+            }
+        }
+
+        return bestSlot;
     }
 
     private List<GameSlot> AllSlots()
