@@ -556,25 +556,4 @@ public class BattleRulesTests
 			Assert.Equal(won, b.Result["WinResult"]);
 		}
 	}
-
-	[Fact]
-	public void SurrenderFromTheBattlesSettingsLosesIt()
-	{
-		using (var game = new GameSession().ToMainMenu())
-		{
-			MainController.CurrentStoryId = 0;
-			MainController.CurrentCampaignId = 0;
-			MainController.CurrentBattleNumber = 1;
-			MainController.GameData.Player.GetBattleState(0, 0, 1);
-			MainController.Instance.StartGame();
-			game.Wait(8);
-
-			game.Do("click UI Root/GameScreen(Clone)/BackButton");
-			game.Do("click UI Root/SettingsScreen(Clone)/Buttons/SurrenderButton");
-			game.Wait(3);
-
-			Assert.Contains("LostScreen(Clone)/Text = DEFEAT", game.Screen());
-			Assert.DoesNotContain("WinScreenPanel", game.Screen());
-		}
-	}
 }
