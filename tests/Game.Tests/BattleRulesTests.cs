@@ -315,7 +315,7 @@ public class BattleRulesTests
 		using (var game = new GameSession().ToMainMenu())
 		{
 			var b = Battle.Start(game);
-			b.Arrange(b.Self, "Tyranno Strider,Vivix,XBorgs,Tyranno Strider,XBorgs");
+			b.Arrange(b.Self, "Iron Strider,Vivix,XBorgs,Iron Strider,XBorgs");
 			b.Arrange(b.Ai, "Putty Patroller,Rust Brute,,Mighty Morphin Black,XBorgs");
 			b.Self.Board.ReadyYourCards();
 			var front = b.Self.Board.FrontRow.Select(s => s.Card).ToList();
@@ -411,7 +411,7 @@ public class BattleRulesTests
 		{
 			var b = Battle.Start(game);
 			Assert.Equal(b.Self.StartedFirst ? 3 : 5, b.Self.PowerPoints);
-			b.Arrange(b.Self, "Gosei Sentry,Mighty Morphin Green");
+			b.Arrange(b.Self, "Watch Sentry,Mighty Morphin Green");
 			b.Arrange(b.Ai, "Rust Brute", "Shadow Cannon");
 			var sentry = b.Self.Board.FrontRow[0].Card;
 			var brute = b.Ai.Board.FrontRow[0].Card;
