@@ -86,16 +86,7 @@ namespace UnityEngine
         // Destroys every object and clears the stand-in's static state (for tests).
         public static void Reset()
         {
-            // As a scene unload: every object is disabled first (OnDisable while all still exist), then destroyed.
-            var roots = RootObjects;
-            foreach (var go in roots)
-            {
-                try { go.SetActive(false); } catch (Exception e) { Debug.LogException(e); }
-            }
-            foreach (var go in roots)
-            {
-                try { go.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }
-            }
+            TearDown();
             _scene.Clear();
             _behaviours.Clear();
             _destroyQueue.Clear();
@@ -118,11 +109,26 @@ namespace UnityEngine
                 if (mb._onEnabled && !mb._destroyed) Messages.Call(mb, "OnApplicationPause", paused);
         }
 
-        // OnApplicationQuit to every live behaviour.
+        // OnApplicationQuit to every live behaviour, then, as the engine does on quitting, the scene is torn down.
         public static void Quit()
         {
             foreach (var mb in _behaviours.ToArray())
                 if (mb._onEnabled && !mb._destroyed) Messages.Call(mb, "OnApplicationQuit");
+            TearDown();
+        }
+
+        // As a scene unload: every object is disabled first (OnDisable while all still exist), then destroyed.
+        static void TearDown()
+        {
+            var roots = RootObjects;
+            foreach (var go in roots)
+            {
+                try { go.SetActive(false); } catch (Exception e) { Debug.LogException(e); }
+            }
+            foreach (var go in roots)
+            {
+                try { go.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         // Input.GetKeyUp(key) (and GetKeyDown/GetKey) is true during the next frame.

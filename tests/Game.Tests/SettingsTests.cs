@@ -38,7 +38,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void TogglesChangeTheAudioAndTheNextStartReadsThemBack()
+	public void TogglesChangeTheAudioAndAreKeptOnQuitForTheNextStart()
 	{
 		using (var game = ToSettings())
 		{
@@ -49,9 +49,9 @@ public class SettingsTests
 				game.Do("click " + Settings + "/Buttons/MusicButton");
 				game.Do("click " + Settings + "/Buttons/SoundButton");
 				game.Do("click " + Settings + "/Buttons/AnimationsButton");
-				Close(game, 1);
 				Assert.Equal(!music, audio.MusicEnabled);
 				Assert.Equal(!sound, audio.SoundEnabled);
+				EngineHost.Quit(); // quitting with Settings open: its OnDisable saves the toggles
 
 				var next = new UserSettings();
 				next.Load();
