@@ -1,4 +1,4 @@
-// Stand-in for the NGUI widget library: layout (UIRoot, UIPanel, UIGrid, UIScrollView, UICenterOnChild).
+// Stand-in for the NGUI widget library: layout (UIRoot, UIPanel, UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild).
 // Positions are kept in the transforms as NGUI would set them; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
@@ -158,6 +158,55 @@ public class UIScrollView : MonoBehaviour
 			return mPanel;
 		}
 	}
+
+	bool mDragging;
+
+	/// <summary>A drag on the scroll view (through a child's UIDragScrollView) begins.</summary>
+	public void DragStart()
+	{
+		mDragging = true;
+		if (onDragStarted != null) onDragStarted();
+	}
+
+	/// <summary>The content follows the touch: the panel moves and its clip offset against it.</summary>
+	public void Drag(Vector2 delta)
+	{
+		if (!mDragging) return;
+		transform.localPosition += new Vector3(delta.x, delta.y, 0f);
+		panel.clipOffset = panel.clipOffset - delta;
+	}
+
+	/// <summary>The drag ends with the touch over the object: onDragFinished, then a UICenterOnChild below centres the child nearest to it.</summary>
+	public void DragEnd(GameObject over)
+	{
+		if (!mDragging) return;
+		mDragging = false;
+		if (onDragFinished != null) onDragFinished();
+		UICenterOnChild center = GetComponentInChildren<UICenterOnChild>();
+		if (center != null && over != null) center.CenterOn(center.Nearest(over.transform.position));
+	}
+}
+
+/// <summary>Passes the drags on its object (which has a collider, as NGUI needs) to the scroll view above it.</summary>
+public class UIDragScrollView : MonoBehaviour
+{
+	UIScrollView mScrollView;
+
+	void OnDragStart()
+	{
+		mScrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (mScrollView != null) mScrollView.DragStart();
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		if (mScrollView != null) mScrollView.Drag(delta);
+	}
+
+	void OnDragEnd()
+	{
+		if (mScrollView != null) mScrollView.DragEnd(UICamera.hoveredObject);
+	}
 }
 
 /// <summary>Centres the scroll view above on one of this object's children by springing the panel there.</summary>
@@ -187,5 +236,23 @@ public class UICenterOnChild : MonoBehaviour
 			SpringPanel.Begin(panelTrans.gameObject, panelTrans.localPosition - offset, springStrength).onFinished = onFinished;
 		}
 		if (onCenter != null) onCenter(target.gameObject);
+	}
+
+	/// <summary>The active child nearest to the world point, or null.</summary>
+	public Transform Nearest(Vector3 point)
+	{
+		Transform nearest = null;
+		float best = float.MaxValue;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform t = transform.GetChild(i);
+			float d = (t.position - point).sqrMagnitude;
+			if (t.gameObject.activeSelf && d < best)
+			{
+				best = d;
+				nearest = t;
+			}
+		}
+		return nearest;
 	}
 }

@@ -117,6 +117,23 @@ public class SettingsTests
 	}
 
 	[Fact]
+	public void RulebookTurnsAPageBySwipe()
+	{
+		using (var game = ToSettings())
+		{
+			const string Pages = "UI Root/Rulebook(Clone)/ScrollView/PagesGrid";
+			game.Do("click " + Settings + "/Buttons/RulebookButton");
+			game.Wait(1);
+			Assert.Contains("PagesIndicator = .[555555]...[-]", game.Screen());
+
+			game.Do("drag " + Pages + "/Page1 " + Pages + "/Page2");
+			game.Wait(1);
+			Assert.Contains("PagesIndicator = [555555].[-].[555555]..[-]", game.Screen());
+			Close(game, 2);
+		}
+	}
+
+	[Fact]
 	public void SignInFromTheGameServicesViewIsRefused()
 	{
 		using (var game = ToSettings())
