@@ -60,6 +60,19 @@ public class TutorialTests
 				game.Do(Moves[i].Replace("ENEMY", enemy));
 			}
 
+			// Its free turn: Power Disc's pick refused on an enemy unit, the card answers again; a friendly unit then
+			// takes the ability and every card answers again.
+			const string Disc = Game + "Player/SecondLine/Slot2/Power Disc", Jake = Game + "Player/FirstLine/Slot1/Jake SMF";
+			var foe = Regex.Match(game.Screen(), "click  (" + Regex.Escape(Game) + @"Opponent/FirstLine/Slot\d/[^/\n]+)\n").Groups[1].Value;
+			foreach (var target in new[] { foe, Jake })
+			{
+				game.Do("dclick " + Disc);
+				game.Do("drag " + Disc + " " + target);
+			}
+			game.Wait(2);
+			Assert.Contains(Jake + "/Content/Health = 5\n", game.Screen());
+			Assert.Contains("click  " + Game + "Player/Hand/", game.Screen());
+
 			// The last tip leaves the battle to the player: attack until it is won.
 			for (int turn = 0; turn < 20 && !game.Screen().Contains("WinScreenPanel(Clone)"); turn++)
 			{
