@@ -117,6 +117,11 @@ public static class Commands
 	private static GameObject FindClickable(string path)
 	{
 		var go = Find(path);
+		var cover = CoverOf(go);
+		if (cover != null)
+		{
+			return cover;
+		}
 		if (!IsClickable(go))
 		{
 			throw new ArgumentException(path + " is not clickable now");
@@ -128,7 +133,7 @@ public static class Commands
 	public static bool IsClickable(GameObject go)
 	{
 		var collider = go.GetComponent<Collider>();
-		if (collider != null && !collider.enabled)
+		if (collider != null && !collider.enabled || CoverOf(go) != null)
 		{
 			return false;
 		}
@@ -139,6 +144,16 @@ public static class Commands
 		}
 		return go.GetComponent<UIEventListener>() != null || go.GetComponent<UIDragDropItem>() != null ||
 		       go.GetComponent<UIInput>() != null || go.GetComponent<UIPopupList>() != null;
+	}
+
+	/// <summary>
+	/// An active child whose collider takes the touches meant for the object under it, as a lock does. A child
+	/// that is clickable itself (a deck's name, the card on the deck pile) covers only a part: both stay clickable.
+	/// </summary>
+	private static GameObject CoverOf(GameObject go)
+	{
+		return Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject)
+			.FirstOrDefault(c => c.activeInHierarchy && c.GetComponent<Collider>() != null && c.GetComponent<Collider>().enabled && !IsClickable(c));
 	}
 
 	/// <summary>

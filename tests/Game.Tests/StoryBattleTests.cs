@@ -241,6 +241,10 @@ public class StoryBattleTests
 
 			game.Do("click " + Story + "/BackButton");
 			Assert.Contains(story2 + "/SwipeButton/Text = LOCKED", game.Screen());
+			Assert.False(Shows(game, story2));
+			game.Do("click " + story2);
+			game.Wait(3);
+			Assert.DoesNotContain(Story + "/CampaignSelectionScreen", game.Screen());
 
 			MainController.GameData.Player.SetBattleState(0, 1, 0, true, 3);
 			MainController.GameData.Player.SetBattleState(0, 1, 1, true, 3);
