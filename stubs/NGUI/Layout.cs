@@ -159,28 +159,15 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	bool mDragging;
-
 	/// <summary>A drag on the scroll view (through a child's UIDragScrollView) begins.</summary>
 	public void DragStart()
 	{
-		mDragging = true;
 		if (onDragStarted != null) onDragStarted();
-	}
-
-	/// <summary>The content follows the touch: the panel moves and its clip offset against it.</summary>
-	public void Drag(Vector2 delta)
-	{
-		if (!mDragging) return;
-		transform.localPosition += new Vector3(delta.x, delta.y, 0f);
-		panel.clipOffset = panel.clipOffset - delta;
 	}
 
 	/// <summary>The drag ends with the touch over the object: onDragFinished, then a UICenterOnChild below centres the child nearest to it.</summary>
 	public void DragEnd(GameObject over)
 	{
-		if (!mDragging) return;
-		mDragging = false;
 		if (onDragFinished != null) onDragFinished();
 		UICenterOnChild center = GetComponentInChildren<UICenterOnChild>();
 		if (center != null && over != null) center.CenterOn(center.Nearest(over.transform.position));
@@ -196,11 +183,6 @@ public class UIDragScrollView : MonoBehaviour
 	{
 		mScrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
 		if (mScrollView != null) mScrollView.DragStart();
-	}
-
-	void OnDrag(Vector2 delta)
-	{
-		if (mScrollView != null) mScrollView.Drag(delta);
 	}
 
 	void OnDragEnd()
