@@ -1,6 +1,7 @@
 // The start: loads the first scene, runs frames and reads typed commands on standard input, a stand-in for
 // the screen and the touch input. Commands: wait SECONDS, screen, click PATH, dclick PATH,
-// drag PATH ONTO-PATH, type PATH TEXT, back, quit.
+// drag PATH ONTO-PATH, type PATH TEXT, back, quit. Run with --photon-relay PORT, it is the multiplayer
+// meeting point instead (the stand-in for the Photon cloud), started by the first player that looks.
 using System;
 using UnityEngine;
 
@@ -8,6 +9,10 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		if (args.Length == 2 && args[0] == "--photon-relay")
+		{
+			return PhotonRelay.Run(int.Parse(args[1])) ? 0 : 1;
+		}
 		Scene.Load();
 		EngineHost.Frame();
 		string line;

@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN (PhotonNetwork, PhotonHandler): the client side of a loopback "cloud". It
 // connects to 127.0.0.1 on port PHOTON_PORT (default 5055); when nothing listens there, this program
-// starts the relay (PhotonRelay) itself and connects to it. What arrives from the relay is queued by a
+// starts the relay (PhotonRelay) as a process of its own and connects to it once it listens. What arrives from the relay is queued by a
 // background thread and handled on the engine's main thread, each frame, by a PhotonHandler object.
 // Callbacks go to every active MonoBehaviour as Unity messages, by the names of IPunCallbacks.
 using System;
@@ -80,8 +80,12 @@ public static class PhotonNetwork
 			handler = go.AddComponent<PhotonHandler>();
 		}
 		TcpClient tcp = Dial();
-		if (tcp == null && PhotonRelay.TryStart(Port)) tcp = Dial();
-		if (tcp == null) tcp = Dial(); // another copy may have started the relay meanwhile
+		if (tcp == null) PhotonRelay.Spawn(Port);
+		for (int i = 0; tcp == null && i < 100; i++)
+		{
+			Thread.Sleep(100);
+			tcp = Dial();
+		}
 		if (tcp == null)
 		{
 			Post(nameof(IPunCallbacks.OnFailedToConnectToPhoton), DisconnectCause.ExceptionOnConnect);
@@ -327,18 +331,11 @@ public static class PhotonNetwork
 		if (switched) Broadcast(nameof(IPunCallbacks.OnMasterClientSwitched), Player(newMasterId));
 	}
 
-	// The relay went away (the copy hosting it quit). Players sharing our room are gone with it and we
-	// stay alone in the room, connected until Disconnect; otherwise the connection is lost.
+	// The relay went away: the connection is lost.
 	static void Lost(Link from)
 	{
 		if (from != link) return;
 		link = null;
-		if (roomName != null && players.Count > 1)
-		{
-			foreach (PhotonPlayer p in players.ToArray())
-				if (p.ID != localId) PlayerGone(p.ID, localId);
-			return;
-		}
 		ResetSession();
 		Broadcast(nameof(IPunCallbacks.OnConnectionFail), DisconnectCause.DisconnectByServer);
 		Broadcast(nameof(IPunCallbacks.OnDisconnectedFromPhoton), null);

@@ -1,15 +1,20 @@
 // Stand-in for the Photon server (the cloud the game used): a tiny relay on 127.0.0.1 that the first
-// player program to connect starts on a background thread; every copy on this machine connects to it.
+// player program to connect starts as a process of its own (the same player program, run with
+// --photon-relay PORT), so that it outlives any one player; every copy on this machine connects to it,
+// and it stops by itself once players had connected and none is left.
 // It keeps the lobby's rooms (name, size, open, visible, properties), their players and master client,
 // and forwards RPCs between a room's players in the order they were sent.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using ExitGames.Client.Photon;
 
-internal static class PhotonRelay
+public static class PhotonRelay
 {
 	sealed class Peer
 	{
@@ -36,24 +41,37 @@ internal static class PhotonRelay
 	static TcpListener listener;
 	static int lastId;
 
-	// False when the port is taken (another copy hosts the relay).
-	public static bool TryStart(int port)
+	static readonly ManualResetEvent empty = new ManualResetEvent(false);
+
+	// Starts this program again as the relay, with standard streams of its own.
+	internal static void Spawn(int port)
 	{
-		lock (gate)
+		var start = new ProcessStartInfo(Environment.ProcessPath)
 		{
-			if (listener != null) return false;
-			try
-			{
-				var l = new TcpListener(IPAddress.Loopback, port);
-				l.Start();
-				listener = l;
-			}
-			catch (SocketException)
-			{
-				return false;
-			}
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+		};
+		if (Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet") start.ArgumentList.Add(Assembly.GetEntryAssembly().Location);
+		start.ArgumentList.Add("--photon-relay");
+		start.ArgumentList.Add(port.ToString());
+		Process.Start(start).Dispose();
+	}
+
+	// The relay process: serves until players had connected and none is left. False when the port is
+	// taken (another copy hosts the relay).
+	public static bool Run(int port)
+	{
+		try
+		{
+			listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
 		}
+		catch (SocketException)
+		{
+			return false;
+		}
+		Console.CancelKeyPress += (s, e) => e.Cancel = true; // Ctrl+C in the terminal is for the player that started it
 		new Thread(Accept) { IsBackground = true, Name = "Photon relay" }.Start();
+		empty.WaitOne();
 		return true;
 	}
 
@@ -91,6 +109,7 @@ internal static class PhotonRelay
 		{
 			peers.Remove(peer);
 			Leave(peer);
+			if (peers.Count == 0) empty.Set();
 		}
 		peer.Tcp.Close();
 	}

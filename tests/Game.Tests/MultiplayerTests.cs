@@ -67,6 +67,24 @@ public class MultiplayerTests
 		}
 	}
 
+	[Fact]
+	public void WhenThePlayerWhoLookedFirstLeavesMidBattleTheOneWhoStaysWins()
+	{
+		var deadline = DateTime.Now.AddMinutes(3);
+		using (var a = new Player(deadline))
+		using (var b = new Player(deadline))
+		{
+			if (ToBattle(a, b) == null)
+			{
+				return;
+			}
+			a.Quit();
+			Until(() => b.Do("screen").Contains("Your opponent has left the game."), b);
+			Until(() => b.Do("screen").Contains("ResultText = VICTORY"), b);
+			Assert.Contains("WinBox/Rank = Your rank: 1400", b.Do("screen"));
+		}
+	}
+
 	/// <summary>
 	/// Both look for an opponent in the multiplayer menu, meet, get ready and play; gives the one
 	/// whose turn it is once both have drawn their opening hands. The game refuses multiplayer on
