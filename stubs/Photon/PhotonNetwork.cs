@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN (PhotonNetwork, PhotonHandler): the client side of a loopback "cloud". It
 // connects to 127.0.0.1 on port PHOTON_PORT (default 5055); when nothing listens there, this program
-// starts the relay (PhotonRelay) as a process of its own and connects to it once it listens. What arrives from the relay is queued by a
-// background thread and handled on the engine's main thread, each frame, by a PhotonHandler object.
+// starts the relay (PhotonRelay) as a process of its own and connects to it once it listens. What arrives
+// from the relay is queued by a background thread and handled on the engine's main thread, each frame, by
+// a PhotonHandler object.
 // Callbacks go to every active MonoBehaviour as Unity messages, by the names of IPunCallbacks.
 using System;
 using System.Collections.Concurrent;
