@@ -84,6 +84,10 @@ public static class AdColonyController
 		else
 		{
 			GameLogger.Log("AdColony video is not available. Nothing to show.");
+			if (AdColony.OnVideoFinished != null)
+			{
+				AdColony.OnVideoFinished(false);
+			}
 		}
 	}
 

@@ -76,7 +76,7 @@ public class AdsManager
 	{
 		// When blocked or when no partner is ready, actionAfterShowing runs immediately so the
 		// caller still continues.
-		if (!ParseData.AllowUnder13Ads && MainController.GameData.Player.AgeRecorded < 13)
+		if (MainController.GameData.Player != null && !ParseData.AllowUnder13Ads && MainController.GameData.Player.AgeRecorded < 13)
 		{
 			GameLogger.Log("Ad is not allowed. Ignore.");
 			if (actionAfterShowing != null)

@@ -14,6 +14,7 @@ public class DebugLogWriter : MonoBehaviour
 
     private static StringBuilder _debugLogBuilder;
     private static StringBuilder _errorLogBuilder;
+    private static readonly object _logLock = new object();
 
     private string _lastMessage;
     private bool showGUIMessage = false;
@@ -23,7 +24,7 @@ public class DebugLogWriter : MonoBehaviour
     public static string DebugLog
     {
         get{ 
-            return _debugLogBuilder.ToString();
+            lock (_logLock) return _debugLogBuilder.ToString();
         } 
     }
 
@@ -34,8 +35,8 @@ public class DebugLogWriter : MonoBehaviour
         _debugLogBuilder = new StringBuilder();
         _errorLogBuilder = new StringBuilder();
 
-        // The threaded callback can fire from worker threads, while the builders and the stream
-        // have no locking.
+        // The threaded callback can fire from worker threads; the builder and the stream are used
+        // under _logLock.
         Application.RegisterLogCallbackThreaded(LogHandler);
 
         var dateNow = System.DateTime.Now;
@@ -62,7 +63,8 @@ public class DebugLogWriter : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (_logFileStream != null) {
+        Application.RegisterLogCallbackThreaded(null);
+        lock (_logLock) if (_logFileStream != null) {
             _logFileStream.Flush();
             _logFileStream.Close();
         }
@@ -74,10 +76,12 @@ public class DebugLogWriter : MonoBehaviour
             new object[] { Time.realtimeSinceStartup.ToString(), type, 
                 condition, stackTrace });
         
-        _lastMessage = message;
-        _debugLogBuilder.Append(message);
+        lock (_logLock) {
+            _lastMessage = message;
+            _debugLogBuilder.Append(message);
         
-        AddTextToFile(message);
+            AddTextToFile(message);
+        }
     }
 
     private void AddTextToFile(string text)

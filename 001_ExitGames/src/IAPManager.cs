@@ -77,6 +77,7 @@ public static class IAPManager
         
         _completionHandler = completionHandler;
         _failLoadProducts = failLoadProducts;
+        _productsLoaded = false;
         MainController.StartPersonalCoroutine(WaitForProductsLoading());
         _iapManager.RequestProductsData(OnRequestProductDataCompletionHandler);
     }

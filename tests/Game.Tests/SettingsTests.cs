@@ -117,6 +117,32 @@ public class SettingsTests
 	}
 
 	[Fact]
+	public void LinesLoggedFromSeveralThreadsAtOnceAllReachTheFeedbackLog()
+	{
+		var folder = GameSession.NewFolder();
+		using (var game = new GameSession(folder).ToMainMenu())
+		{
+			var threads = Enumerable.Range(0, 8).Select(t => new System.Threading.Thread(() =>
+			{
+				for (int i = 0; i < 2000; i++) GameLogger.Log("worker " + t + " line " + i);
+			})).ToList();
+			threads.ForEach(t => t.Start());
+			threads.ForEach(t => t.Join());
+			game.Do("click " + Home + "/Buttons/SettingsButton");
+			game.Wait(1);
+			game.Do("click " + Settings + "/Buttons/FeedbackButton");
+			game.Wait(1);
+
+			using (var zip = ZipFile.Read(Directory.GetFiles(folder, "debuglogs.*.zip").Single()))
+			using (var current = new StreamReader(zip["current.log"].OpenReader()))
+			{
+				Assert.Equal(16000, System.Text.RegularExpressions.Regex.Matches(current.ReadToEnd(), @"\(worker \d line \d+\)").Count);
+			}
+			Close(game, 1);
+		}
+	}
+
+	[Fact]
 	public void RulebookTurnsAPageBySwipe()
 	{
 		using (var game = ToSettings())
