@@ -32,7 +32,7 @@ public static class PushNotificationManager
 
             string message = (string)jsonObject["alert"];
 
-            string soundClip = (string)jsonObject["sound"];
+            string soundClip = jsonObject["sound"].Value;
 
 		    int gold = jsonObject["upGold"].AsInt;
 
