@@ -476,7 +476,7 @@ public class MainController : MonoBehaviour, IMainController
     {
         var parsePushUnityHelper = new AndroidJavaClass("com.parse.ParsePushUnityHelper");
         var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var activity = unityPlayer.GetStatic<AndroidJavaObject>("com.appsflyer.AppsFlyerOverrideActivity");
+        var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         parsePushUnityHelper.CallStatic("handleParsePushNotificationReceived", activity, e.StringPayload);
         GameLogger.Log("PUSH: " + e.StringPayload);
     }
