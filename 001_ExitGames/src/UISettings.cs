@@ -242,6 +242,8 @@ public class UISettings : MonoBehaviour
             UIEventListener sendReportButton = _supportScreen.transform.FindChild("ReportProblemButton").GetComponent<UIEventListener>();
             sendReportButton.onClick = (GameObject o) =>
             {
+                MainController.OnHWBackButton -= OnFeedbackBackButtonClick;
+                MainController.OnHWBackButton += OnBackButtonClick;
                 Prime31.EtceteraCrossPlat.inlineWebViewClose();
                 NGUITools.SetActive(_supportScreen, false);
                 StartCoroutine(CreateDebugLogZipFile(CompleteCreateZipFileAction));
@@ -304,8 +306,11 @@ public class UISettings : MonoBehaviour
     private void CompleteCreateZipFileAction(string pathToFile)
     {
         MainController.NeedUpdateRunCount = false;
+#if UNITY_ANDROID
         EtceteraAndroid.showEmailComposer("support@gamestudio.example", "Power Rangers feedback", string.Empty, true, pathToFile);
+#else
         Prime31.EtceteraCrossPlat.showEmailComposer("support@gamestudio.example", "Power Rangers feedback", string.Empty, true, pathToFile, Path.GetFileName(pathToFile));
+#endif
     }
 
     private void OnTestPanelButtonClick(GameObject go)
