@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Ionic.Zip;
 using UnityEngine;
 using Xunit;
@@ -212,6 +213,46 @@ public class SettingsTests
 			game.Wait(1);
 			Assert.Equal(gold + 50, player.Gold);
 			Assert.Contains("A gift \\n Gold:50", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void PushWithoutASoundStillAddsItsGold()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var player = MainController.GameData.Player;
+			int gold = player.Gold;
+			Parse.ParsePush.ReceiveForTest("{\"alert\":\"A gift\",\"upGold\":50}");
+			game.Wait(1);
+			Assert.Equal(gold + 50, player.Gold);
+			Assert.Contains("A gift \\n Gold:50", game.Screen());
+		}
+	}
+
+	[Fact]
+	public void FeedbackOpensOneMailComposer()
+	{
+		using (var game = ToSettings())
+		{
+			game.Do("click " + Settings + "/Buttons/FeedbackButton");
+			game.Wait(1);
+			Assert.Single(Regex.Matches(DebugLogWriter.DebugLog, "showEmailComposer"));
+			Close(game, 1);
+		}
+	}
+
+	[Fact]
+	public void AfterReportingAProblemOneBackClosesSettings()
+	{
+		using (var game = ToSettings())
+		{
+			// The server's configuration names a report page, so Feedback shows the support screen first.
+			typeof(ParseData).GetProperty("ReportProblemURL").SetValue(null, "https://support.example/report");
+			game.Do("click " + Settings + "/Buttons/FeedbackButton");
+			game.Do("click " + Settings + "/SupportScreen/ReportProblemButton");
+			game.Wait(1);
+			Close(game, 1);
 		}
 	}
 }
