@@ -138,6 +138,10 @@ public class DeckDesignerView : MonoBehaviour
     {
         MainController.OnHWBackButton -= OnBackButtonClick;
 
+        // Disabling stops the coroutines, so any input lock they still hold is released here.
+        _lockCount = 0;
+        NGUITools.SetActive(_lockWindow, false);
+
         _deck.Clear();
         origCardPackList.Clear();
         localCardPackList.Clear();
@@ -424,7 +428,7 @@ public class DeckDesignerView : MonoBehaviour
         {
             // If any folder on the path is missing the lookup becomes null, and the method does
             // nothing.
-            transform = transform.FindChild(folder);
+            transform = transform != null ? transform.FindChild(folder) : null;
         }
 
         if (transform != null)
