@@ -97,6 +97,7 @@ public class UISelectLanguage : MonoBehaviour
 			OnClosed();
         }
         
+        LocalizationManager.Instance.OnLanguageChanged -= OnLanguageChanged;
         NGUITools.Destroy(gameObject);
 	}
 
