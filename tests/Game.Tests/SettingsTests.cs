@@ -228,28 +228,16 @@ public class SettingsTests
 		}
 	}
 
-	[Fact]
-	public void PushWithUpGoldAddsThatGold()
+	[Theory]
+	[InlineData("{\"alert\":\"A gift\",\"sound\":\"Effects/Coins\",\"upGold\":50}")]
+	[InlineData("{\"alert\":\"A gift\",\"upGold\":50}")] // no sound entry
+	public void PushWithUpGoldAddsThatGold(string payload)
 	{
 		using (var game = new GameSession().ToMainMenu())
 		{
 			var player = MainController.GameData.Player;
 			int gold = player.Gold;
-			Parse.ParsePush.ReceiveForTest("{\"alert\":\"A gift\",\"sound\":\"Effects/Coins\",\"upGold\":50}");
-			game.Wait(1);
-			Assert.Equal(gold + 50, player.Gold);
-			Assert.Contains("A gift \\n Gold:50", game.Screen());
-		}
-	}
-
-	[Fact]
-	public void PushWithoutASoundStillAddsItsGold()
-	{
-		using (var game = new GameSession().ToMainMenu())
-		{
-			var player = MainController.GameData.Player;
-			int gold = player.Gold;
-			Parse.ParsePush.ReceiveForTest("{\"alert\":\"A gift\",\"upGold\":50}");
+			Parse.ParsePush.ReceiveForTest(payload);
 			game.Wait(1);
 			Assert.Equal(gold + 50, player.Gold);
 			Assert.Contains("A gift \\n Gold:50", game.Screen());
