@@ -113,9 +113,9 @@ public class StoriesProgress
 
     public bool GetBattleState(int storyId, int campaignId, int battleId)
     {
-        // When the campaign is missing, the structure is first filled from the config. False is
-        // returned only if the config has no stories.
-        if (_storiesProgress[storyId].Count <= campaignId && !FillEmptyProgressUsingConfig())
+        // When the story or campaign is missing, the structure is first filled from the config.
+        // False is returned only if the config has no stories.
+        if ((_storiesProgress[storyId] == null || _storiesProgress[storyId].Count <= campaignId) && !FillEmptyProgressUsingConfig())
         {
             return false;
         }
@@ -126,7 +126,7 @@ public class StoriesProgress
 
     public void SetBattleState(int storyId, int campaignId, int battleId, bool status, int starsCount)
     {
-        if (_storiesProgress[storyId].Count <= campaignId && !FillEmptyProgressUsingConfig())
+        if ((_storiesProgress[storyId] == null || _storiesProgress[storyId].Count <= campaignId) && !FillEmptyProgressUsingConfig())
         {
             return;
         }
@@ -141,7 +141,7 @@ public class StoriesProgress
         // Defaults to 0 when every battle is done, so a finished campaign reports its first
         // battle.
         int index = 0;
-        if (_storiesProgress[storyId].Count <= campaignId && !FillEmptyProgressUsingConfig())
+        if ((_storiesProgress[storyId] == null || _storiesProgress[storyId].Count <= campaignId) && !FillEmptyProgressUsingConfig())
         {
             return index;
         }
@@ -161,7 +161,7 @@ public class StoriesProgress
 
     public int GetStarsNumberForBattle(int storyId, int campaignId, int battleId)
     {
-        if (_storiesProgress[storyId].Count <= campaignId && !FillEmptyProgressUsingConfig())
+        if ((_storiesProgress[storyId] == null || _storiesProgress[storyId].Count <= campaignId) && !FillEmptyProgressUsingConfig())
         {
             return 0;
         }
@@ -272,8 +272,8 @@ public class StoriesProgress
     }
 
     /// <summary>
-    /// Only appends missing campaigns and battles with state 0 and stars 0. Existing entries and
-    /// their progress are kept, so it can be called repeatedly.
+    /// Only appends missing stories, campaigns and battles with state 0 and stars 0. Existing
+    /// entries and their progress are kept, so it can be called repeatedly.
     /// </summary>
     private bool FillEmptyProgressUsingConfig()
     {
@@ -286,6 +286,11 @@ public class StoriesProgress
 
         for (int i = 0; i < storiesList.Count; i++)
         {
+            if (_storiesProgress[i] == null)
+            {
+                _storiesProgress.Add(new JSONObject(JSONObject.Type.ARRAY));
+            }
+
             JSONObject story = _storiesProgress[i];
             for (int j = 0; j < storiesList[i].CampaignsDatas.Count; j++)
             {
