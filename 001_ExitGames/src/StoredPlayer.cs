@@ -412,10 +412,7 @@ public class StoredPlayer
 
                         var q = new CustomPair<int, List<bool>>();
                         q.Key = campaignIndex - 1;
-                        // Only the true entries are kept, so this list holds one true per
-                        // completed mission and loses which missions they were; a campaign with
-                        // missions 1 and 3 done gives two trues.
-                        q.Value = missionsState.ToList().FindAll(s => s);
+                        q.Value = missionsState.ToList();
 
                         var z = new CustomPair<int, List<CustomPair<int, int>>>();
                         z.Key = campaignIndex - 1;
