@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text;
 using System.Xml.Serialization;
 using System.Xml;
@@ -577,7 +578,7 @@ public class ConfigsReader {
 			string trimedPosition = rawPosition.Trim(new [] {'{', ' ', '}'});
 			string[] parseResult = trimedPosition.Split(new []{','});
 
-			listOfPositions.Add(new Vector2(float.Parse(parseResult[0]), float.Parse(parseResult[1])));
+			listOfPositions.Add(new Vector2(float.Parse(parseResult[0], CultureInfo.InvariantCulture), float.Parse(parseResult[1], CultureInfo.InvariantCulture)));
 		}
 
 		return listOfPositions;
