@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -294,6 +296,84 @@ public class StoryBattleTests
 			game.Do("click " + Story + "/MissionStartBattleScreen/MissionStart/StartBattleButton");
 			Assert.Contains("UI Root/FailDeckPopup(Clone)", game.Screen());
 			Assert.DoesNotContain(Game, game.Screen());
+		}
+	}
+
+	[Fact]
+	public void ASaveHoldingFewerStoriesThanTheConfigStillOpensTheStoryList()
+	{
+		string folder;
+		using (var game = Start((0, 0, 0)))
+		{
+			folder = game.Folder;
+		}
+		// A save from when the config had one story holds the progress of that story only.
+		var data = DataSaver.LoadData(string.Empty);
+		var progress = System.Text.Json.Nodes.JsonNode.Parse(data.Player.StoriesProgress.Progress);
+		progress["StoriesProgress"].AsArray().RemoveAt(1);
+		data.Player.StoriesProgress.Progress = progress.ToJsonString();
+		DataSaver.SaveData(data);
+
+		using (var game = new GameSession(folder).ToMainMenu())
+		{
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			game.Wait(3);
+			Assert.Contains(Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story2/SwipeButton/Text = LOCKED", game.Screen());
+			Assert.True(MainController.GameData.Player.GetBattleState(0, 0, 0));
+			Assert.False(MainController.GameData.Player.GetBattleState(1, 0, 0));
+		}
+	}
+
+	[Fact]
+	public void ImportedOlderProfileKeepsWhichMissionsWereWon()
+	{
+		string folder;
+		using (var game = Start())
+		{
+			folder = game.Folder;
+			// The older profile's first campaign: mission 1 not won, mission 2 won with two stars.
+			const string profile = "<plist version=\"1.0\"><dict><key>Player</key><dict><key>campaignStatus</key><dict><key>Campaign1</key><dict>"
+				+ "<key>1</key><dict><key>starCount</key><integer>0</integer></dict>"
+				+ "<key>2</key><dict><key>starCount</key><integer>2</integer></dict>"
+				+ "</dict></dict></dict></dict></plist>";
+			var encrypted = new RNCryptor.Encryptor().Encrypt(profile, "RNCRYPTOR_KEY_PLACEHOLDER");
+			File.WriteAllBytes(Path.Combine(folder, "PlayerData"), Convert.FromBase64String(encrypted));
+			MainController.GameData.LoadFromLegacyProfile();
+		}
+
+		using (var game = new GameSession(folder).ToMainMenu())
+		{
+			var player = MainController.GameData.Player;
+			Assert.False(player.GetBattleState(0, 0, 0));
+			Assert.True(player.GetBattleState(0, 0, 1));
+			Assert.Equal(2, player.GetStarsNumberForBattle(0, 0, 1));
+		}
+	}
+
+	[Fact]
+	public void FractionalMapNodePositionsReadTheSameUnderACommaDecimalCulture()
+	{
+		string folder;
+		using (var game = Start())
+		{
+			folder = game.Folder;
+		}
+		SecurePlayerPrefs.SetString("NodeLists.plist", SecurePlayerPrefs.GetString("NodeLists.plist").Replace("{220, 700}", "{220.5, 700.25}"));
+
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			using (var game = new GameSession(folder).ToMainMenu())
+			{
+				var node = ConfigsReader.Instance.StoriesData.Stories[0].CampaignsDatas[0].MissionPositionsList[0];
+				Assert.Equal(220.5f, node.x);
+				Assert.Equal(700.25f, node.y);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 }
