@@ -153,8 +153,9 @@ public class LocalizationManager
         }
         _languages.Add(languageName, langInfo);
 
-        // Reading CurrentLanguage here may fix the current language before other languages are
-        // loaded, so English is chosen if the system language is not loaded yet.
+        // Resolved again with this language loaded, so the system language replaces the English
+        // fallback once its own config loads.
+        SetCurrentLanguage();
         if (languageName == CurrentLanguage && UIRoot.list.Count > 0){
             SetFontForChilrenLabels(UIRoot.list[0].gameObject);
         }
