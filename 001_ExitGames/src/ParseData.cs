@@ -292,7 +292,7 @@ public static class ParseData
                                 var fileUri = getParseFileUri(lang);
                                 if(!string.IsNullOrEmpty(fileUri))
                                 {
-                                    _languagesConfigsFilesUris.Add(lang, fileUri);
+                                    _languagesConfigsFilesUris[lang] = fileUri;
                                 }
                             }
                         }
@@ -310,7 +310,7 @@ public static class ParseData
             });
         yield return MainController.StartPersonalCoroutine(WaitForParseQuery(result, "LoadData"));
 
-        if (result.IsFaulted || configNotFound)
+        if (!result.IsCompleted || result.IsFaulted || configNotFound)
         {
             IsParseDataReceived = false;
             if (failAction != null) failAction();
@@ -425,7 +425,7 @@ public static class ParseData
             user["playerData"] = jsonData;
 
             user["ageRecorded"] = player.AgeRecorded.ToString();
-            if(player.AgeRecorded >MinAgeToStorgeEmail) user.Email = GameManager.Instance.Email;
+            if(player.AgeRecorded >=MinAgeToStorgeEmail) user.Email = GameManager.Instance.Email;
 
             result = user.SaveAsync();
         }
@@ -440,7 +440,7 @@ public static class ParseData
             user["playerData"] = jsonData;
             user["runCount"] = 1;
             user["ageRecorded"] = player.AgeRecorded.ToString();
-            if(player.AgeRecorded > MinAgeToStorgeEmail) user.Email = GameManager.Instance.Email;
+            if(player.AgeRecorded >= MinAgeToStorgeEmail) user.Email = GameManager.Instance.Email;
 
             result = user.SignUpAsync();
         }
@@ -600,7 +600,9 @@ public static class ParseData
         WWW fileRequest = new WWW(fileUri);
         yield return fileRequest;
 
-        SecurePlayerPrefs.SetString(fileNameToSave, UTF8Encoding.UTF8.GetString(fileRequest.bytes));
+        if (string.IsNullOrEmpty(fileRequest.error))
+            SecurePlayerPrefs.SetString(fileNameToSave, UTF8Encoding.UTF8.GetString(fileRequest.bytes));
+        fileRequest.Dispose();
     }
 
     // Load .plist and .tsv file from StreamingAssets to PlayerPrefs
