@@ -40,12 +40,12 @@ public class LegacyStoreData
         
         
         string path = getUserProfilePath();
-        FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-        
         Byte[] bytes;
-        bytes = new Byte[fs.Length];
-        int len = (int)fs.Length;
-        fs.Read(bytes, 0, len);
+        using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read)) {
+            bytes = new Byte[fs.Length];
+            int len = (int)fs.Length;
+            fs.Read(bytes, 0, len);
+        }
         
         // The raw file bytes are Base64-encoded because the decryptor takes its input as a string.
         string data = Convert.ToBase64String(bytes);
