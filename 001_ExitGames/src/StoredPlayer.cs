@@ -270,9 +270,10 @@ public class StoredPlayer
     public bool ShouldDisplayRatePopup()
     {
         var current = DateTime.Now.ToLocalTime();
-        // LastRateAskDate is written with the "G" format and parsed with the current culture, so
-        // both must use the same culture for this parse to succeed.
-        var lastTime = DateTime.Parse(LastRateAskDate);
+        // LastRateAskDate is written with the "G" format and parsed with the current culture; one
+        // written under another culture does not parse and counts as long ago.
+        DateTime lastTime;
+        DateTime.TryParse(LastRateAskDate, out lastTime);
         // TimeSpan.Days counts whole days only, so 47 hours since the last ask gives 1 and does
         // not reset the flag.
         if ((current - lastTime).Days >= RateAskDaysThreshold)
