@@ -270,9 +270,10 @@ public class StoredPlayer
     public bool ShouldDisplayRatePopup()
     {
         var current = DateTime.Now.ToLocalTime();
-        // LastRateAskDate is written with the "G" format and parsed with the current culture, so
-        // both must use the same culture for this parse to succeed.
-        var lastTime = DateTime.Parse(LastRateAskDate);
+        // LastRateAskDate is written with the "G" format and parsed with the current culture; one
+        // written under another culture does not parse and counts as long ago.
+        DateTime lastTime;
+        DateTime.TryParse(LastRateAskDate, out lastTime);
         // TimeSpan.Days counts whole days only, so 47 hours since the last ask gives 1 and does
         // not reset the flag.
         if ((current - lastTime).Days >= RateAskDaysThreshold)
@@ -412,10 +413,7 @@ public class StoredPlayer
 
                         var q = new CustomPair<int, List<bool>>();
                         q.Key = campaignIndex - 1;
-                        // Only the true entries are kept, so this list holds one true per
-                        // completed mission and loses which missions they were; a campaign with
-                        // missions 1 and 3 done gives two trues.
-                        q.Value = missionsState.ToList().FindAll(s => s);
+                        q.Value = missionsState.ToList();
 
                         var z = new CustomPair<int, List<CustomPair<int, int>>>();
                         z.Key = campaignIndex - 1;
