@@ -582,7 +582,7 @@ public class CutScenesManager : MonoBehaviour
 		var magn = (_messageBoxGo.transform.localPosition - toPos.localPosition).sqrMagnitude;
 		while (magn >= MessageBoxThreshold)
 		{
-			magn = (_messageBoxGo.transform.position - toPos.position).sqrMagnitude;
+			magn = (_messageBoxGo.transform.localPosition - toPos.localPosition).sqrMagnitude;
 			// Moves 15% of the remaining distance per frame: from 500 units away it drops under
 			// 0.01 (squared 0.0001) after about 67 frames.
 			_messageBoxGo.transform.localPosition = Vector3.Lerp(_messageBoxGo.transform.localPosition, toPos.localPosition, MovingDelta);

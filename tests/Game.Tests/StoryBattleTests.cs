@@ -296,4 +296,30 @@ public class StoryBattleTests
 			Assert.DoesNotContain(Game, game.Screen());
 		}
 	}
+
+	/// <summary>
+	/// A speaker's box slides in under a UI Root that scales its children, as NGUI's root does on a device,
+	/// and comes to rest on its point, after which a tap goes on.
+	/// </summary>
+	[Fact]
+	public void CutSceneMessageBoxSlidesAllTheWayUnderAScaledRoot()
+	{
+		using (var game = Start())
+		{
+			UIRoot.list[0].transform.localScale = UnityEngine.Vector3.one * (2f / MainController.GameFieldSize.y);
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			game.Wait(2);
+			game.Do("click " + Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story1");
+			game.Wait(3);
+			game.Do("click UI Root/CutScenesManager(Clone)/ScreenButton");
+			game.Wait(5);
+
+			var box = UnityEngine.GameObject.Find("UI Root/CutSceneMessageBoxPanel(Clone)/MessageBox").transform;
+			var point = UnityEngine.GameObject.Find("UI Root/CutScenesManager(Clone)/MsgBoxPoint").transform;
+			Assert.True((box.localPosition - point.localPosition).magnitude < 0.01f, box.localPosition + " is not at " + point.localPosition);
+			game.Do("click UI Root/CutScenesManager(Clone)/ScreenButton");
+			game.Wait(1);
+			Assert.DoesNotContain("CutScenesManager(Clone)", game.Screen());
+		}
+	}
 }
