@@ -280,15 +280,16 @@ public class DesignerCardView : MonoBehaviour
         NGUITools.SetActive(_durationIconSprite.gameObject, _card.Duration > 0);
         _durationLabel.text = _card.Duration.ToString();
 
-        // Any card with strength or health is shown with the Ranger type icon. This writes the
-        // type back into the card model, not just the view.
+        // Any card with strength or health is shown with the Ranger type icon; the card model keeps
+        // its own type.
         var hasStats = _card.Strength > 0 || _card.Health > 0;
+        var typeOfCard = _card.TypeOfCard;
         if (hasStats)
         {
-            _card.TypeOfCard = CardType.Ranger;
+            typeOfCard = CardType.Ranger;
         }
        
-        _cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, _card.TypeOfCard);
+        _cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, typeOfCard);
         // Rarity enum value indexes the sprite array directly, so the array order must match the
         // enum order.
         _rarityCardSprite.sprite2D = _raritySprites[(int) _card.Rarity];

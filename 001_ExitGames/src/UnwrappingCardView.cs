@@ -171,11 +171,12 @@ public class UnwrappingCardView : MonoBehaviour
 		_durationLabel.text = _card.Duration.ToString();
 
 		var hasStats = _card.Strength > 0 || _card.Health > 0;
+		var typeOfCard = _card.TypeOfCard;
 		if (hasStats)
 		{
-			_card.TypeOfCard = CardType.Ranger;
+			typeOfCard = CardType.Ranger;
 		}
-		_cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, _card.TypeOfCard);
+		_cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, typeOfCard);
 		_rarityCardSprite.sprite2D = _raritySprites[(int)_card.Rarity];
 
 

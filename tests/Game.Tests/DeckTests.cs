@@ -169,4 +169,26 @@ public class DeckTests
 			Assert.Equal(expected, player.PlayerDecks[0].GetCardNames().Count(n => n == card));
 		}
 	}
+
+	/// <summary>After a card is taken out the deck stays grouped by card type, as it was on opening.</summary>
+	[Fact]
+	public void DeckKeepsItsTypeOrderWhenACardIsTakenOut()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var types = CardDatabase.GetAllCardDefinitions().ToLookup(
+				d => LocalizationManager.Instance.GetLocalizedStringForKey(d.DisplayName), d => CardDatabase.GetCardType(d.Name));
+			game.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 25");
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/DecksButton");
+			game.Wait(4);
+			game.Do("click UI Root/DeckDesignerHints(Clone)/BackButton");
+			game.Do("dclick " + DeckGrid + "DeckCard1");
+
+			var prefix = "label  " + DeckGrid;
+			var shown = game.Screen().Split('\n').Where(l => l.StartsWith(prefix) && l.Contains("/_cardNameLabel = "))
+				.Select(l => types[l.Substring(l.IndexOf(" = ") + 3).Trim()].First()).ToList();
+			Assert.Equal(39, shown.Count);
+			Assert.Equal(shown.OrderBy(t => t), shown);
+		}
+	}
 }

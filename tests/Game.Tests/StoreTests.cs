@@ -181,4 +181,22 @@ public class StoreTests
 		Assert.Contains("HomeScreen(Clone)/ExitDialog/OkButton", screen);
 		Assert.DoesNotContain("HomeScreen(Clone)#2", screen);
 	}
+
+	/// <summary>A character card and a gear card shown on the unwrapping screen keep their own card types.</summary>
+	[Fact]
+	public void UnwrappedCardsKeepTheirTypes()
+	{
+		using (var game = OpenStore())
+		{
+			var zord = CardDatabase.GetCardByName(CardDatabase.CardNamesWith(d => d.CardTypeName == "zord").First());
+			var gear = CardDatabase.GetCardByName(CardDatabase.CardNamesWith(d => d.CardTypeName == "gear").First());
+			var store = UnityEngine.GameObject.Find("UI Root/StoreScreen(Clone)").GetComponent<StoreScreenView>();
+			store.ShowUnwrappingScreen(new List<UnwrappedCardInfo> { new UnwrappedCardInfo(zord, false), new UnwrappedCardInfo(gear, false) }, "Pack");
+			game.Wait(2);
+
+			Assert.Contains("StoreUnwrappingScreen(Clone)/CardsGrid/UnwrappingCardView(Clone)#2/Name", game.Screen());
+			Assert.Equal(CardType.Zord, zord.TypeOfCard);
+			Assert.Equal(CardType.Gear, gear.TypeOfCard);
+		}
+	}
 }
