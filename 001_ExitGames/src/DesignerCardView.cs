@@ -234,7 +234,7 @@ public class DesignerCardView : MonoBehaviour
         }
         if (_cardIconSprite.material != null)
         {
-            if (_isCardOpened)
+            if (isCardOpened)
             {
                 _cardIconSprite.material = _cardAvailibleMaterial;
             }
@@ -421,7 +421,7 @@ public class DesignerCardView : MonoBehaviour
         {
             var name = _cardIconSprite.sprite2D.name;
             _cardIconSprite.sprite2D = null;
-            DownloadAssetsController.Instance.AssetRemoved(name, assetType == AssetType.DefinitionCard ? AssetType.CollectionCard : AssetType.DefinitionCard, 0);
+            DownloadAssetsController.Instance.AssetRemoved(name, assetType, 0);
         }
     }
 
@@ -430,7 +430,7 @@ public class DesignerCardView : MonoBehaviour
     /// </summary>
     public void LoadCardImage(AssetType assetType)
     {
-        UnloadImage(assetType);
+        UnloadImage(_loadedAssetType);
         _loadedAssetType = assetType;
         DownloadAssetsController.Instance.LoadCardSpriteAsync(_cardIconSprite.width, _cardIconSprite.height, assetType, _card.CardDefinition.ImageName, _card.CardDefinition.Series.ToString(), true,
             sprite =>
