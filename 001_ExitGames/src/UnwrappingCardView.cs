@@ -151,7 +151,7 @@ public class UnwrappingCardView : MonoBehaviour
     /// </summary>
     private void UnloadImage()
     {
-        if (_cardImage.sprite2D != null)
+        if (_cardImage.sprite2D != null && _cardImage.sprite2D != _artPendingSprite)
         {
             var name = _cardImage.sprite2D.name;
             _cardImage.sprite2D = null;
