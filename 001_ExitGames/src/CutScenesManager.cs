@@ -337,8 +337,15 @@ public class CutScenesManager : MonoBehaviour
 			DownloadAssetsController.Instance.LoadCutSceneBgSpriteAsync2((int) MainController.GameFieldSize.x, (int) MainController.GameFieldSize.y, cutSceneData.BgImageName,
 				((sprite) =>
 				{
+					UnloadImage();
 					_backgroundSprite.sprite2D = sprite;
 					_isTextureChanged = true;
+					// A skip during the load has already closed the screen, so the new background
+					// is released at once.
+					if (this == null)
+					{
+						UnloadImage();
+					}
 				}));
 			StartCoroutine(ZoomOutBg());
 			// Recorded at request time, not on load, so the same image is not requested again by
@@ -582,7 +589,7 @@ public class CutScenesManager : MonoBehaviour
 		var magn = (_messageBoxGo.transform.localPosition - toPos.localPosition).sqrMagnitude;
 		while (magn >= MessageBoxThreshold)
 		{
-			magn = (_messageBoxGo.transform.position - toPos.position).sqrMagnitude;
+			magn = (_messageBoxGo.transform.localPosition - toPos.localPosition).sqrMagnitude;
 			// Moves 15% of the remaining distance per frame: from 500 units away it drops under
 			// 0.01 (squared 0.0001) after about 67 frames.
 			_messageBoxGo.transform.localPosition = Vector3.Lerp(_messageBoxGo.transform.localPosition, toPos.localPosition, MovingDelta);

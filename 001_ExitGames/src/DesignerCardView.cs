@@ -234,7 +234,7 @@ public class DesignerCardView : MonoBehaviour
         }
         if (_cardIconSprite.material != null)
         {
-            if (_isCardOpened)
+            if (isCardOpened)
             {
                 _cardIconSprite.material = _cardAvailibleMaterial;
             }
@@ -280,15 +280,16 @@ public class DesignerCardView : MonoBehaviour
         NGUITools.SetActive(_durationIconSprite.gameObject, _card.Duration > 0);
         _durationLabel.text = _card.Duration.ToString();
 
-        // Any card with strength or health is shown with the Ranger type icon. This writes the
-        // type back into the card model, not just the view.
+        // Any card with strength or health is shown with the Ranger type icon; the card model keeps
+        // its own type.
         var hasStats = _card.Strength > 0 || _card.Health > 0;
+        var typeOfCard = _card.TypeOfCard;
         if (hasStats)
         {
-            _card.TypeOfCard = CardType.Ranger;
+            typeOfCard = CardType.Ranger;
         }
        
-        _cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, _card.TypeOfCard);
+        _cardTypeIconSprite.sprite2D = UIHelper.Instance.GetCardTypeIconSprite(IconSize.Large, typeOfCard);
         // Rarity enum value indexes the sprite array directly, so the array order must match the
         // enum order.
         _rarityCardSprite.sprite2D = _raritySprites[(int) _card.Rarity];
@@ -420,7 +421,7 @@ public class DesignerCardView : MonoBehaviour
         {
             var name = _cardIconSprite.sprite2D.name;
             _cardIconSprite.sprite2D = null;
-            DownloadAssetsController.Instance.AssetRemoved(name, assetType == AssetType.DefinitionCard ? AssetType.CollectionCard : AssetType.DefinitionCard, 0);
+            DownloadAssetsController.Instance.AssetRemoved(name, assetType, 0);
         }
     }
 
@@ -429,7 +430,7 @@ public class DesignerCardView : MonoBehaviour
     /// </summary>
     public void LoadCardImage(AssetType assetType)
     {
-        UnloadImage(assetType);
+        UnloadImage(_loadedAssetType);
         _loadedAssetType = assetType;
         DownloadAssetsController.Instance.LoadCardSpriteAsync(_cardIconSprite.width, _cardIconSprite.height, assetType, _card.CardDefinition.ImageName, _card.CardDefinition.Series.ToString(), true,
             sprite =>
