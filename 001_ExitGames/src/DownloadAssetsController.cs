@@ -305,9 +305,10 @@ public class DownloadAssetsController : IDownloadAssetsController, IUpdatable
 
             DownloadState = "Downloading...";
 
-            // Subscribed before the start because the callback is passed by value when the request
-            // starts. Clearing both fields lets the next frame dequeue the next task. A restart
-            // reuses this task, so the handler is not added twice.
+            // Subscribed before the start because the callbacks are passed by value when the request
+            // starts. The progress feeds the stall check. Clearing both fields lets the next frame
+            // dequeue the next task. A restart reuses this task, so the handlers are not added twice.
+            _currentDownloadTask.UpdateDownloadProgressCallback += progress => DownloadProgress = progress;
             _currentDownloadTask.FinishDownloadCallback += () =>
             {
                 _currentDownloadTask = null;
