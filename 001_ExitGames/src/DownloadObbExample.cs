@@ -149,10 +149,13 @@ public class DownloadObbExample : MonoBehaviour
             _statusLabel.text = "Loading resources...";
             www = WWW.LoadFromCacheOrDownload(uri, 0);
             yield return www;
-            // On error the message only goes to logTxt, and the scene is not loaded.
+            // On error the message is shown and the scene is not loaded; a later click on the
+            // download button may load the file again.
             if (www.error != null)
             {
                 log("www error " + www.error);
+                _statusLabel.text = "www error " + www.error;
+                downloadStarted = false;
             }
             else
             {
