@@ -427,20 +427,29 @@ public class DownloadAssetsModel : IUpdatable
 			return;
 		}
 
+		var config = ConfigsReader.Instance.ReadAnimationConfig(pathToConfig);
+
 		if (_jobList.ContainsKey(animationName) && _jobList[animationName] != null)
 		{
-			_jobList[animationName].FinishActions.Add(() =>
+			var pendingJob = _jobList[animationName];
+			pendingJob.FinishActions.Add(() =>
 			{
 				if (_downloadedAnims.ContainsKey(animationName))
 				{
 					_downloadedAnims[animationName].count++;
 					finishCallback(_downloadedAnims[animationName].sprites);
 				}
+				else
+				{
+					// The first caller's frames are cached only once their split ends, so a joined
+					// caller splits the loaded sheet itself.
+					var joinedTex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+					joinedTex.LoadImage(pendingJob.LoadedBytes);
+					MainController.StartPersonalCoroutine(GameTools.SplitSpriteSheetToFrames(joinedTex, config, finishCallback));
+				}
 			});
 			return;
 		}
-
-		var config = ConfigsReader.Instance.ReadAnimationConfig(pathToConfig);
 
 		var metadata = (Dictionary<string, object>)config["metadata"];
 		// The plist size is text such as "{512,256}". Trimming the braces and splitting on the
