@@ -662,9 +662,8 @@ public class DownloadFromResourcesModel : IUpdatable {
     }
 
     /// <summary>
-    /// Driven once per frame. A job's Update returns true when it has finished. A sprite job that
-    /// throws counts as finished and is dropped. A texture job that throws keeps false and is
-    /// updated again next frame.
+    /// Driven once per frame. A job's Update returns true when it has finished. A job that throws
+    /// counts as finished and is dropped.
     /// </summary>
     public void Update() {
         if (_spritesJobList.Count == 0 && _texturesJobList.Count == 0) {
@@ -702,6 +701,7 @@ public class DownloadFromResourcesModel : IUpdatable {
                     } else {
                         GameLogger.LogError("Exception during load texture the value is null . Message : " + e.Message);
                     }
+                    result = true;
                 }
 
                 if (result) {
