@@ -408,6 +408,12 @@ public class DownloadFromResourcesModel : IUpdatable {
 
         loadAnimTexJob.FinishActions.Add(() => {
             var newTexture = (Texture2D) loadAnimTexJob.LoadedAsset;
+            if (newTexture == null) {
+                GameLogger.LogWarning("Texture with name " + animationName + " was not found.");
+                finishCallback(null);
+                return;
+            }
+
             newTexture.name = animationName;
 
             // Delegate combination runs the caller's callback first and the caching step second,
@@ -461,6 +467,9 @@ public class DownloadFromResourcesModel : IUpdatable {
                     if (_downloadedAnimTextures.ContainsKey(animationName)) {
                         finishCallback(_downloadedAnimTextures[animationName].texture, config);
                     }
+                    else {
+                        finishCallback(null, null);
+                    }
                 });
                 return;
             }
@@ -475,6 +484,12 @@ public class DownloadFromResourcesModel : IUpdatable {
 
         loadAnimTexJob.FinishActions.Add(() => {
             var newTexture = (Texture2D)loadAnimTexJob.LoadedAsset;
+            if (newTexture == null) {
+                GameLogger.LogWarning("Texture with name " + animationName + " was not found.");
+                finishCallback(null, null);
+                return;
+            }
+
             newTexture.name = animationName;
 
             // These entries carry no count. They leave the cache only through UpdateAnimations or
