@@ -378,6 +378,12 @@ public class DownloadFromResourcesModel : IUpdatable {
         string configPath = GetAnimationConfigPath(animationName);
         string texturePath = GetAnimationSpritesheetPath(animationName);
 
+        var config = ConfigsReader.Instance.ReadAnimationConfigFromResources(configPath);
+        if (config == null) {
+            finishCallback(null);
+            return;
+        }
+
         if (_texturesJobList.ContainsKey(animationName)) {
             var job = _texturesJobList[animationName];
             if (job != null) {
@@ -386,15 +392,18 @@ public class DownloadFromResourcesModel : IUpdatable {
                         _downloadedAnims[animationName].count++;
                         finishCallback(_downloadedAnims[animationName].sprites);
                     }
+                    else if (job.LoadedAsset == null) {
+                        finishCallback(null);
+                    }
+                    else {
+                        // The first caller's frames are cached only once their split ends, so a
+                        // joined caller splits the loaded sheet itself.
+                        MainController.StartPersonalCoroutine(GameTools.SplitSpriteSheetToFrames(
+                            (Texture2D) job.LoadedAsset, config, finishCallback));
+                    }
                 });
                 return;
             }
-        }
-
-        var config = ConfigsReader.Instance.ReadAnimationConfigFromResources(configPath);
-        if (config == null) {
-            finishCallback(null);
-            return;
         }
 
         // The size must look like "{128,256}", which gives 128 and 256. Any other shape throws
