@@ -615,7 +615,7 @@ public class DownloadFromResourcesModel : IUpdatable {
 
     public void RemoveLoadedAssets(List<string> assetsNames, AssetType assetsType) {
         foreach (var assetsName in assetsNames) {
-            string key = assetsType.ToString() + assetsName;
+            string key = assetsName;
             if (_downloadedSprites.ContainsKey(key)) {
                 _downloadedSprites[key].sprite = null;
                 _downloadedSprites.Remove(key);
