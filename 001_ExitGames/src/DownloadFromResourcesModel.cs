@@ -378,6 +378,12 @@ public class DownloadFromResourcesModel : IUpdatable {
         string configPath = GetAnimationConfigPath(animationName);
         string texturePath = GetAnimationSpritesheetPath(animationName);
 
+        var config = ConfigsReader.Instance.ReadAnimationConfigFromResources(configPath);
+        if (config == null) {
+            finishCallback(null);
+            return;
+        }
+
         if (_texturesJobList.ContainsKey(animationName)) {
             var job = _texturesJobList[animationName];
             if (job != null) {
@@ -386,15 +392,18 @@ public class DownloadFromResourcesModel : IUpdatable {
                         _downloadedAnims[animationName].count++;
                         finishCallback(_downloadedAnims[animationName].sprites);
                     }
+                    else if (job.LoadedAsset == null) {
+                        finishCallback(null);
+                    }
+                    else {
+                        // The first caller's frames are cached only once their split ends, so a
+                        // joined caller splits the loaded sheet itself.
+                        MainController.StartPersonalCoroutine(GameTools.SplitSpriteSheetToFrames(
+                            (Texture2D) job.LoadedAsset, config, finishCallback));
+                    }
                 });
                 return;
             }
-        }
-
-        var config = ConfigsReader.Instance.ReadAnimationConfigFromResources(configPath);
-        if (config == null) {
-            finishCallback(null);
-            return;
         }
 
         // The size must look like "{128,256}", which gives 128 and 256. Any other shape throws
@@ -408,6 +417,12 @@ public class DownloadFromResourcesModel : IUpdatable {
 
         loadAnimTexJob.FinishActions.Add(() => {
             var newTexture = (Texture2D) loadAnimTexJob.LoadedAsset;
+            if (newTexture == null) {
+                GameLogger.LogWarning("Texture with name " + animationName + " was not found.");
+                finishCallback(null);
+                return;
+            }
+
             newTexture.name = animationName;
 
             // Delegate combination runs the caller's callback first and the caching step second,
@@ -461,6 +476,9 @@ public class DownloadFromResourcesModel : IUpdatable {
                     if (_downloadedAnimTextures.ContainsKey(animationName)) {
                         finishCallback(_downloadedAnimTextures[animationName].texture, config);
                     }
+                    else {
+                        finishCallback(null, null);
+                    }
                 });
                 return;
             }
@@ -475,6 +493,12 @@ public class DownloadFromResourcesModel : IUpdatable {
 
         loadAnimTexJob.FinishActions.Add(() => {
             var newTexture = (Texture2D)loadAnimTexJob.LoadedAsset;
+            if (newTexture == null) {
+                GameLogger.LogWarning("Texture with name " + animationName + " was not found.");
+                finishCallback(null, null);
+                return;
+            }
+
             newTexture.name = animationName;
 
             // These entries carry no count. They leave the cache only through UpdateAnimations or
@@ -591,7 +615,7 @@ public class DownloadFromResourcesModel : IUpdatable {
 
     public void RemoveLoadedAssets(List<string> assetsNames, AssetType assetsType) {
         foreach (var assetsName in assetsNames) {
-            string key = assetsType.ToString() + assetsName;
+            string key = assetsName;
             if (_downloadedSprites.ContainsKey(key)) {
                 _downloadedSprites[key].sprite = null;
                 _downloadedSprites.Remove(key);
@@ -662,9 +686,8 @@ public class DownloadFromResourcesModel : IUpdatable {
     }
 
     /// <summary>
-    /// Driven once per frame. A job's Update returns true when it has finished. A sprite job that
-    /// throws counts as finished and is dropped. A texture job that throws keeps false and is
-    /// updated again next frame.
+    /// Driven once per frame. A job's Update returns true when it has finished. A job that throws
+    /// counts as finished and is dropped.
     /// </summary>
     public void Update() {
         if (_spritesJobList.Count == 0 && _texturesJobList.Count == 0) {
@@ -702,6 +725,7 @@ public class DownloadFromResourcesModel : IUpdatable {
                     } else {
                         GameLogger.LogError("Exception during load texture the value is null . Message : " + e.Message);
                     }
+                    result = true;
                 }
 
                 if (result) {
