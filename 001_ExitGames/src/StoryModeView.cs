@@ -135,9 +135,7 @@ public class StoryModeView : MonoBehaviour
 
         // If the stored battle is the campaign's last one (5 missions give index 4), the view
         // moves to the next campaign at battle 0; after the story's last campaign it stays on
-        // that campaign. A campaign id left from a longer story starts at the first campaign.
-        if (CampaignId >= ConfigsReader.Instance.StoriesData.GetCampaignsCount(StoryId))
-            CampaignId = 0;
+        // that campaign.
         int campaignLastBattleIndex = ConfigsReader.Instance.StoriesData.Stories[StoryId].CampaignsDatas[CampaignId].MissionsList.Count - 1;
         bool isLastBattle = false;
         if (MainController.CurrentBattleNumber == campaignLastBattleIndex)
@@ -394,7 +392,7 @@ public class StoryModeView : MonoBehaviour
         bool isDeckDesignerUnlocked = isLearnCompleted && isSecondBattleCompleted;
 
         UIButton deckButton = _deckButton.GetComponent<UIButton>();
-        deckButton.isEnabled = true;
+        deckButton.isEnabled = isDeckDesignerUnlocked;
     }
 
     /// <summary>
