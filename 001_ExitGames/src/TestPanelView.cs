@@ -262,13 +262,19 @@ public class TestPanelView : MonoBehaviour
         int starsCount = string.IsNullOrEmpty(_starsCountInput.value) ? 3 : int.Parse(_starsCountInput.value);
 
         // An index past the configured stories, campaigns or missions makes the click do nothing.
-        if (storyId >= ConfigsReader.Instance.StoriesData.Stories.Count ||
-            campaignId >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas.Count ||
-            battleNumber >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas[campaignId].MissionsList.Count)
+        if (storyId < 0 || storyId >= ConfigsReader.Instance.StoriesData.Stories.Count ||
+            campaignId < 0 || campaignId >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas.Count ||
+            battleNumber < 0 || battleNumber >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas[campaignId].MissionsList.Count)
             return;
 
         // Set all battles state to false
-        SetAllBattlesState(false);
+        for (var s = 0; s < ConfigsReader.Instance.StoriesData.Stories.Count; s++)
+        {
+            for (var c = 0; c < ConfigsReader.Instance.StoriesData.Stories[s].CampaignsDatas.Count; c++)
+            {
+                SetStateForAllBattles(s, c, false);
+            }
+        }
         // Set to true all battles from the first campaign until the battle written in the input fields
         for (var s = 0; s < ConfigsReader.Instance.StoriesData.Stories.Count; s++)
         {
@@ -315,8 +321,8 @@ public class TestPanelView : MonoBehaviour
         int storyId = string.IsNullOrEmpty(_storyIdInputField_2.value) ? 0 : int.Parse(_storyIdInputField_2.value);
         int campaignId = string.IsNullOrEmpty(_campaignIdInputField_2.value) ? 0 : int.Parse(_campaignIdInputField_2.value);
 
-        if (storyId >= ConfigsReader.Instance.StoriesData.Stories.Count ||
-            campaignId >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas.Count)
+        if (storyId < 0 || storyId >= ConfigsReader.Instance.StoriesData.Stories.Count ||
+            campaignId < 0 || campaignId >= ConfigsReader.Instance.StoriesData.Stories[storyId].CampaignsDatas.Count)
             return;
 
         for (var s = 0; s < ConfigsReader.Instance.StoriesData.Stories.Count; s++)
