@@ -71,7 +71,7 @@ public class MissionStartView : MonoBehaviour
 		// gain a second one.
 		if (_createdRandomCard != null)
 		{
-			Destroy(_createdRandomCard);
+			NGUITools.Destroy(_createdRandomCard);
 		}
 			
 		_mainMenuListener = mainMenuListener;
