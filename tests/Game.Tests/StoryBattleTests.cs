@@ -296,4 +296,80 @@ public class StoryBattleTests
 			Assert.DoesNotContain(Game, game.Screen());
 		}
 	}
+
+	[Fact]
+	public void StoryModeOpensAgainAfterTheLastMissionOfTheLastCampaign()
+	{
+		using (var game = Start((0, 0, 0), (0, 0, 1), (0, 0, 2), (0, 0, 3), (0, 0, 4), (0, 1, 0), (0, 1, 1)))
+		{
+			OpenMap(game, 1, 2);
+			StartBattle(game, 3);
+			MainController.Instance.WinCurrentGame();
+			game.Wait(2);
+			game.Do("click " + WinBox + "/MainMenuButton");
+			game.Wait(2);
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			SkipCutScene(game);
+			game.Do("click " + Story + "/BackButton");
+			game.Do("click " + Story + "/BackButton");
+
+			OpenMap(game, 1, 1);
+			Assert.True(Shows(game, Node(5)));
+		}
+	}
+
+	[Fact]
+	public void SwipingToAnotherCampaignMovesItsArrowsWithIt()
+	{
+		const string Campaigns = Story + "/CampaignSelectionScreen/";
+		using (var game = Start((0, 0, 0)))
+		{
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/StoryModeButton");
+			game.Wait(2);
+			game.Do("click " + Story + "/StorySelectionScreen/StoriesScrollView/StoriesGrid/Story1");
+			SkipCutScene(game);
+			Assert.True(Shows(game, Campaigns + "NextCampaignButton"));
+
+			game.Do("drag " + Campaigns + "CampaignsScrollView/CampaignsGrid/Campaign1 " + Campaigns + "CampaignsScrollView/CampaignsGrid/Campaign2");
+			game.Wait(1);
+			Assert.True(Shows(game, Campaigns + "PreviousCampaignButton"));
+			Assert.False(Shows(game, Campaigns + "NextCampaignButton"));
+
+			game.Do("click " + Campaigns + "PreviousCampaignButton");
+			game.Wait(3);
+			Assert.True(Shows(game, Campaigns + "NextCampaignButton"));
+			Assert.False(Shows(game, Campaigns + "PreviousCampaignButton"));
+		}
+	}
+
+	[Fact]
+	public void TestPanelWinsUpToTheGivenBattleAndResetsTheBattlesBeyondIt()
+	{
+		const string Panel = "UI Root/SettingsScreen(Clone)/TestPanel(Clone)/";
+		using (var game = Start())
+		{
+			var player = MainController.GameData.Player;
+			game.Do("click UI Root/HomeScreen(Clone)/Buttons/SettingsButton");
+			game.Wait(1);
+			// Opened as the settings' test panel button opens it (the button is hidden).
+			TestPanelView.Create(Commands.Find("UI Root/SettingsScreen(Clone)"));
+			game.Wait(1);
+			game.Do("type " + Panel + "_battleNumbetInput 2");
+			// The second story field empty, then past the stories.
+			foreach (var secondStory in new[] { null, "7" })
+			{
+				if (secondStory != null)
+				{
+					game.Do("type " + Panel + "_storyIdInputField_2 " + secondStory);
+				}
+				player.SetBattleState(0, 1, 0, true, 3);
+				player.SetBattleState(1, 0, 0, true, 3);
+				game.Do("click " + Panel + "_winBattleButton");
+				Assert.True(player.GetBattleState(0, 0, 2));
+				Assert.False(player.GetBattleState(0, 0, 3));
+				Assert.False(player.GetBattleState(0, 1, 0));
+				Assert.False(player.GetBattleState(1, 0, 0));
+			}
+		}
+	}
 }
