@@ -2062,11 +2062,14 @@ public class GameEffectFunctions {
 		});
 		CardDefinition villainDef = villains[GameRandom.NextValue(0, villains.Count)];
 		List<CardDefinition> spent = new List<CardDefinition>();
-		// Loops while spent.Count <= villains.Count or the board already holds this unique name;
-		// each pass shrinks villains, and an empty list makes the next index fail.
-		while(spent.Count <= villains.Count || player.Board.AlreadyContainsUniqueCardName(villainDef.Name)) {
+		// Picks again while the board already holds this unique name; when every candidate is
+		// there, no villain is spawned.
+		while(player.Board.AlreadyContainsUniqueCardName(villainDef.Name)) {
 			spent.Add(villainDef);
 			villains.Remove(villainDef);
+			if(villains.Count == 0) {
+				return;
+			}
 			villainDef = villains[GameRandom.NextValue(0, villains.Count)];
 		}
 		GameCard card = SpawnCardOfName(villainDef.Name, player);

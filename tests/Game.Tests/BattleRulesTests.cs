@@ -556,4 +556,30 @@ public class BattleRulesTests
 			Assert.Equal(won, b.Result["WinResult"]);
 		}
 	}
+
+	// No card in the data calls a random unique villain, takes a destroyed ally's slot or swaps places
+	// with another unit, so those tests give a card's definition the effect before the card comes into
+	// play.
+	[Theory]
+	[InlineData("", 1)]
+	[InlineData("Grim Marauder", 2)]
+	[InlineData("Vivizord", 2)]
+	[InlineData("Grim Marauder,Vivizord", 2)]
+	public void ACalledUniqueVillainIsOneNotYetOnTheBoard(string front, int villains)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			CardDatabase.GetCardDefinitionByName("Hex Caster").PrimaryEffect = "spawnRandomUniqueVillain";
+			b.Arrange(b.Self, front, "", "Hex Caster");
+			b.Self.SetPowerPoints(5);
+
+			Assert.True(b.View.CardPlaced(Battle.InHand(b.Self, "Hex Caster"), 4, SlotType.OurFront));
+			game.Wait(4);
+
+			var names = b.Self.Board.Cards.Select(c => c.Name).Where(name => name == "Grim Marauder" || name == "Vivizord").ToList();
+			Assert.Equal(villains, names.Count);
+			Assert.Equal(villains, names.Distinct().Count());
+		}
+	}
 }
