@@ -880,8 +880,8 @@ public class GameCard
         PrimaryEffect = card.PrimaryEffect;
         SecondaryEffect = card.SecondaryEffect;
 
-        // The selector lists are assigned by reference, so both cards share them. A later Clear in
-        // RemoveAllAbilities on either card empties them for both.
+        // The selector lists are assigned by reference, so both cards share them; RemoveAllAbilities
+        // gives a card new empty lists instead of clearing the shared ones.
         PrimaryFilterAnd = card.PrimaryFilterAnd;
         SecondaryFilterAnd = card.SecondaryFilterAnd;
         PrimaryCompareFunction = card.PrimaryCompareFunction;
@@ -988,16 +988,16 @@ public class GameCard
         Fast = false;
 
         PrimaryEffect = string.Empty;
-        PrimaryCompareFunction.Clear();
-        PrimaryFilterAnd.Clear();
-        PrimaryFilterOr.Clear();
-        PrimaryTargetType.Clear();
+        PrimaryCompareFunction = new List<BaseSelector>();
+        PrimaryFilterAnd = new List<BaseSelector>();
+        PrimaryFilterOr = new List<BaseSelector>();
+        PrimaryTargetType = new List<string>();
 
         SecondaryEffect= string.Empty;
-        TriggerCompareFunction.Clear();
-        SecondaryFilterAnd.Clear();
-        SecondaryFilterOr.Clear();
-        SecondaryTargetType.Clear();
+        TriggerCompareFunction = new List<BaseSelector>();
+        SecondaryFilterAnd = new List<BaseSelector>();
+        SecondaryFilterOr = new List<BaseSelector>();
+        SecondaryTargetType = new List<string>();
 
         // Reading PrimaryEffects here can trigger a lazy parse of the string cleared just above,
         // which yields an empty list. The Clear then also covers a list parsed earlier.

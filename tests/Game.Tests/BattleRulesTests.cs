@@ -582,4 +582,35 @@ public class BattleRulesTests
 			Assert.Equal(villains, names.Distinct().Count());
 		}
 	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ACardThatLosesCopiedAbilitiesLeavesTheSourceItsOwn(bool special)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			b.Arrange(b.Self, "Vivix", "Coin Blaster");
+			b.Arrange(b.Ai, ",,Putty Patroller");
+			var vivix = b.Self.Board.FrontRow[0].Card;
+			var blaster = b.Self.Board.BackRow[0].Card;
+			if (special)
+			{
+				vivix.ReplaceSpecialAbilitiesFrom(blaster);
+			}
+			else
+			{
+				vivix.ReplaceAbilitiesWith(blaster);
+			}
+			vivix.RemoveAllAbilities();
+			b.Self.SetPowerPoints(5);
+
+			b.View.CardActivated(blaster);
+			Assert.True(b.View.SelectTarget(blaster, 2, SlotType.OpponentFront));
+			game.Wait(3);
+
+			Assert.Equal(1, b.Ai.Board.FrontRow[2].Card.Health);
+		}
+	}
 }
