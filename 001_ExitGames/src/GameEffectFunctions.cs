@@ -1098,10 +1098,9 @@ public class GameEffectFunctions {
 	
 	private void MoveToReplace(GameCard card){
 		GameLogger.Log(string.Format("this destroyed card: {0}", engine.DestroyedCard));		
-		// The slot is replaced with LastSlotBeforeDP only when the destroyed card is still found
-		// in a slot.
+		// When the destroyed card is no longer found in a slot, the slot it last stood in is used.
 		GameSlot slot = engine.DestroyedCard.Player.Board.SlotForCard(engine.DestroyedCard);
-		if(slot != null) {
+		if(slot == null) {
 			slot = engine.DestroyedCard.LastSlotBeforeDP as GameSlot;
 		}
 		if(card != null) {

@@ -613,4 +613,32 @@ public class BattleRulesTests
 			Assert.Equal(1, b.Ai.Board.FrontRow[2].Card.Health);
 		}
 	}
+
+	[Fact]
+	public void ACardTakesTheSlotOfAnAllyThatLeftItWhenDestroyed()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			var strider = CardDatabase.GetCardDefinitionByName("Iron Strider");
+			strider.TriggerTiming = "onDestroyed";
+			strider.TriggerCompareFunction = "cardOfSelf";
+			strider.PrimaryTargetType = strider.SecondaryTargetType = "Board";
+			strider.PrimaryTargetingMethod = strider.SecondaryTargetingMethod = "auto";
+			strider.PrimaryFilterAnd = "triggeringCard";
+			strider.PrimaryEffect = "moveToOwnerHand";
+			strider.SecondaryFilterAnd = "thisCard";
+			strider.SecondaryEffect = "moveToReplace";
+			b.Arrange(b.Self, "Vivix,,Iron Strider");
+			var vivix = b.Self.Board.FrontRow[0].Card;
+			var card = b.Self.Board.FrontRow[2].Card;
+
+			b.Engine.Destroy(vivix);
+			game.Wait(3);
+
+			Assert.True(b.Self.Hand.ContainsCard(vivix));
+			Assert.Equal(card, b.Self.Board.FrontRow[0].Card);
+			Assert.Null(b.Self.Board.FrontRow[2].Card);
+		}
+	}
 }
