@@ -1049,6 +1049,9 @@ public class GameEffectFunctions {
 	private void SwapWithRandomMinion(GameCard card){
 		ICardContainer cardContainer = card.Container;
 		GameSlot randomOppoSlot = card.Player.Board.RandomForcesSlotNotWithCard(card);
+		if(randomOppoSlot == null) {
+			return;
+		}
 		GameCard oppoCard = randomOppoSlot.Card;
 		GameLogger.Log(string.Format("SwapWithRandomMinion: {0}, {1}", cardContainer, randomOppoSlot));
 		// Both cards are removed before either move so each lands in an empty container;

@@ -641,4 +641,31 @@ public class BattleRulesTests
 			Assert.Null(b.Self.Board.FrontRow[2].Card);
 		}
 	}
+
+	[Theory]
+	[InlineData("", 1)]
+	[InlineData("Vivix", 0)]
+	public void ACastCardSwapsPlacesWithAnotherUnitOfItsRowIfThereIsOne(string front, int index)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			var brute = CardDatabase.GetCardDefinitionByName("Rust Brute");
+			brute.TriggerTiming = "onCast";
+			brute.PrimaryTargetType = "Board";
+			brute.PrimaryTargetingMethod = "auto";
+			brute.PrimaryFilterAnd = "thisCard";
+			brute.PrimaryEffect = "swapWithRandomMinion";
+			b.Arrange(b.Self, front, "", "Rust Brute");
+			var other = b.Self.Board.FrontRow[0].Card;
+			var card = Battle.InHand(b.Self, "Rust Brute");
+			b.Self.SetPowerPoints(5);
+
+			Assert.True(b.View.CardPlaced(card, 1, SlotType.OurFront));
+			game.Wait(4);
+
+			Assert.Equal(card, b.Self.Board.FrontRow[index].Card);
+			Assert.Equal(other, b.Self.Board.FrontRow[1 - index].Card);
+		}
+	}
 }
