@@ -1055,12 +1055,13 @@ public class GameEffectFunctions {
 		GameCard oppoCard = randomOppoSlot.Card;
 		GameLogger.Log(string.Format("SwapWithRandomMinion: {0}, {1}", cardContainer, randomOppoSlot));
 		// Both cards are removed before either move so each lands in an empty container;
-		// oldCardContainer is not preset here, so each move reads it from the card's cleared
-		// Container.
+		// oldCardContainer is preset for each move because Container no longer points at the source.
 		cardContainer.RemoveCard(card);
 		randomOppoSlot.RemoveCard(oppoCard);
 		
+		oldCardContainer = randomOppoSlot;
 		MoveCard(oppoCard, cardContainer, null);
+		oldCardContainer = cardContainer as GameCardContainer;
 		MoveCard(card, randomOppoSlot, null);
 	}
 	
