@@ -196,7 +196,7 @@ public class AiPlayer
   
   protected IEnumerator WaitForAnimations ()
   {
-    while (AnimationController.Instance.RunningAnimationsCount > 0 || !AnimationController.Instance.IsAnimationsFinished && !_isAbortRequested) {
+    while ((AnimationController.Instance.RunningAnimationsCount > 0 || !AnimationController.Instance.IsAnimationsFinished) && !_isAbortRequested) {
       yield return new WaitForSeconds(0.3f);
     }
   }
