@@ -1187,9 +1187,8 @@ public class GameCard
     {
         if (string.IsNullOrEmpty(filtersString))
             return new List<string>(0);
-        // Splitting with RemoveEmptyEntries means "a, b" gives "a" and " b" or "b" depending on
-        // the separator matched first. Empty pieces are dropped.
-        return new List<string>(filtersString.Split(new string[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries));
+        // ", " is listed first so that "a, b" gives "a" and "b". Empty pieces are dropped.
+        return new List<string>(filtersString.Split(new string[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     public int AttributeFromString(string attr)
