@@ -810,6 +810,8 @@ public class GameCard
     public void ResetAttributesFromYourDefinition()
     {
 		actionAttackPath = -1;
+        _aiPlaySelector = null;
+        _aiPlacementSelector = null;
         _health = CardDefinition.HealthNumber;
         _strength = CardDefinition.CombatStrengthNumber;
         Fast = CardDefinition.QuickNumber > 0;
