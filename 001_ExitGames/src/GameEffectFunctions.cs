@@ -1049,15 +1049,19 @@ public class GameEffectFunctions {
 	private void SwapWithRandomMinion(GameCard card){
 		ICardContainer cardContainer = card.Container;
 		GameSlot randomOppoSlot = card.Player.Board.RandomForcesSlotNotWithCard(card);
+		if(randomOppoSlot == null) {
+			return;
+		}
 		GameCard oppoCard = randomOppoSlot.Card;
 		GameLogger.Log(string.Format("SwapWithRandomMinion: {0}, {1}", cardContainer, randomOppoSlot));
 		// Both cards are removed before either move so each lands in an empty container;
-		// oldCardContainer is not preset here, so each move reads it from the card's cleared
-		// Container.
+		// oldCardContainer is preset for each move because Container no longer points at the source.
 		cardContainer.RemoveCard(card);
 		randomOppoSlot.RemoveCard(oppoCard);
 		
+		oldCardContainer = randomOppoSlot;
 		MoveCard(oppoCard, cardContainer, null);
+		oldCardContainer = cardContainer as GameCardContainer;
 		MoveCard(card, randomOppoSlot, null);
 	}
 	
@@ -1098,10 +1102,9 @@ public class GameEffectFunctions {
 	
 	private void MoveToReplace(GameCard card){
 		GameLogger.Log(string.Format("this destroyed card: {0}", engine.DestroyedCard));		
-		// The slot is replaced with LastSlotBeforeDP only when the destroyed card is still found
-		// in a slot.
+		// When the destroyed card is no longer found in a slot, the slot it last stood in is used.
 		GameSlot slot = engine.DestroyedCard.Player.Board.SlotForCard(engine.DestroyedCard);
-		if(slot != null) {
+		if(slot == null) {
 			slot = engine.DestroyedCard.LastSlotBeforeDP as GameSlot;
 		}
 		if(card != null) {
@@ -2062,11 +2065,14 @@ public class GameEffectFunctions {
 		});
 		CardDefinition villainDef = villains[GameRandom.NextValue(0, villains.Count)];
 		List<CardDefinition> spent = new List<CardDefinition>();
-		// Loops while spent.Count <= villains.Count or the board already holds this unique name;
-		// each pass shrinks villains, and an empty list makes the next index fail.
-		while(spent.Count <= villains.Count || player.Board.AlreadyContainsUniqueCardName(villainDef.Name)) {
+		// Picks again while the board already holds this unique name; when every candidate is
+		// there, no villain is spawned.
+		while(player.Board.AlreadyContainsUniqueCardName(villainDef.Name)) {
 			spent.Add(villainDef);
 			villains.Remove(villainDef);
+			if(villains.Count == 0) {
+				return;
+			}
 			villainDef = villains[GameRandom.NextValue(0, villains.Count)];
 		}
 		GameCard card = SpawnCardOfName(villainDef.Name, player);

@@ -556,4 +556,116 @@ public class BattleRulesTests
 			Assert.Equal(won, b.Result["WinResult"]);
 		}
 	}
+
+	// No card in the data calls a random unique villain, takes a destroyed ally's slot or swaps places
+	// with another unit, so those tests give a card's definition the effect before the card comes into
+	// play.
+	[Theory]
+	[InlineData("", 1)]
+	[InlineData("Grim Marauder", 2)]
+	[InlineData("Vivizord", 2)]
+	[InlineData("Grim Marauder,Vivizord", 2)]
+	public void ACalledUniqueVillainIsOneNotYetOnTheBoard(string front, int villains)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			CardDatabase.GetCardDefinitionByName("Hex Caster").PrimaryEffect = "spawnRandomUniqueVillain";
+			b.Arrange(b.Self, front, "", "Hex Caster");
+			b.Self.SetPowerPoints(5);
+
+			Assert.True(b.View.CardPlaced(Battle.InHand(b.Self, "Hex Caster"), 4, SlotType.OurFront));
+			game.Wait(4);
+
+			var names = b.Self.Board.Cards.Select(c => c.Name).Where(name => name == "Grim Marauder" || name == "Vivizord").ToList();
+			Assert.Equal(villains, names.Count);
+			Assert.Equal(villains, names.Distinct().Count());
+		}
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ACardThatLosesCopiedAbilitiesLeavesTheSourceItsOwn(bool special)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			b.Arrange(b.Self, "Vivix", "Coin Blaster");
+			b.Arrange(b.Ai, ",,Putty Patroller");
+			var vivix = b.Self.Board.FrontRow[0].Card;
+			var blaster = b.Self.Board.BackRow[0].Card;
+			if (special)
+			{
+				vivix.ReplaceSpecialAbilitiesFrom(blaster);
+			}
+			else
+			{
+				vivix.ReplaceAbilitiesWith(blaster);
+			}
+			vivix.RemoveAllAbilities();
+			b.Self.SetPowerPoints(5);
+
+			b.View.CardActivated(blaster);
+			Assert.True(b.View.SelectTarget(blaster, 2, SlotType.OpponentFront));
+			game.Wait(3);
+
+			Assert.Equal(1, b.Ai.Board.FrontRow[2].Card.Health);
+		}
+	}
+
+	[Fact]
+	public void ACardTakesTheSlotOfAnAllyThatLeftItWhenDestroyed()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			var strider = CardDatabase.GetCardDefinitionByName("Iron Strider");
+			strider.TriggerTiming = "onDestroyed";
+			strider.TriggerCompareFunction = "cardOfSelf";
+			strider.PrimaryTargetType = strider.SecondaryTargetType = "Board";
+			strider.PrimaryTargetingMethod = strider.SecondaryTargetingMethod = "auto";
+			strider.PrimaryFilterAnd = "triggeringCard";
+			strider.PrimaryEffect = "moveToOwnerHand";
+			strider.SecondaryFilterAnd = "thisCard";
+			strider.SecondaryEffect = "moveToReplace";
+			b.Arrange(b.Self, "Vivix,,Iron Strider");
+			var vivix = b.Self.Board.FrontRow[0].Card;
+			var card = b.Self.Board.FrontRow[2].Card;
+
+			b.Engine.Destroy(vivix);
+			game.Wait(3);
+
+			Assert.True(b.Self.Hand.ContainsCard(vivix));
+			Assert.Equal(card, b.Self.Board.FrontRow[0].Card);
+			Assert.Null(b.Self.Board.FrontRow[2].Card);
+		}
+	}
+
+	[Theory]
+	[InlineData("", 1)]
+	[InlineData("Vivix", 0)]
+	public void ACastCardSwapsPlacesWithAnotherUnitOfItsRowIfThereIsOne(string front, int index)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			var brute = CardDatabase.GetCardDefinitionByName("Rust Brute");
+			brute.TriggerTiming = "onCast";
+			brute.PrimaryTargetType = "Board";
+			brute.PrimaryTargetingMethod = "auto";
+			brute.PrimaryFilterAnd = "thisCard";
+			brute.PrimaryEffect = "swapWithRandomMinion";
+			b.Arrange(b.Self, front, "", "Rust Brute");
+			var other = b.Self.Board.FrontRow[0].Card;
+			var card = Battle.InHand(b.Self, "Rust Brute");
+			b.Self.SetPowerPoints(5);
+
+			Assert.True(b.View.CardPlaced(card, 1, SlotType.OurFront));
+			game.Wait(4);
+
+			Assert.Equal(card, b.Self.Board.FrontRow[index].Card);
+			Assert.Equal(other, b.Self.Board.FrontRow[1 - index].Card);
+		}
+	}
 }
