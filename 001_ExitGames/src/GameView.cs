@@ -532,12 +532,18 @@ public class GameView : MonoBehaviour
 
         bool success = _listener.SelectTarget(gameCard, index, slotType);
 
-        // On failure the glyphs and colliders are left as they are, so the player can pick again.
+        // On failure the glyphs are left as they are and targeting mode comes back, so the player
+        // can pick again.
         if (success)
         {
             ShowGlyphsForCard(gameCard, true, false);
-            EnableCardsColliders(true);
         }
+        else
+        {
+            gameCard.CardView.GetComponent<UIDragDropCard>().SetMovableForTarget(true);
+            BlockActions(true);
+        }
+        EnableCardsColliders(true);
 
         return success;
     }

@@ -556,4 +556,26 @@ public class BattleRulesTests
 			Assert.Equal(won, b.Result["WinResult"]);
 		}
 	}
+
+	[Fact]
+	public void ACardWhoseTargetIsRefusedWaitsForAnotherPick()
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			b.Arrange(b.Self, "", "Coin Blaster");
+			b.Arrange(b.Ai, ",,Putty Patroller");
+			b.Self.SetPowerPoints(5);
+			const string Game = "UI Root/GameScreen(Clone)/";
+			var blaster = Game + "Player/SecondLine/Slot0/Coin Blaster";
+
+			game.Do("dclick " + blaster);
+			game.Do("drag " + blaster + " " + Game + "Opponent/FirstLine/Slot3");
+			game.Do("drag " + blaster + " " + Game + "Opponent/FirstLine/Slot2");
+			game.Wait(3);
+
+			Assert.Equal(1, b.Ai.Board.FrontRow[2].Card.Health);
+			Assert.Equal(4, b.Self.PowerPoints);
+		}
+	}
 }
