@@ -831,10 +831,6 @@ public class AnimationController : MonoBehaviour
 				NGUITools.SetActive(backCardSide.gameObject, false);
 				NGUITools.SetActive(targetCardView.gameObject, true);
 
-				if (effect.AnimationCompleteAction != null)
-				{
-					effect.AnimationCompleteAction();
-				}
 				transformForAnimation = targetCardView.transform;
 			}
 			else if (effect.VictimOfAnimation.Container is GameDeck)
@@ -857,13 +853,14 @@ public class AnimationController : MonoBehaviour
 
 		if (!String.IsNullOrEmpty(effect.HealthChange))
 		{
-			// Labels need a view; in the deck and hand cases targetCardView is still null here.
-			StartCoroutine(StartAnimateLabel(targetCardView.gameObject, effect.HealthChange));
+			// Labels are shown where the effect is; in the deck and hand cases that is the deck
+			// button or the hand, as there is no view.
+			StartCoroutine(StartAnimateLabel(transformForAnimation.gameObject, effect.HealthChange));
 		}
 
 		if (!String.IsNullOrEmpty(effect.StrengthChange))
 		{
-			StartCoroutine(StartAnimateLabel(targetCardView.gameObject, effect.StrengthChange));
+			StartCoroutine(StartAnimateLabel(transformForAnimation.gameObject, effect.StrengthChange));
 		}
         if (string.IsNullOrEmpty(effect.AnimationName))
         {
@@ -878,7 +875,7 @@ public class AnimationController : MonoBehaviour
         // The effect named "Immune" is shown as a text label, not as a sprite animation.
         if (effect.AnimationName.Equals("Immune"))
         {
-            StartCoroutine(StartAnimateLabel(targetCardView.gameObject, effect.AnimationName));
+            StartCoroutine(StartAnimateLabel(transformForAnimation.gameObject, effect.AnimationName));
             if (effect.AnimationCompleteAction != null)
             {
                 effect.AnimationCompleteAction();

@@ -578,4 +578,34 @@ public class BattleRulesTests
 			Assert.Equal(4, b.Self.PowerPoints);
 		}
 	}
+
+	// An effect that changes a card with no view (one in the deck, or drawn out of it, or one in the
+	// discard pile) shows over the deck or the pile; its action runs once and the queue goes on.
+	[Theory]
+	[InlineData(false, false)]
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void AnEffectOnACardWithoutAViewActsOnceAndTheQueueGoesOn(bool discarded, bool fromDeck)
+	{
+		using (var game = new GameSession().ToMainMenu())
+		{
+			var b = Battle.Start(game);
+			var card = b.Self.Deck.Cards[0];
+			if (discarded)
+			{
+				card = b.Self.Hand.Cards[0];
+				b.Engine.MoveCardToDiscardPile(card);
+				game.Wait(3);
+			}
+			int acted = 0;
+
+			AnimationController.Instance.AddNewAnimationEffect(new AnimationEffect {
+				TypeOfAnimation = AnimationType.AnimateEffect, VictimOfAnimation = card, HealthChange = "-1",
+				StrengthChange = "1", MoveFrom = fromDeck ? b.Self.Deck : null, AnimationCompleteAction = () => acted++ });
+			game.Wait(3);
+
+			Assert.Equal(1, acted);
+			Assert.True(AnimationController.Instance.IsAnimationsFinished);
+		}
+	}
 }
