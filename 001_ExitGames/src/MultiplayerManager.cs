@@ -239,6 +239,7 @@ public class MultiplayerManager : MonoBehaviour
     {
         _joinToLobbyCallback = joinToLobbyCallback;
         _failConnectCallback = failConnectCallback;
+        OnBattleFound -= ShowBattlePreparingScreen;
         OnBattleFound += ShowBattlePreparingScreen;
 
         string hash = ParseData.MPHash;

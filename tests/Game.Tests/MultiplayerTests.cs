@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -146,7 +148,7 @@ public class MultiplayerTests
 		private readonly DateTime _deadline;
 		private int _marks;
 
-		public Player(DateTime deadline)
+		public Player(DateTime deadline, string port = Port)
 		{
 			_deadline = deadline;
 			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "player.dll"))
@@ -156,7 +158,7 @@ public class MultiplayerTests
 				RedirectStandardError = true,
 			};
 			start.Environment["GAME_PERSISTENT_DIR"] = Folder;
-			start.Environment["PHOTON_PORT"] = Port;
+			start.Environment["PHOTON_PORT"] = port;
 			start.Environment["GAME_LOG"] = "1";
 			_process = Process.Start(start);
 			_process.ErrorDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };
@@ -201,6 +203,43 @@ public class MultiplayerTests
 				_process.Kill(true);
 			}
 			_process.Dispose();
+		}
+	}
+
+	[Fact]
+	public void AfterAFailedConnectTheNextSearchOpensTheBattleScreenOnce()
+	{
+		var deadline = DateTime.Now.AddMinutes(3);
+		// A port that is taken but takes no connections: the meeting point can't be reached there.
+		// (ProtocolType.Unspecified: no shared use of the address, which a Tcp socket would allow.)
+		var blocker = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Unspecified);
+		blocker.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+		var port = ((IPEndPoint)blocker.LocalEndPoint).Port.ToString();
+		using (var a = new Player(deadline, port))
+		using (var b = new Player(deadline, port))
+		{
+			foreach (var p in new[] { a, b })
+			{
+				p.Do("wait 8");
+				p.Do("type UI Root/AgeSelectionPopup(Clone)/AgeInput 20");
+				p.Do("click UI Root/HomeScreen(Clone)/Buttons/MultiplayerButton");
+			}
+			if (PlatformDetect.GetPlatformCode().Contains("86"))
+			{
+				return;
+			}
+			a.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
+			Until(() => a.Do("screen").Contains("MultiplayerScreen(Clone)/ErrorWindow/CloseButton"), a);
+			a.Do("click UI Root/MultiplayerScreen(Clone)/ErrorWindow/CloseButton");
+			blocker.Dispose();
+
+			a.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
+			Until(() => a.Log.Contains("OnCreateRoom"), a);
+			b.Do("click UI Root/MultiplayerScreen(Clone)/FindOpponentButton");
+			Until(() => a.Do("screen").Contains("BattlePreparingScreen(Clone)/Player/ReadyButton"), a, b);
+			a.Do("wait 1");
+
+			Assert.DoesNotContain("BattlePreparingScreen(Clone)#2", a.Do("screen"));
 		}
 	}
 }
