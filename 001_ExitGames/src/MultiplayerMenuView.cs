@@ -116,6 +116,7 @@ public class MultiplayerMenuView : MonoBehaviour
 
         // Subscribe before inviting, so the room-created callback is not missed. The handler
         // removes itself after the first call.
+        GPGLocalManager.Instance.OnRoomCreatedWithPlayers -= OnRoomCreatedWithPlayers;
         GPGLocalManager.Instance.OnRoomCreatedWithPlayers += OnRoomCreatedWithPlayers;
         MainController.RunAfterSeconds(0.5f, GPGLocalManager.Instance.InviteFriend);
     }
