@@ -24,6 +24,8 @@ public class PlaceCardCommand : BaseCommand
         if (card == null)
         {            
             GameLogger.LogError(String.Format("Error: Card with tag {0} not found in opponent player", _cardTag));
+            _bridge.ObserveOnly = false;
+            base.Execute();
             return;
         }
 
