@@ -429,8 +429,9 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 	protected override bool ActivateCardForTarget(GameCard card, int index, SlotType slotType)
 	{
 		bool res = base.ActivateCardForTarget(card, index, slotType);
-		// Sent whether or not activation succeeded.
-		MultiplayerManager.Instance.SendTargetCardRequest((int)card.CardTag, index, (int)slotType);
+
+		if (res)
+			MultiplayerManager.Instance.SendTargetCardRequest((int)card.CardTag, index, (int)slotType);
 
 		return res;
 	}
