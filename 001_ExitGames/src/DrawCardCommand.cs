@@ -21,6 +21,7 @@ public class DrawCardCommand : BaseCommand
         if (card == null)
         {
             GameLogger.LogError(String.Format("Error: Card with tag {0} not found in opponent player", _cardTag));
+            base.Execute();
             return;
         }
 

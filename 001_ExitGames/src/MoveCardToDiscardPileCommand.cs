@@ -12,7 +12,7 @@ public class MoveCardToDiscardPileCommand : BaseCommand
 
     /// <summary>
     /// Sends the opponent's card to the discard pile. The card must exist in the opponent's card
-    /// set; otherwise nothing runs.
+    /// set; otherwise the command only completes.
     /// </summary>
     protected override void Execute()
     {
@@ -22,6 +22,7 @@ public class MoveCardToDiscardPileCommand : BaseCommand
         if (card == null)
         {
             GameLogger.LogError(String.Format("Error: Card with tag {0} not found in opponent player", _cardTag));
+            base.Execute();
             return;
         }
 

@@ -18,11 +18,12 @@ public class MoveElusiveCardCommand : BaseCommand
     {
         GameLogger.Log(String.Format("NETWORK Command: MoveElusiveCard (cardTag {0}, index {1}, slot {2})", _cardTag, _index, _slot));
 
-        // An unknown tag is logged and nothing else happens; the base wait is never started.
+        // An unknown tag is logged and the command completes without a move.
         GameCard card = _engine.PlayerOpponent.GetPlayerCardByTag(_cardTag);
         if (card == null)
         {
             GameLogger.LogError(String.Format("Error: Card with tag {0} not found in opponent player", _cardTag));
+            base.Execute();
             return;
         }
 

@@ -11,7 +11,8 @@ public class OpponentCardActivatedCommand : BaseCommand
     }
 
     /// <summary>
-    /// Activates the opponent's card when the tag resolves. Otherwise only an error is logged.
+    /// Activates the opponent's card when the tag resolves. Otherwise an error is logged and the
+    /// command completes.
     /// </summary>
     protected override void Execute()
     {
@@ -21,6 +22,7 @@ public class OpponentCardActivatedCommand : BaseCommand
         if (card == null)
         {
             GameLogger.LogError(String.Format("Error: Card with tag {0} not found in opponent player", _cardTag));
+            base.Execute();
             return;
         }
 
