@@ -337,15 +337,16 @@ public class CutScenesManager : MonoBehaviour
 			DownloadAssetsController.Instance.LoadCutSceneBgSpriteAsync2((int) MainController.GameFieldSize.x, (int) MainController.GameFieldSize.y, cutSceneData.BgImageName,
 				((sprite) =>
 				{
-					UnloadImage();
-					_backgroundSprite.sprite2D = sprite;
-					_isTextureChanged = true;
 					// A skip during the load has already closed the screen, so the new background
 					// is released at once.
 					if (this == null)
 					{
-						UnloadImage();
+						if (sprite != null) DownloadAssetsController.Instance.AssetRemoved(sprite.name, AssetType.CutSceneBg, 0f);
+						return;
 					}
+					UnloadImage();
+					_backgroundSprite.sprite2D = sprite;
+					_isTextureChanged = true;
 				}));
 			StartCoroutine(ZoomOutBg());
 			// Recorded at request time, not on load, so the same image is not requested again by

@@ -525,8 +525,8 @@ public class GameView : MonoBehaviour
     {
         GameLogger.Log("OnSelectTarget - OK");
 
-        // Targeting mode is cleared and actions are unblocked before the listener runs, even if
-        // the selection then fails.
+        // Targeting mode is cleared and actions are unblocked before the listener runs; a failed
+        // selection sets them back below.
         gameCard.CardView.GetComponent<UIDragDropCard>().SetMovableForTarget(false);
         BlockActions(false);
 
