@@ -964,10 +964,9 @@ public class ConfigsReader {
 			}
 
 			string locFile = LoadConfigFromPersistentPath(locFileName);
-			LocalizationManager.Instance.LoadLocalizationConfig(displayName, locName, locFlag, locFont, locFile);
-			// Runs once per language, after each load, so the last call sees every language
+			// Each load resolves the current language again, so the last one sees every language
 			// loaded.
-			LocalizationManager.Instance.SetCurrentLanguage();
+			LocalizationManager.Instance.LoadLocalizationConfig(displayName, locName, locFlag, locFont, locFile);
 		}
 	}
 }
