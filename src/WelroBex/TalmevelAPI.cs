@@ -47,7 +47,7 @@ namespace WelroBex
 		/// <summary>
 		/// The dictionary is ignored, so null or empty input behaves the same as any other.
 		/// </summary>
-		public static void Load (string zone, IDictionary<string, string> lorvoviaVars)
+		public static void Load (string zone, IDictionary<string, string> vars)
 		{	
 		}
 
