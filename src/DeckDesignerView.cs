@@ -1,6 +1,6 @@
 #region using
 
-using LinqTools;
+using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;

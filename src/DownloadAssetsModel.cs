@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
-using LinqTools;
+using System.Linq;
 using JsonFx.Json;
 using System.Collections;
 using System.Collections.Generic;

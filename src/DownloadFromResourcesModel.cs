@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

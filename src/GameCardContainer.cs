@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Base container: a card belongs to at most one container, tracked through card.Container, which

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 using System;
 
 public class GameController : IDisposable, IUpdatable, IGameListener, IEngineListener

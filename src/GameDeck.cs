@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using LinqTools;
+using System.Linq;
 
 public class GameDeck : GameCardContainer
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using LinqTools;
+using System.Linq;
 
 public class GameDiscardPile : GameCardContainer
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System;
-using LinqTools;
+using System.Linq;
 using System.Threading.Tasks;
 using ExitGames.Client.Photon;
 using Parse;

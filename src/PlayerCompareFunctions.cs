@@ -1,5 +1,5 @@
 using System;
-using LinqTools;
+using System.Linq;
 
 public class PlayerCompareFunctions
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Named card filters: each takes candidate cards and returns the chosen or narrowed list; several
