@@ -32,7 +32,7 @@ public class DownloadingScreenView : MonoBehaviour
         var currentDownloadingPackageNumber =  DownloadAssetsController.Instance.CurrentDownloadingPackage;
         var totalPackagesCount = DownloadAssetsController.Instance.RemainingPackagesCount;
 
-        _progressBar.value = (float) DownloadAssetsController.Instance.DownloadProgress;
+        _progressBar.value = DownloadAssetsController.Instance.DownloadProgress;
         _percentProgressLabel.text = string.Format("{0}%", Math.Round(_progressBar.value * 100, 0));
         _statusLabel.text = DownloadAssetsController.Instance.DownloadState;
         _remainingPackagesLabel.text = string.Format("{0}/{1}", currentDownloadingPackageNumber, totalPackagesCount);
@@ -49,9 +49,7 @@ public class DownloadingScreenView : MonoBehaviour
 
     public static DownloadingScreenView Create()
     {
-        var downloadingScreenPrefab = UIHelper.Instance.CreatePrefab<DownloadingScreenView>(PrefabName.DownloadingScreen, null);
-
-        return downloadingScreenPrefab;
+        return UIHelper.Instance.CreatePrefab<DownloadingScreenView>(PrefabName.DownloadingScreen, null);
     }
 
     public void Hide()
