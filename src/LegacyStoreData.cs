@@ -11,9 +11,7 @@ public class LegacyStoreData
     /// The legacy save is a single file named PlayerData directly under persistentDataPath.
     /// </summary>
     static string getUserProfilePath() {
-        string dir = Application.persistentDataPath;
-        string path = dir + "/PlayerData";
-        return path;
+        return Application.persistentDataPath + "/PlayerData";
     }
 
     public static bool IsLeacyProfileExist() {
