@@ -178,16 +178,16 @@ public static class ParseData
 
     private static int IntValue(int i, string[] cols)
     {
-        int x = 0;
+        int value = 0;
         try
         {
-            int.TryParse(cols.Length <= i ? "0" : cols[i], out x);
+            int.TryParse(cols.Length <= i ? "0" : cols[i], out value);
         }
         catch (Exception e)
         {
             GameLogger.LogWarning("Exception: " + e.Message + ", i = " + i);
         }
-        return x;
+        return value;
     }
 
     public static IEnumerator LoadData(int curConfigVer, System.Action<int, List<CardDefinition>> successAction, System.Action failAction = null)
@@ -360,7 +360,7 @@ public static class ParseData
 
     private static IEnumerator LogIn(string username)
     {
-        var login1 = ParseUser.LogInAsync(username, UserCode).ContinueWith<Task>(task =>
+        var logInTask = ParseUser.LogInAsync(username, UserCode).ContinueWith<Task>(task =>
             {
                 GameLogger.Log("Login With Regular Password Status:" + !task.IsFaulted);
                 _logInSuccessful = !task.IsFaulted;
@@ -375,7 +375,7 @@ public static class ParseData
                     return Task.FromResult(!task2.IsFaulted);
                 });
 
-        yield return MainController.StartPersonalCoroutine(WaitForParseQuery(login1, "LogIn"));
+        yield return MainController.StartPersonalCoroutine(WaitForParseQuery(logInTask, "LogIn"));
 
         GameLogger.Log("ParseUser after log in = " + (ParseUser.CurrentUser == null ? "null" : ParseUser.CurrentUser.Username));
     }
@@ -648,12 +648,12 @@ public static class ParseData
 
     private static List<string> GetLanguagesList(string json)
     {
-        var N = JSON.Parse(json);
+        var languages = JSON.Parse(json);
         var list = new List<string>();
 
-        for (int i = 0; i < N.Count; i++)
+        for (int i = 0; i < languages.Count; i++)
         {
-            string item = N[i]["name"];
+            string item = languages[i]["name"];
             list.Add(item);
         }
 
