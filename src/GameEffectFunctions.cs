@@ -1330,9 +1330,9 @@ public class GameEffectFunctions {
 		if(card.Strength <= 0) {
 			return;
 		}
-		GameCard thisOp = engine.CurrentCardFilter;
-		thisOp.ReceivedAnimation = thisOp.AnimationSelf;
-		engine.AddAnimationEffectForCard(thisOp, delegate {thisOp.IncrementStrengthWith(1);}, string.Empty, "1", null);
+		GameCard filterCard = engine.CurrentCardFilter;
+		filterCard.ReceivedAnimation = filterCard.AnimationSelf;
+		engine.AddAnimationEffectForCard(filterCard, delegate {filterCard.IncrementStrengthWith(1);}, string.Empty, "1", null);
 		engine.AddAnimationEffectForCard(card, delegate{card.IncrementStrengthWith(-1);}, string.Empty, "-1", null);
 	}
 	
@@ -1450,8 +1450,7 @@ public class GameEffectFunctions {
 			return;
 		}
 		for(int i=0;i<str;i++){
-			GameCard f = friends[GameRandom.NextValue(0, friends.Count)];
-			OneZero(f);
+			OneZero(friends[GameRandom.NextValue(0, friends.Count)]);
 		}
 	}
 
@@ -2210,7 +2209,7 @@ public class GameEffectFunctions {
 	}
 	
 	private void IncreaseHandSize(GamePlayer player){
-		if(player.Hand.MaxHand == 10) {
+		if(player.Hand.MaxHand == GameHand.HandMaxCount) {
 			return;
 		}
 		player.Hand.MaxHand += 1;
