@@ -92,7 +92,7 @@ public class RandomAiPlayer : AiPlayer
     {
         // Draws only with at least 2 points, e.g. DrawIfNeeded(0) draws only when the hand is
         // empty.
-        if (Player.Hand.Count <= cardsLeft && Player.PowerPoints >= 2)
+        if (Player.Hand.Count <= cardsLeft && Player.PowerPoints >= GamePlayer.PowerPointsCostForCardDraw)
         {
             DrawCard();
         }
