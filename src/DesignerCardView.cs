@@ -400,7 +400,7 @@ public class DesignerCardView : MonoBehaviour
     {
         if (InDeck)
         {
-            var newCardDefinition = CardDefinitionView.Create(InDeck, _card.CardDefinition);
+            CardDefinitionView.Create(InDeck, _card.CardDefinition);
             return;
         }
 
