@@ -871,8 +871,7 @@ public class GameEngine
         CurrentCardFilter = thisCard;
         var orFiltered = CardsFromUsedORCompares(cards, or);
         var andFiltered = CardsFromUsedANDCompares(orFiltered, and);
-        var predsFiltered = CardsFromUsedPrimaryCompares(andFiltered, preds);
-        return predsFiltered;
+        return CardsFromUsedPrimaryCompares(andFiltered, preds);
     }
 
     private List<GameCard> FilterPrimariesOfCard(GameCard card, List<GameCard> allCards)
@@ -978,8 +977,7 @@ public class GameEngine
         if (card.HasPrimaryANDFilterPath)
         {
             var allCards = card.Player.AllCardsForPathIndex(slot.SlotIndex);
-            var res = FilterPrimariesOfCard(card, allCards);
-            return res;
+            return FilterPrimariesOfCard(card, allCards);
         }
 
         if (!DoesSlot(slot, card))
@@ -987,8 +985,7 @@ public class GameEngine
             return new List<GameCard>(0);
         }
 
-        var res2 = FilterPrimariesOfCard(card, new List<GameCard>(slot.Cards));
-        return res2;
+        return FilterPrimariesOfCard(card, new List<GameCard>(slot.Cards));
     }
 
     #endregion
@@ -1484,8 +1481,7 @@ public class GameEngine
         var player = card.Player.Opponent;
         var casts = CardsFromTrigger(player.Board.Cards, GameTrigger.Cast, card);
         // Only the first countering card on the opponent's board is used.
-        var res = casts.FirstOrDefault(c => c.HasPrimaryEffectCountering || c.HasPrimaryEffectCounterAndKeep);
-        return res;
+        return casts.FirstOrDefault(c => c.HasPrimaryEffectCountering || c.HasPrimaryEffectCounterAndKeep);
     }
 
     public void TriggerEvent(GameTrigger trigger, GameCard triggerCard, GamePlayer triggerPlayer)
