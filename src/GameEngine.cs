@@ -882,7 +882,7 @@ public class GameEngine
     /// <summary>
     /// True when any of the card's primary target containers is a board covering this slot's side.
     /// </summary>
-    private bool DoesSlot(GameSlot slot, GameCard card)
+    private bool IsSlotOnPrimaryTargetBoard(GameSlot slot, GameCard card)
     {
         var invertedOwnership = card.Player != PlayerSelf;
         var primaryPassing = false;
@@ -980,7 +980,7 @@ public class GameEngine
             return FilterPrimariesOfCard(card, allCards);
         }
 
-        if (!DoesSlot(slot, card))
+        if (!IsSlotOnPrimaryTargetBoard(slot, card))
         {
             return new List<GameCard>(0);
         }
@@ -1454,22 +1454,22 @@ public class GameEngine
     private List<GameCard> CardsFromTrigger(IEnumerable<GameCard> cards, GameTrigger trigger, GameCard card)
     {
         var res = new List<GameCard>();
-        foreach (var ch in cards)
+        foreach (var reactingCard in cards)
         {
-            if (ch.Trigger != trigger)
+            if (reactingCard.Trigger != trigger)
             {
                 continue;
             }
 
-            if (!ch.ShouldTriggerForOthers)
+            if (!reactingCard.ShouldTriggerForOthers)
             {
                 continue;
             }
 
-            if (card.IsMatchingAllTriggerCompareFunctionsOfCard(ch))
+            if (card.IsMatchingAllTriggerCompareFunctionsOfCard(reactingCard))
             {
-                res.Add(ch);
-                ch.TriggeringCard = card;
+                res.Add(reactingCard);
+                reactingCard.TriggeringCard = card;
             }
         }
 
@@ -1530,8 +1530,8 @@ public class GameEngine
             case GameTrigger.Destroyed:
             case GameTrigger.CombatDestroyed:
             {
-                GameCard isTriggerCard = null;
-                var aCard = CurrentAttackingCard;
+                GameCard selfTriggeredCard = null;
+                var savedAttackingCard = CurrentAttackingCard;
                 // The destroyed card's own Destroyed trigger fires only when it has no conditions;
                 // it is run after the board cards that react.
                 if (triggerCard.Trigger == trigger)
@@ -1539,7 +1539,7 @@ public class GameEngine
                     if (triggerCard.TriggerCompareFunction.Count == 0)
                     {
                         GameLogger.Log(string.Format("{0} triggered on being destroyed", triggerCard.Name));
-                        isTriggerCard = triggerCard;
+                        selfTriggeredCard = triggerCard;
                     }
                 }
                 else
@@ -1548,11 +1548,11 @@ public class GameEngine
                 }
 
                 // This restores the acting card saved above.
-                CurrentAttackingCard = aCard;
+                CurrentAttackingCard = savedAttackingCard;
                 var destroyedCards = CardsFromTrigger(AllCardsOnBothBoards(), trigger, triggerCard);
-                if (isTriggerCard != null)
+                if (selfTriggeredCard != null)
                 {
-                    destroyedCards.Add(isTriggerCard);
+                    destroyedCards.Add(selfTriggeredCard);
                 }
 
                 ActionTheseCardsWithoutDelays(destroyedCards);
