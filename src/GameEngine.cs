@@ -267,13 +267,13 @@ public class GameEngine
 
         var res = false;
         // The two size checks read Hand.Count and Hand.Cards.Count; both are expected to agree.
-        if (PlayerSelf.Hand.Count < 5)
+        if (PlayerSelf.Hand.Count < GameHand.DefaultMaxHand)
         {
             DrawForPlayer(PlayerSelf);
             res = true;
         }
 
-        if (PlayerOpponent.Hand.Cards.Count < 5)
+        if (PlayerOpponent.Hand.Cards.Count < GameHand.DefaultMaxHand)
         {
             DrawForPlayer(PlayerOpponent);
             res = true;
@@ -315,12 +315,12 @@ public class GameEngine
         if (charge)
         {
             // With fewer than 2 points the draw is silently skipped: no sound and no trigger.
-            if (player.PowerPoints < 2)
+            if (player.PowerPoints < GamePlayer.PowerPointsCostForCardDraw)
             {
                 return;
             }
 
-            player.SetPowerPoints(player.PowerPoints - 2);
+            player.SetPowerPoints(player.PowerPoints - GamePlayer.PowerPointsCostForCardDraw);
             AudioController.Instance.PlaySound("DrawCard");
             var drawnCard = DrawCardForPlayer(player);
             if (drawnCard != null)
