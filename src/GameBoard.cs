@@ -220,10 +220,9 @@ public class GameBoard : GameCardContainer
     public List<GameSlot> SlotsAdjacentToCard(GameCard card) {
         GameSlot cardSlot = SlotForCard(card);
 
-        List<GameSlot> slotCardIsIn = RowForTypeOfCard(card);
+        List<GameSlot> rowCardIsIn = RowForTypeOfCard(card);
 
-        List<GameSlot> slots = slotCardIsIn.Where(slot => Mathf.Abs(slot.SlotIndex - cardSlot.SlotIndex) == 1).ToList();
-        return slots;
+        return rowCardIsIn.Where(slot => Mathf.Abs(slot.SlotIndex - cardSlot.SlotIndex) == 1).ToList();
     }
 
     /// <summary>
