@@ -118,8 +118,7 @@ public class DownloadAssetsModel : IUpdatable
 		{
 			var resultData = File.ReadAllText(filePath);
 
-			var downloadAssetsModel = JsonReader.Deserialize<DownloadAssetsModel>(resultData);
-			return downloadAssetsModel;
+			return JsonReader.Deserialize<DownloadAssetsModel>(resultData);
 		}
 		else
 		{
@@ -603,8 +602,7 @@ public class DownloadAssetsModel : IUpdatable
 				break;
 		}
 
-		var filePath = String.Format("{0}/Series/{1}/{2}{3}", Application.persistentDataPath, cardSeries, cardName, cardSubfix);
-		return filePath;
+		return String.Format("{0}/Series/{1}/{2}{3}", Application.persistentDataPath, cardSeries, cardName, cardSubfix);
 	}
 
 	/// <summary>
@@ -782,8 +780,7 @@ public class DownloadAssetsModel : IUpdatable
 
 		foreach (var job in _jobList)
 		{
-			var isFinished = job.Value.Update();
-			if (isFinished)
+			if (job.Value.Update())
 			{
 				_jobsForRemove.Add(job.Key);
 			}
