@@ -44,8 +44,7 @@ public static class SecurePlayerPrefs
     {
         var encryptedKey = GenerateMD5(key);
 
-        var hasKey = PlayerPrefs.HasKey(encryptedKey);
-        return hasKey;
+        return PlayerPrefs.HasKey(encryptedKey);
     }
 
     private static string GenerateMD5(string text)
