@@ -382,8 +382,7 @@ public class TestPanelView : MonoBehaviour
 
     private void OnAddAThousandGoldButtonClick(GameObject go)
     {
-        var player = MainController.GameData.Player;
-        player.UpdateGoldBy(1000);
+        MainController.GameData.Player.UpdateGoldBy(1000);
     }
 
     /// <summary>
@@ -429,7 +428,7 @@ public class TestPanelView : MonoBehaviour
             TalmeVelManager.Instance.IsServiceAvailable,
             TalmeVelManager.Instance.isActiveAndEnabled);
         GameLogger.Log(ads);
-        MessageBox box = MessageBox.Create("Ads Status", ads);
+        MessageBox.Create("Ads Status", ads);
     }
 
     private void showMbrxViews(GameObject go)
