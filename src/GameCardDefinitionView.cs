@@ -208,12 +208,12 @@ public class GameCardDefinitionView : MonoBehaviour
       
         if (_cardId == 0)
         {
-            (_previousCardButton).gameObject.SetActive(false);
+            _previousCardButton.gameObject.SetActive(false);
         }
 
         if (_isLastCard)
         {
-            (_nextCardButton).gameObject.SetActive(false);
+            _nextCardButton.gameObject.SetActive(false);
         }
 
         _seriesIconSprite.sprite2D = UIHelper.Instance.GetSeriesSprite(_card.Series);
