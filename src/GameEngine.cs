@@ -267,13 +267,13 @@ public class GameEngine
 
         var res = false;
         // The two size checks read Hand.Count and Hand.Cards.Count; both are expected to agree.
-        if (PlayerSelf.Hand.Count < 5)
+        if (PlayerSelf.Hand.Count < GameHand.DefaultMaxHand)
         {
             DrawForPlayer(PlayerSelf);
             res = true;
         }
 
-        if (PlayerOpponent.Hand.Cards.Count < 5)
+        if (PlayerOpponent.Hand.Cards.Count < GameHand.DefaultMaxHand)
         {
             DrawForPlayer(PlayerOpponent);
             res = true;
@@ -315,12 +315,12 @@ public class GameEngine
         if (charge)
         {
             // With fewer than 2 points the draw is silently skipped: no sound and no trigger.
-            if (player.PowerPoints < 2)
+            if (player.PowerPoints < GamePlayer.PowerPointsCostForCardDraw)
             {
                 return;
             }
 
-            player.SetPowerPoints(player.PowerPoints - 2);
+            player.SetPowerPoints(player.PowerPoints - GamePlayer.PowerPointsCostForCardDraw);
             AudioController.Instance.PlaySound("DrawCard");
             var drawnCard = DrawCardForPlayer(player);
             if (drawnCard != null)
@@ -871,8 +871,7 @@ public class GameEngine
         CurrentCardFilter = thisCard;
         var orFiltered = CardsFromUsedORCompares(cards, or);
         var andFiltered = CardsFromUsedANDCompares(orFiltered, and);
-        var predsFiltered = CardsFromUsedPrimaryCompares(andFiltered, preds);
-        return predsFiltered;
+        return CardsFromUsedPrimaryCompares(andFiltered, preds);
     }
 
     private List<GameCard> FilterPrimariesOfCard(GameCard card, List<GameCard> allCards)
@@ -883,7 +882,7 @@ public class GameEngine
     /// <summary>
     /// True when any of the card's primary target containers is a board covering this slot's side.
     /// </summary>
-    private bool DoesSlot(GameSlot slot, GameCard card)
+    private bool IsSlotOnPrimaryTargetBoard(GameSlot slot, GameCard card)
     {
         var invertedOwnership = card.Player != PlayerSelf;
         var primaryPassing = false;
@@ -978,17 +977,15 @@ public class GameEngine
         if (card.HasPrimaryANDFilterPath)
         {
             var allCards = card.Player.AllCardsForPathIndex(slot.SlotIndex);
-            var res = FilterPrimariesOfCard(card, allCards);
-            return res;
+            return FilterPrimariesOfCard(card, allCards);
         }
 
-        if (!DoesSlot(slot, card))
+        if (!IsSlotOnPrimaryTargetBoard(slot, card))
         {
             return new List<GameCard>(0);
         }
 
-        var res2 = FilterPrimariesOfCard(card, new List<GameCard>(slot.Cards));
-        return res2;
+        return FilterPrimariesOfCard(card, new List<GameCard>(slot.Cards));
     }
 
     #endregion
@@ -1457,22 +1454,22 @@ public class GameEngine
     private List<GameCard> CardsFromTrigger(IEnumerable<GameCard> cards, GameTrigger trigger, GameCard card)
     {
         var res = new List<GameCard>();
-        foreach (var ch in cards)
+        foreach (var reactingCard in cards)
         {
-            if (ch.Trigger != trigger)
+            if (reactingCard.Trigger != trigger)
             {
                 continue;
             }
 
-            if (!ch.ShouldTriggerForOthers)
+            if (!reactingCard.ShouldTriggerForOthers)
             {
                 continue;
             }
 
-            if (card.IsMatchingAllTriggerCompareFunctionsOfCard(ch))
+            if (card.IsMatchingAllTriggerCompareFunctionsOfCard(reactingCard))
             {
-                res.Add(ch);
-                ch.TriggeringCard = card;
+                res.Add(reactingCard);
+                reactingCard.TriggeringCard = card;
             }
         }
 
@@ -1484,8 +1481,7 @@ public class GameEngine
         var player = card.Player.Opponent;
         var casts = CardsFromTrigger(player.Board.Cards, GameTrigger.Cast, card);
         // Only the first countering card on the opponent's board is used.
-        var res = casts.FirstOrDefault(c => c.HasPrimaryEffectCountering || c.HasPrimaryEffectCounterAndKeep);
-        return res;
+        return casts.FirstOrDefault(c => c.HasPrimaryEffectCountering || c.HasPrimaryEffectCounterAndKeep);
     }
 
     public void TriggerEvent(GameTrigger trigger, GameCard triggerCard, GamePlayer triggerPlayer)
@@ -1534,8 +1530,8 @@ public class GameEngine
             case GameTrigger.Destroyed:
             case GameTrigger.CombatDestroyed:
             {
-                GameCard isTriggerCard = null;
-                var aCard = CurrentAttackingCard;
+                GameCard selfTriggeredCard = null;
+                var savedAttackingCard = CurrentAttackingCard;
                 // The destroyed card's own Destroyed trigger fires only when it has no conditions;
                 // it is run after the board cards that react.
                 if (triggerCard.Trigger == trigger)
@@ -1543,7 +1539,7 @@ public class GameEngine
                     if (triggerCard.TriggerCompareFunction.Count == 0)
                     {
                         GameLogger.Log(string.Format("{0} triggered on being destroyed", triggerCard.Name));
-                        isTriggerCard = triggerCard;
+                        selfTriggeredCard = triggerCard;
                     }
                 }
                 else
@@ -1552,11 +1548,11 @@ public class GameEngine
                 }
 
                 // This restores the acting card saved above.
-                CurrentAttackingCard = aCard;
+                CurrentAttackingCard = savedAttackingCard;
                 var destroyedCards = CardsFromTrigger(AllCardsOnBothBoards(), trigger, triggerCard);
-                if (isTriggerCard != null)
+                if (selfTriggeredCard != null)
                 {
-                    destroyedCards.Add(isTriggerCard);
+                    destroyedCards.Add(selfTriggeredCard);
                 }
 
                 ActionTheseCardsWithoutDelays(destroyedCards);
