@@ -138,17 +138,17 @@ public class GameCard
     {
         get
         {
-            // CanBeDragged builds "can" as the list of reasons that block dragging and returns its
-            // negation: a card is draggable only when none of the conditions holds.
-            var can = IsOnTheBoard && !(Ready && Agile);
+            // CanBeDragged builds "isBlocked" as the list of reasons that block dragging and returns
+            // its negation: a card is draggable only when none of the conditions holds.
+            var isBlocked = IsOnTheBoard && !(Ready && Agile);
                  // Any of the following turns dragging off no matter where the card is: outside
                  // the drag phase, before the game has started, during the draw animation, or
                  // while BlockDragging is set.
-                 can = can || !Player.Engine.IsCardsDragPhase;
-                 can = can || !Player.Engine.IsGameStarted;
-                 can = can || AnimationController.Instance.IsDrawCardsPhase;
-                 can = can || BlockDragging;
-            return !can;
+                 isBlocked = isBlocked || !Player.Engine.IsCardsDragPhase;
+                 isBlocked = isBlocked || !Player.Engine.IsGameStarted;
+                 isBlocked = isBlocked || AnimationController.Instance.IsDrawCardsPhase;
+                 isBlocked = isBlocked || BlockDragging;
+            return !isBlocked;
         }
     }
 
@@ -1090,11 +1090,11 @@ public class GameCard
         // Replaces the first "(...)" span in the ability text with the new cost. The span runs
         // from the first '(' to the first ')'. If ')' comes before '(', Substring gets a negative
         // length and throws.
-        int i1 = AbilityText.IndexOf('(');
-        int i2 = AbilityText.IndexOf(')');
-        if (i1 >= 0 && i2 >= 0)
+        int openIndex = AbilityText.IndexOf('(');
+        int closeIndex = AbilityText.IndexOf(')');
+        if (openIndex >= 0 && closeIndex >= 0)
         {
-            string toReplace = AbilityText.Substring(i1, i2 - i1 + 1);
+            string toReplace = AbilityText.Substring(openIndex, closeIndex - openIndex + 1);
             AbilityText = AbilityText.Replace(toReplace, string.Format("({0})", AbilityCost));
         }
         MarkCardAsChanged();
@@ -1300,19 +1300,19 @@ public class GameCard
     //Other Filters
     private bool IsPath(GameCard cardToFilter)
     {
-        var f1 = cardToFilter.CardPath();
-        var f2 = CardPath();
+        var otherPath = cardToFilter.CardPath();
+        var ownPath = CardPath();
         // Two cards with negative paths count as the same path, as do any two equal indices.
-        return f1 < 0 && f2 < 0 || f1 == f2;
+        return otherPath < 0 && ownPath < 0 || otherPath == ownPath;
     }
 
     private bool IsAdjacentPath(GameCard cardToFilter)
     {
-        var f1 = cardToFilter.CardPath();
-        var f2 = CardPath();
+        var otherPath = cardToFilter.CardPath();
+        var ownPath = CardPath();
         // Two negative paths also count as adjacent here, so IsOneRange relies on its board check
         // to exclude them.
-        return f1 < 0 && f2 < 0 || UnityEngine.Mathf.Abs(f1 - f2) == 1;
+        return otherPath < 0 && ownPath < 0 || UnityEngine.Mathf.Abs(otherPath - ownPath) == 1;
     }
 
     private bool IsMatchingOpposite(GameCard cardToFilter)
@@ -1762,8 +1762,8 @@ public class GameCard
         int numberOfAttack = 0;
         // The attack is counted as the strength difference rather than raw strength. A difference
         // of zero or less returns 5 as an effectively unkillable value.
-        int s = (this.Strength - enemyCard.Strength);
-        if (s <= 0)
+        int strengthDifference = (this.Strength - enemyCard.Strength);
+        if (strengthDifference <= 0)
         {
             numberOfAttack = 5;
         }
@@ -1771,7 +1771,7 @@ public class GameCard
         {
             // Integer division rounds down. For example, 5 health against a difference of 2 gives
             // 2, and a shield adds one more.
-            numberOfAttack = enemyCard.Health / s;
+            numberOfAttack = enemyCard.Health / strengthDifference;
             if (enemyCard.Shield > 0)
             {
                 numberOfAttack += 1;
