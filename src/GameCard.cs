@@ -629,8 +629,7 @@ public class GameCard
             {
                 if (string.IsNullOrEmpty(CardDefinition.AiPlay))
                     return string.Empty;
-                string aiPlaySelectorKey = string.Format("assess{0}", CardDefinition.AiPlay);
-                _aiPlaySelector = aiPlaySelectorKey;
+                _aiPlaySelector = string.Format("assess{0}", CardDefinition.AiPlay);
             }
 			return _aiPlaySelector;
 		}
@@ -1261,8 +1260,7 @@ public class GameCard
         // stats
         if (IsForce)
         {
-            string stats = string.Format("{0}/{1}", Strength.ToString(), Health.ToString());
-            extra += " " + stats;
+            extra += " " + string.Format("{0}/{1}", Strength.ToString(), Health.ToString());
         }
 
         // Location
