@@ -77,7 +77,7 @@ public class AiPlayer
       return;
     }
     if (Engine.DrawForPlayer(Player) == 0) {
-      Player.SetPowerPoints (Player.PowerPoints - 2);
+      Player.SetPowerPoints (Player.PowerPoints - GamePlayer.PowerPointsCostForCardDraw);
       Engine.Trigger(GameTrigger.EnemyTapToDraw, Engine.PlayerSelf);
     }
   }
@@ -181,7 +181,7 @@ public class AiPlayer
       if (_isAbortRequested)
         yield break;
     }
-    while (Player.PowerPoints >= 2 && Player.Deck.Count > 5);
+    while (Player.PowerPoints >= GamePlayer.PowerPointsCostForCardDraw && Player.Deck.Count > 5);
       yield return MainController.StartPersonalCoroutine (Attack ());
       yield return MainController.StartPersonalCoroutine (WaitForAnimations ());
     Engine.CheckForWin();
