@@ -114,8 +114,8 @@ public static class AdColonyController
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("AdType", "AdColony");
 			Answers.LogCustom(eventName, dictionary);
-			string message = string.Format(LocalizationManager.Instance.GetLocalizedStringForKey("@Menus.MBPopup.message") + "{0} {1}", currencyAwarded, currencyName);
-			MessageBox.Create(LocalizationManager.Instance.GetLocalizedStringForKey("@Menus.MBPopup.title"), message);
+			string message = string.Format(LocalizationManager.Instance.GetLocalizedStringForKey(LocalizationManager.MBPopupMessage) + "{0} {1}", currencyAwarded, currencyName);
+			MessageBox.Create(LocalizationManager.Instance.GetLocalizedStringForKey(LocalizationManager.MBPopupTitle), message);
 		}
 	}
 }
