@@ -75,10 +75,9 @@ public static class AdColonyController
 			MainController.NeedUpdateRunCount = false;
 			GameLogger.Log("AdColony video V4VC is available. Start showing.");
 			MonoSingleton<Flurry>.Instance.LogEvent("AdColonyStart");
-			string eventName = "AdStart";
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("AdType", "AdColony");
-			Answers.LogCustom(eventName, dictionary);
+			Dictionary<string, object> customAttributes = new Dictionary<string, object>();
+			customAttributes.Add("AdType", "AdColony");
+			Answers.LogCustom("AdStart", customAttributes);
 			AdColony.ShowV4VC(false, AdColonyController._zoneId);
 		}
 		else
@@ -110,10 +109,9 @@ public static class AdColonyController
 		{
 			MainController.GameData.Player.UpdateGoldBy(currencyAwarded);
 			MonoSingleton<Flurry>.Instance.LogEvent("AdColonyReward");
-			string eventName = "AdReward";
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("AdType", "AdColony");
-			Answers.LogCustom(eventName, dictionary);
+			Dictionary<string, object> customAttributes = new Dictionary<string, object>();
+			customAttributes.Add("AdType", "AdColony");
+			Answers.LogCustom("AdReward", customAttributes);
 			string message = string.Format(LocalizationManager.Instance.GetLocalizedStringForKey(LocalizationManager.MBPopupMessage) + "{0} {1}", currencyAwarded, currencyName);
 			MessageBox.Create(LocalizationManager.Instance.GetLocalizedStringForKey(LocalizationManager.MBPopupTitle), message);
 		}
