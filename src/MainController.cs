@@ -164,7 +164,7 @@ public class MainController : MonoBehaviour, IMainController
         // battle 1.
         _gameController.StartGameWithAi(CurrentStoryId, CurrentCampaignId,
                                         ConfigsReader.Instance.StoriesData.GetBattleData(CurrentStoryId, campaignKey, CurrentBattleNumber + 1),
-										_gameData.Player.SelectedDeck as IReadOnlyCardDeck);
+										_gameData.Player.SelectedDeck);
         _gameController.Show();
 
         AudioController.Instance.PlayGameMusic(true);
