@@ -809,7 +809,7 @@ public class MainController : MonoBehaviour, IMainController
 
     private IEnumerator ShowLaunchScreen()
     {
-        var launchScreen = UIHelper.Instance.CreatePrefab<LaunchScreenView>(PrefabName.LaunchScreen);
+        UIHelper.Instance.CreatePrefab<LaunchScreenView>(PrefabName.LaunchScreen);
         yield break;
     }
 
