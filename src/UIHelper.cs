@@ -453,9 +453,7 @@ public class UIHelper : MonoBehaviour
 		var path = string.Format("Stories/Story{0}/Campaign{1}/{2}_mission~ipad"
 			, storyId, campaignId, battleId);
 
-		var sprite = Resources.Load<Sprite>(path);
-
-		return sprite;
+		return Resources.Load<Sprite>(path);
 	}
 
 	/// <summary>
@@ -508,8 +506,7 @@ public class UIHelper : MonoBehaviour
 	private Sprite CreateSprite(string pathToResource)
 	{
 	    _finishGameImage = Resources.Load<Texture2D>(pathToResource);
-		var sprite = Sprite.Create(_finishGameImage, new Rect(0.0f, 0.0f, _finishGameImage.width, _finishGameImage.height), new Vector2(0.5f, 0.5f));
-		return sprite;
+		return Sprite.Create(_finishGameImage, new Rect(0.0f, 0.0f, _finishGameImage.width, _finishGameImage.height), new Vector2(0.5f, 0.5f));
 	}
 
 	/// <summary>
