@@ -393,8 +393,8 @@ public class UIHelper : MonoBehaviour
 		// other card factories overwrite.
 		_cardPrefab = Resources.Load<GameObject>("Cards/Card");
 		var par = parent ?? _uiRoot.gameObject;
-		var cardPrefab = NGUITools.AddChild(par, _cardPrefab);
-		var cardView = cardPrefab.GetComponent<CardView>();
+		var cardObject = NGUITools.AddChild(par, _cardPrefab);
+		var cardView = cardObject.GetComponent<CardView>();
 		cardView.Init(card);
 
 		return cardView;
@@ -404,8 +404,8 @@ public class UIHelper : MonoBehaviour
 	{
 		_cardPrefab = Resources.Load<GameObject>("Cards/UnwrappingCardView");
 		var par = parent ?? _uiRoot.gameObject;
-		var cardPrefab = NGUITools.AddChild(par, _cardPrefab);
-		var cardView = cardPrefab.GetComponent<UnwrappingCardView>();
+		var cardObject = NGUITools.AddChild(par, _cardPrefab);
+		var cardView = cardObject.GetComponent<UnwrappingCardView>();
 		cardView.Init(card);
 
 		return cardView;
@@ -417,8 +417,8 @@ public class UIHelper : MonoBehaviour
 		// Init.
 		_cardPrefab = Resources.Load<GameObject>(isDeckCard ? "Cards/SelectedCardTex" : "Cards/CollectionsCardTex");
 		var par = parent ?? _uiRoot.gameObject;
-		var cardPrefab = NGUITools.AddChild(par, _cardPrefab);
-		var cardView = cardPrefab.GetComponent<DesignerCardView>();
+		var cardObject = NGUITools.AddChild(par, _cardPrefab);
+		var cardView = cardObject.GetComponent<DesignerCardView>();
 		cardView.Init(card, isDeckCard, isCardOpened);
 
 		return cardView;
