@@ -44,7 +44,7 @@ public class TargetCardCommand : BaseCommand
 
         // The card moves to the target, the targeting is applied when it arrives, and then the
         // card moves back to its own container.
-        var anim1 = new AnimationEffect {
+        var moveToTarget = new AnimationEffect {
             TypeOfAnimation = AnimationType.AnimateToBoard,
             VictimOfAnimation = card,
             MoveFrom = card.Container as GameCardContainer,
@@ -57,17 +57,17 @@ public class TargetCardCommand : BaseCommand
             }
         };
             
-        AnimationController.Instance.AddNewAnimationEffect(anim1);
+        AnimationController.Instance.AddNewAnimationEffect(moveToTarget);
 
         // The return animation has no completion action. It only moves the card back visually.
-        var anim2 = new AnimationEffect {
+        var moveBack = new AnimationEffect {
             TypeOfAnimation = AnimationType.AnimateToBoard,
             VictimOfAnimation = card,
             MoveFrom = slot,
             MoveTo = card.Container as GameCardContainer
         };
             
-        AnimationController.Instance.AddNewAnimationEffect(anim2);
+        AnimationController.Instance.AddNewAnimationEffect(moveBack);
         base.Execute();
     }
 }
