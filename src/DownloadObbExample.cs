@@ -31,9 +31,9 @@ public class DownloadObbExample : MonoBehaviour
 
     UI2DSprite _background;
     bool _showBackground = false;
-    void log(string t)
+    void log(string message)
     {
-        logTxt += t + "\n";
+        logTxt += message + "\n";
     }
 
 
