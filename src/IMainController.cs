@@ -43,9 +43,9 @@ public interface IMainController
     bool GetTutorialWonState();
 
     /// <summary>
-    /// A mission is looked up by story id and battle id together.
+    /// A mission is looked up by campaign id and battle id together.
     /// </summary>
-    bool GetMissionState(int storyId, int battleId);
+    bool GetMissionState(int campaignId, int battleId);
 
     void WinCurrentGame();
 }

@@ -242,11 +242,11 @@ public class MainController : MonoBehaviour, IMainController
         _gameData.Player.SetBattleState(0, 0, 0, state, 3);
     }
 
-    bool IMainController.GetMissionState(int storyId, int battleId)
+    bool IMainController.GetMissionState(int campaignId, int battleId)
     {
-        // The first argument is CurrentStoryId, and the storyId parameter goes in the second
+        // The first argument is CurrentStoryId, and the campaignId parameter goes in the second
         // place.
-        return _gameData.Player.GetBattleState(CurrentStoryId, storyId, battleId);
+        return _gameData.Player.GetBattleState(CurrentStoryId, campaignId, battleId);
     }
 
 	void IMainController.WinCurrentGame()
