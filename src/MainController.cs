@@ -164,7 +164,7 @@ public class MainController : MonoBehaviour, IMainController
         // battle 1.
         _gameController.StartGameWithAi(CurrentStoryId, CurrentCampaignId,
                                         ConfigsReader.Instance.StoriesData.GetBattleData(CurrentStoryId, campaignKey, CurrentBattleNumber + 1),
-										_gameData.Player.SelectedDeck as IReadOnlyCardDeck);
+										_gameData.Player.SelectedDeck);
         _gameController.Show();
 
         AudioController.Instance.PlayGameMusic(true);
@@ -242,11 +242,11 @@ public class MainController : MonoBehaviour, IMainController
         _gameData.Player.SetBattleState(0, 0, 0, state, 3);
     }
 
-    bool IMainController.GetMissionState(int storyId, int battleId)
+    bool IMainController.GetMissionState(int campaignId, int battleId)
     {
-        // The first argument is CurrentStoryId, and the storyId parameter goes in the second
+        // The first argument is CurrentStoryId, and the campaignId parameter goes in the second
         // place.
-        return _gameData.Player.GetBattleState(CurrentStoryId, storyId, battleId);
+        return _gameData.Player.GetBattleState(CurrentStoryId, campaignId, battleId);
     }
 
 	void IMainController.WinCurrentGame()
@@ -809,7 +809,7 @@ public class MainController : MonoBehaviour, IMainController
 
     private IEnumerator ShowLaunchScreen()
     {
-        var launchScreen = UIHelper.Instance.CreatePrefab<LaunchScreenView>(PrefabName.LaunchScreen);
+        UIHelper.Instance.CreatePrefab<LaunchScreenView>(PrefabName.LaunchScreen);
         yield break;
     }
 
