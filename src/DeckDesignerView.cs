@@ -340,10 +340,10 @@ public class DeckDesignerView : MonoBehaviour
 
     private bool CanAddToDeck(GameCard card)
     {
-        var cardAStack = localCardPackList.FirstOrDefault(p => p.CardDefinition.Id == card.CardDefinition.Id);
+        var cardPack = localCardPackList.FirstOrDefault(p => p.CardDefinition.Id == card.CardDefinition.Id);
         // The owned count here is the local count, already reduced by copies in the deck, so zero
         // means every owned copy is in use.
-        if (cardAStack.Count == 0)
+        if (cardPack.Count == 0)
         {
             return false;
         }
@@ -576,7 +576,7 @@ public class DeckDesignerView : MonoBehaviour
 
     private List<IReadOnlyCardPack> GetSeriesCardList(Series series)
     {
-        var cardList = localCardPackList
+        return localCardPackList
             .Where(p => p.CardDefinition.Series == series)
             .Select<CardPack, IReadOnlyCardPack>(p => p)
             .ToList()
@@ -584,7 +584,6 @@ public class DeckDesignerView : MonoBehaviour
             .ThenByDescending(p => p.CardDefinition.CastCostNumber)
             .ThenBy(p => p.CardDefinition.Name)
             .ToList();
-        return cardList;
     }
 
     private int GetCardCountInDeck(IReadOnlyCardDefinition cardModel)
@@ -761,10 +760,10 @@ public class DeckDesignerView : MonoBehaviour
             }
         }
 
-        var cOnCh = _cardCollectionGrid.GetComponent<UICenterOnChild>();
+        var centerOnChild = _cardCollectionGrid.GetComponent<UICenterOnChild>();
         // This needs at least one pack in the series, since the first entry is used to center the
         // grid.
-        cOnCh.CenterOn(_collectionCardsList[0].transform);
+        centerOnChild.CenterOn(_collectionCardsList[0].transform);
     }
 
     #endregion
