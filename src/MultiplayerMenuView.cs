@@ -75,8 +75,7 @@ public class MultiplayerMenuView : MonoBehaviour
 
     public static MultiplayerMenuView Create()
     {
-        MultiplayerMenuView screen = UIHelper.Instance.GetScreen<MultiplayerMenuView>(PrefabName.MultiplayerView);
-        return screen;
+        return UIHelper.Instance.GetScreen<MultiplayerMenuView>(PrefabName.MultiplayerView);
     }
 
     public void Init(IMultiplayerMenuListener listener, IMainController mainController)
@@ -121,13 +120,13 @@ public class MultiplayerMenuView : MonoBehaviour
         MainController.RunAfterSeconds(0.5f, GPGLocalManager.Instance.InviteFriend);
     }
 
-    private void OnRoomCreatedWithPlayers(List<string> list)
+    private void OnRoomCreatedWithPlayers(List<string> playerIds)
     {
         GPGLocalManager.Instance.OnRoomCreatedWithPlayers -= OnRoomCreatedWithPlayers;
         // Builds the room name from the joined player ids plus a number in 0..999. For ids "a" and
         // "b" it could be "ab417".
         _friendRoomName = String.Empty;
-        foreach (string playerId in list)
+        foreach (string playerId in playerIds)
         {
             _friendRoomName += playerId;
         }
