@@ -142,8 +142,7 @@ public class UISettings : MonoBehaviour
         bool isActive = !MainController.IsGameStarted;
         UI2DSprite icon = _gameCenterButton.GetComponent<UI2DSprite>();
         icon.color = isActive ? Color.white : new Color(0.5f, 0.5f, 0.5f);
-        Collider backC = _gameCenterButton.GetComponent<Collider>();
-        backC.enabled = isActive;
+        _gameCenterButton.GetComponent<Collider>().enabled = isActive;
     }
 
     private void OnConnectionStateChanged(bool status)
@@ -284,8 +283,8 @@ public class UISettings : MonoBehaviour
     private void OnSelectLanguageClick(GameObject go)
     {
         MainController.OnHWBackButton -= OnBackButtonClick;
-        UISelectLanguage _selectLanguageScreen = UISelectLanguage.Create();
-        _selectLanguageScreen.OnClosed = () => {
+        UISelectLanguage selectLanguageScreen = UISelectLanguage.Create();
+        selectLanguageScreen.OnClosed = () => {
             MainController.OnHWBackButton += OnBackButtonClick;
         };
     }
@@ -333,16 +332,16 @@ public class UISettings : MonoBehaviour
         byte[] textAsBytes = ASCIIEncoding.ASCII.GetBytes(text);
 
         DateTime time = DateTime.Now;
-        string timeStamp = string.Format("debuglogs.{0}.{1}.{2}.{3}.{4}.zip", time.Year.ToString(), time.Month.ToString(), time.Day.ToString(),
+        string fileName = string.Format("debuglogs.{0}.{1}.{2}.{3}.{4}.zip", time.Year.ToString(), time.Month.ToString(), time.Day.ToString(),
                 time.Hour.ToString(), time.Minute.ToString());
 
-        string path = Path.Combine(Application.persistentDataPath, timeStamp);
-        string pathAsString = Encoding.UTF8.GetString(textAsBytes);
+        string path = Path.Combine(Application.persistentDataPath, fileName);
+        string asciiText = Encoding.UTF8.GetString(textAsBytes);
         GameLogger.Log(path);
         
         using(ZipFile zip = new ZipFile()) 
         {
-            zip.AddEntry("debuglog", pathAsString);
+            zip.AddEntry("debuglog", asciiText);
             zip.Save(path);
         }
         return path;
@@ -351,9 +350,9 @@ public class UISettings : MonoBehaviour
     private string CreateZipFile()
     {
         DateTime time = DateTime.Now;
-        string timeStamp = string.Format("debuglogs.{0}.{1}.{2}.{3}.{4}.zip", time.Year.ToString(), time.Month.ToString(), time.Day.ToString(),
+        string fileName = string.Format("debuglogs.{0}.{1}.{2}.{3}.{4}.zip", time.Year.ToString(), time.Month.ToString(), time.Day.ToString(),
                                                 time.Hour.ToString(), time.Minute.ToString());
-        string path = Path.Combine(Application.persistentDataPath, timeStamp);
+        string path = Path.Combine(Application.persistentDataPath, fileName);
         GameLogger.Log(path);
 
         using(ZipFile zip = new ZipFile()) 
