@@ -458,8 +458,8 @@ public class TutorialScreenView : MonoBehaviour
         GameLogger.Log("Tap Event 5");
         SetBlockWindowVisibility(false);
         var firstLineId = 1;
-        var opponentsContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
-        foreach (var container in opponentsContainersFirstLine)
+        var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
+        foreach (var container in ownContainersFirstLine)
         {
             GameTools.AdjustDepth(container, -DepthForShownGameObj);
         }
@@ -811,9 +811,9 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_41()
     {
         GameLogger.Log("Tap Event 41");
-        var firstLineId = 2;
-        var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
-        foreach (var container in ownContainersFirstLine)
+        var secondLineId = 2;
+        var ownContainersSecondLine = _gameView.GetOwnContainersByLineId(secondLineId);
+        foreach (var container in ownContainersSecondLine)
         {
             GameTools.AdjustDepth(container, -DepthForShownGameObj);
         }
