@@ -457,7 +457,7 @@ public class TutorialScreenView : MonoBehaviour
     {
         GameLogger.Log("Tap Event 5");
         SetBlockWindowVisibility(false);
-        var firstLineId = 1;
+        var firstLineId = (int)ContainerOfLine.First;
         var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
         foreach (var container in ownContainersFirstLine)
         {
@@ -533,7 +533,7 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_13()
     {
         GameLogger.Log("Tap Event 13");
-        var firstLineId = 1;
+        var firstLineId = (int)ContainerOfLine.First;
         var opponentsContainersFirstLine = _gameView.GetOpponentContainersByLineId(firstLineId);
         foreach (var container in opponentsContainersFirstLine)
         {
@@ -628,7 +628,7 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_23()
     {
         GameLogger.Log("Tap Event 23");
-        var firstLineId = 1;
+        var firstLineId = (int)ContainerOfLine.First;
         var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
         foreach (var container in ownContainersFirstLine)
         {
@@ -760,7 +760,7 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_36()
     {
         GameLogger.Log("Tap Event 36");
-        var firstLineId = 1;
+        var firstLineId = (int)ContainerOfLine.First;
         var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
         foreach (var container in ownContainersFirstLine)
         {
@@ -811,7 +811,7 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_41()
     {
         GameLogger.Log("Tap Event 41");
-        var secondLineId = 2;
+        var secondLineId = (int)ContainerOfLine.Second;
         var ownContainersSecondLine = _gameView.GetOwnContainersByLineId(secondLineId);
         foreach (var container in ownContainersSecondLine)
         {
@@ -857,8 +857,8 @@ public class TutorialScreenView : MonoBehaviour
     private void TutorialTapEvent_46()
     {
         GameLogger.Log("Tap Event 46");
-        var firstLineId = 1;
-        var secondLineId = 2;
+        var firstLineId = (int)ContainerOfLine.First;
+        var secondLineId = (int)ContainerOfLine.Second;
         var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
 		var ownContainersSecondLine = _gameView.GetOwnContainersByLineId(secondLineId);
 		var opponentContainersFirstLine = _gameView.GetOpponentContainersByLineId(firstLineId);
@@ -1236,7 +1236,7 @@ public class TutorialScreenView : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 
-		var firstLineId = 1;
+		var firstLineId = (int)ContainerOfLine.First;
 		var opponentsContainers = _gameView.GetOpponentContainersByLineId(firstLineId);
 		for (int i = 0; i < opponentsContainers.Length; i++)
 		{
@@ -1432,8 +1432,8 @@ public class TutorialScreenView : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
 
-        var firstLineId = 1;
-        var secondLineId = 2;
+        var firstLineId = (int)ContainerOfLine.First;
+        var secondLineId = (int)ContainerOfLine.Second;
         var ownContainersFirstLine = _gameView.GetOwnContainersByLineId(firstLineId);
         var ownContainersSecondLine = _gameView.GetOwnContainersByLineId(secondLineId);
         var opponentContainersFirstLine = _gameView.GetOpponentContainersByLineId(firstLineId);
