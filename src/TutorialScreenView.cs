@@ -164,7 +164,7 @@ public class TutorialScreenView : MonoBehaviour
 
 	private void OnDialogueButtonClick(GameObject go)
 	{
-		if (_tutorialActionId == 19)
+		if (_tutorialActionId == TutorialTipIds.AfterTheNextMavrosTurn_AfterLongTap1)
 		{
 			return;
 		}
