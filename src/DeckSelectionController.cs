@@ -75,30 +75,30 @@ public class DeckSelectionController : IDeckSelectionListener, IDeckDesignerList
 		GameLogger.Log ("In SetStarterPacks function. StarterDeck = " + MainController.GameData.StarterDeck + ", decks count = " + MainController.GameData.Player.PlayerDecks.Count);
         if (string.IsNullOrEmpty(MainController.GameData.StarterDeck) || MainController.GameData.Player.PlayerDecks.Count == 0)
         {
-            // Random.Range with int arguments excludes the upper bound, so val is always 1.
-            int val = UnityEngine.Random.Range(1, 2);
+            // Random.Range with int arguments excludes the upper bound, so starterNumber is always 1.
+            int starterNumber = UnityEngine.Random.Range(1, 2);
             // The int upper bound is exclusive, so this draws Series values 1 to 5.
             Series primSeries = (Series)UnityEngine.Random.Range(1, 6);
-            MainController.GameData.StarterDeck = primSeries.ToString() + "Starter" + val.ToString();
+            MainController.GameData.StarterDeck = primSeries.ToString() + "Starter" + starterNumber.ToString();
 			
 			List<CardPack> cardlist = GetCardListUsingGroupbyName (ConfigsReader.Instance.GetStarterDeck (MainController.GameData.StarterDeck));
-			List<string> nlist =new List<string> ();
+			List<string> cardNames =new List<string> ();
 			foreach (CardPack cp in cardlist) {
 				for (int i = 0; i < cp.Count; i++)
 				{
-					nlist.Add (cp.CardDefinition.Name);
+					cardNames.Add (cp.CardDefinition.Name);
 				}
 			}
 
 			// The secondary series is taken from the first card whose series differs from the
 			// primary, or None if every card matches it.
-			List<CardPack> list2 = cardlist.Where(x => x.CardDefinition.Series!=primSeries).ToList();
-			Series secSeries = list2.Count <= 0 ? Series.None : list2[0].CardDefinition.Series;
+			List<CardPack> otherSeriesPacks = cardlist.Where(x => x.CardDefinition.Series!=primSeries).ToList();
+			Series secSeries = otherSeriesPacks.Count <= 0 ? Series.None : otherSeriesPacks[0].CardDefinition.Series;
 			
             // DeckId 0 is also the starter deck's list index; SaveDeck and DeckSelectionView rely
             // on DeckId equalling the position in PlayerDecks.
             CardDeck starterDeck = new CardDeck { DeckId = 0, DeckName = "Starter Deck", PrimarySeries = primSeries, SecondarySeries = secSeries };
-			starterDeck.AddCards (nlist);
+			starterDeck.AddCards (cardNames);
             MainController.GameData.Player.PlayerDecks.Add(starterDeck);
             // Adds 11 empty slots with DeckIds 1 to 11, so a fresh player has 12 decks in all.
             for (int i = 0; i < 11; i++)
@@ -133,21 +133,17 @@ public class DeckSelectionController : IDeckSelectionListener, IDeckDesignerList
       namelist.Sort();
 
       	// Counts duplicates, e.g. names [A, A, B] give A=2, B=1.
-      	Dictionary<string,int> LNlist = new Dictionary<string, int>();
+      	Dictionary<string,int> nameCounts = new Dictionary<string, int>();
 		foreach (string s in namelist)
 		{
-			if (LNlist.ContainsKey(s))
-				LNlist[s]+=1;
+			if (nameCounts.ContainsKey(s))
+				nameCounts[s]+=1;
 			else
-				LNlist.Add(s, 1);
+				nameCounts.Add(s, 1);
 		}
 
-      var NewDictionary = LNlist;        
-
-      List<CardPack> cardList = NewDictionary
+      return nameCounts
       .Select(pair => new CardPack { CardDefinition = CardDatabase.CardDefinitionForName(pair.Key), Count = pair.Value }).ToList();
-
-      return cardList;
 
     }
 
@@ -269,8 +265,8 @@ public class DeckSelectionController : IDeckSelectionListener, IDeckDesignerList
 
     private int GetCorrectDeckIndex()
     {
-        var containerDecks=MainController.GameData.Player.PlayerDecks.Where(deck=>deck.IsCorrect).ToList();
+        var correctDecks=MainController.GameData.Player.PlayerDecks.Where(deck=>deck.IsCorrect).ToList();
         // If no deck is correct, the current selection is kept unchanged.
-        return (containerDecks.Count()>0)?MainController.GameData.Player.PlayerDecks.IndexOf(containerDecks[0]):MainController.GameData.Player.SelectedDeckIndex;
+        return (correctDecks.Count()>0)?MainController.GameData.Player.PlayerDecks.IndexOf(correctDecks[0]):MainController.GameData.Player.SelectedDeckIndex;
     }
 }
