@@ -322,10 +322,10 @@ public class StoredPlayer
     /// value is cast to T without conversion, so a value of another type throws
     /// InvalidCastException.
     /// </summary>
-    T getValueIfExist<T>(System.Collections.Hashtable obj, string key, T def)
+    T getValueIfExist<T>(System.Collections.Hashtable table, string key, T def)
     {
-        if (obj != null && obj.ContainsKey(key))
-            return (T)obj[key];
+        if (table != null && table.ContainsKey(key))
+            return (T)table[key];
         else
         {
             GameLogger.Log("hash not contains the key:" + key);
@@ -411,18 +411,18 @@ public class StoredPlayer
                             }
                         }
 
-                        var q = new CustomPair<int, List<bool>>();
-                        q.Key = campaignIndex - 1;
-                        q.Value = missionsState.ToList();
+                        var campaignMissions = new CustomPair<int, List<bool>>();
+                        campaignMissions.Key = campaignIndex - 1;
+                        campaignMissions.Value = missionsState.ToList();
 
-                        var z = new CustomPair<int, List<CustomPair<int, int>>>();
-                        z.Key = campaignIndex - 1;
+                        var campaignStars = new CustomPair<int, List<CustomPair<int, int>>>();
+                        campaignStars.Key = campaignIndex - 1;
                         // Slots for missions that were skipped stay null and are dropped here, so
                         // the stars list can be shorter than the missions table.
-                        z.Value = starsCount.ToList().FindAll(s => (null != s));
+                        campaignStars.Value = starsCount.ToList().FindAll(s => (null != s));
 
-                        completedMissions.Add(q);
-                        starsCountMissions.Add(z);
+                        completedMissions.Add(campaignMissions);
+                        starsCountMissions.Add(campaignStars);
                     }
 
                 }
