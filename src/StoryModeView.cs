@@ -744,8 +744,7 @@ public class StoryModeView : MonoBehaviour
         // battle i is drawn with three lines, otherwise dotted.
         for (int battleIndex = 0; battleIndex < battlesButton.Count - 1; battleIndex++)
         {
-            bool IsDottedLine = MainController.GameData.Player.GetBattleState(StoryId, CampaignId, battleIndex);
-            if (IsDottedLine)
+            if (MainController.GameData.Player.GetBattleState(StoryId, CampaignId, battleIndex))
             {
                 CustomNguiLine.DrawThreeLines(battlesButton[battleIndex], battlesButton[battleIndex + 1], battlesParent.GetChild(0).gameObject);
             }
@@ -806,8 +805,7 @@ public class StoryModeView : MonoBehaviour
 
     void CenterOnNextCampaign()
     {
-        int nextCampaignId = CampaignId;
-        CenterOnCampaign(nextCampaignId);
+        CenterOnCampaign(CampaignId);
     }
 
     void CenterOnStory(int storyId)
