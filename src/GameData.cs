@@ -19,8 +19,7 @@ public class GameData
         IsDDHintsShowed = false;
         GameVersion = string.Empty;
         // A fixed old timestamp, so a fresh profile always looks older than any real save.
-        var dateTime = new DateTime(2000, 01, 01);
-        LastSaveData = dateTime.ToFileTimeUtc();
+        LastSaveData = new DateTime(2000, 01, 01).ToFileTimeUtc();
 
         Player = new StoredPlayer();
     }
@@ -51,9 +50,8 @@ public class GameData
 
     public void Save(bool saveToParse, bool incrementRunCount = false)
     {
-        var currrentDateTime = DateTime.Now;
         // Local time is converted to UTC file time, so the value does not depend on the time zone.
-        LastSaveData = currrentDateTime.ToFileTimeUtc();
+        LastSaveData = DateTime.Now.ToFileTimeUtc();
 
         var jsonString = DataSaver.SaveData(this);
         var playerName = !string.IsNullOrEmpty(Player.PlayerName) ? Player.PlayerName : Player.PlayerIdentifier;
@@ -89,9 +87,7 @@ public class GameData
 
                 if (hashtable != null)
                 {
-                    bool stProgress = Player.LoadFromHashtable(hashtable);
-
-                    if (stProgress)
+                    if (Player.LoadFromHashtable(hashtable))
                     {
                         //This property not stored in Player class but stored in GameData. We need to handle it separetly
                         if (hashtable.ContainsKey("Player") && ((Hashtable)hashtable["Player"]).ContainsKey("firstStarterDeckName")) {
