@@ -167,12 +167,12 @@ public class RawImageAnimation : MonoBehaviour
         }
         else if (framerate != 0)
         {
-            float delta = ignoreTimeScale ? RealTime.time : Time.time;
+            float currentTime = ignoreTimeScale ? RealTime.time : Time.time;
 
             // Advances at most one frame per Update call, even after a long stall.
-            if (mUpdate < delta)
+            if (mUpdate < currentTime)
             {
-                mUpdate = delta;
+                mUpdate = currentTime;
                 int i = framerate < 0 ? mIndex - 1 : mIndex + 1;
 
                 // Stepping past either end of the list fires OnAnimationEnd on every wrap,
@@ -222,19 +222,19 @@ public class RawImageAnimation : MonoBehaviour
             }
             _rawImage.texture = _texture;
         }
-        float delta = ignoreTimeScale ? RealTime.time : Time.time;
+        float currentTime = ignoreTimeScale ? RealTime.time : Time.time;
         if (framerate != 0)
         {
             // Schedules the next frame one period ahead. Example: framerate 20 gives 0.05 s; a
             // negative framerate uses its absolute value.
-            mUpdate = delta + Mathf.Abs(1f / framerate);
+            mUpdate = currentTime + Mathf.Abs(1f / framerate);
         }
 
-         var firstSize = _framesSizes[mIndex];
+         var frameSize = _framesSizes[mIndex];
 
         // Square frames take both sides from width times the horizontal scale, so they stay square
         // even when the x and y scale factors differ.
-        if (firstSize.x == (_framesSizes[mIndex].y))
+        if (frameSize.x == (_framesSizes[mIndex].y))
         {
             _transform.sizeDelta = new Vector2(_framesSizes[mIndex].x * _scaleFactor.x, _framesSizes[mIndex].x * _scaleFactor.x);
         }
