@@ -71,8 +71,7 @@ public class UISelectLanguage : MonoBehaviour
     
     public static UISelectLanguage Create()
     {
-        UISelectLanguage value = UIHelper.Instance.CreatePrefab<UISelectLanguage>(PrefabName.LanguageSelectPopup);
-        return value;
+        return UIHelper.Instance.CreatePrefab<UISelectLanguage>(PrefabName.LanguageSelectPopup);
     }
     
     private void OnLanguageChanged()

@@ -85,7 +85,7 @@ public class UnwrappingCardView : MonoBehaviour
     /// </summary>
     void OnCardClick(GameObject go)
     {
-        var newCardDefinition = CardDefinitionView.Create(true, _card.CardDefinition);
+        CardDefinitionView.Create(true, _card.CardDefinition);
     }
 
     /// <summary>

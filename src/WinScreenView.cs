@@ -231,8 +231,7 @@ public class WinScreenView : MonoBehaviour
                     _randomCard = NGUITools.AddChild(_rewardsContainerGrid.gameObject, _randomCardPrefab);
                     _randomCard.name = "RandomCardSprite";
                     
-                    List<Transform> list = new List<Transform>();
-                    list = _rewardsContainerGrid.GetChildList();
+                    List<Transform> list = _rewardsContainerGrid.GetChildList();
                     list[0].SetSiblingIndex(1);
                     list[1].SetSiblingIndex(0);
 
