@@ -173,7 +173,7 @@ public class GamePlayer {
 				this.ImmuneToDamage = false;
 				this.DisableDraw = false;
 				this.MaxPower = DefaultMaxPowerPoints;
-				this.Hand.MaxHand = 5;
+				this.Hand.MaxHand = GameHand.DefaultMaxHand;
 				this.PreventLifeGain = false;
 				this.IgnoreFirstDamagePerTurn = false;
 				this.WinWhenNoCardsLeft = false;
