@@ -652,8 +652,7 @@ public override string ToString(){
 			// battles.
 			if(_storedPlayer.PlayerLevel == 75) returnedAchievements.Add(Achievements.Level75);
 			if(_storedPlayer.PlayerLevel == 50) returnedAchievements.Add(Achievements.Level50);
-			// DefaultDeckCount is 40 and is used here as the level value for Level40.
-			if(_storedPlayer.PlayerLevel == GamePlayer.DefaultDeckCount) returnedAchievements.Add(Achievements.Level40);
+			if(_storedPlayer.PlayerLevel == 40) returnedAchievements.Add(Achievements.Level40);
 			if(_storedPlayer.PlayerLevel == 20) returnedAchievements.Add(Achievements.Level20);
 			return returnedAchievements;
 	}
