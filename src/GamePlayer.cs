@@ -234,16 +234,16 @@ public class GamePlayer {
 				damage-=ExtraDamage;
 				GameLogger.Log(string.Format("{0} damages {1} by {2}", card.Name, card.Player.Opponent, damage));
 							
-				AnimationEffect animationEffect1 = new AnimationEffect() {
+				AnimationEffect thrustEffect = new AnimationEffect() {
 					TypeOfAnimation = AnimationType.AnimateCardThrust,
 					VictimOfAnimation =  card,
 					AnimationCompleteAction = ()=>{
 						card.SetReady(false);
 					}
 				};
-				AnimationController.Instance.AddNewAnimationEffect(animationEffect1);
+				AnimationController.Instance.AddNewAnimationEffect(thrustEffect);
 				
-				AnimationEffect animationEffect2 = new AnimationEffect() {
+				AnimationEffect damageEffect = new AnimationEffect() {
 							TypeOfAnimation = AnimationType.AnimateEffectPlayer,
 							HealthChange = damage.ToString(),
 							TargetPlayer =  this,
@@ -251,7 +251,7 @@ public class GamePlayer {
 								ChangeLifeBy(damage);
 							}
 					};
-					AnimationController.Instance.AddNewAnimationEffect(animationEffect2);
+					AnimationController.Instance.AddNewAnimationEffect(damageEffect);
 					
 					Engine.TriggerEvent(GameTrigger.DamagingSelf, card, this);
 					Engine.TriggerEvent(GameTrigger.DamagingOpponent, card, this);	
@@ -461,11 +461,11 @@ public class GamePlayer {
 
 	}
 	
-	private void AddNamedCardsFrom(List<string> array, List<GameSlot> slots) {
+	private void AddNamedCardsFrom(List<string> cardNames, List<GameSlot> slots) {
 			// The slot index advances for empty or unknown names too, so list positions match slot
 			// positions. A list longer than the row throws on the index.
 			var slotIndex = -1;
-			foreach (var cardName in array) {
+			foreach (var cardName in cardNames) {
 				slotIndex++;
 				if (string.IsNullOrEmpty (cardName)) continue;
 
@@ -484,7 +484,7 @@ public class GamePlayer {
 						AnimationController.Instance.AddNewAnimationEffect (animationEffect);
 			}
 			
-			GameLogger.Log("Create test cards from: " + GameTools.GetStringForList(array));
+			GameLogger.Log("Create test cards from: " + GameTools.GetStringForList(cardNames));
 			GameLogger.Log("In Slots: " + GameTools.GetStringForList(slots));
 	}
 	
@@ -563,26 +563,26 @@ public class GamePlayer {
 				AddNamedCardsFrom(input, this.Board.BackRow);
 			}
 			
-			string str;
-			List<string> input1;
+			string key;
+			List<string> cardNames;
 			//Init hand
 			if(config.ContainsKey("hand")) {
-					str = "hand";
-					input1 = ((List<object>)config[str]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
-					ConfigureContainer(this.Hand, input1, AnimationType.AnimateToHand);
+					key = "hand";
+					cardNames = ((List<object>)config[key]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
+					ConfigureContainer(this.Hand, cardNames, AnimationType.AnimateToHand);
 			}
 			//Init deck
 			if(config.ContainsKey("deck")) {
-					str = "deck";
-					input1 = ((List<object>)config[str]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
-					ConfigureContainer(this.Deck, input1, AnimationType.AnimateToDeck);
+					key = "deck";
+					cardNames = ((List<object>)config[key]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
+					ConfigureContainer(this.Deck, cardNames, AnimationType.AnimateToDeck);
 			}
 		
       //Init discardPile
 			if(config.ContainsKey("DiscardPile")) {
-          str = "DiscardPile";
-          input1 = ((List<object>)config[str]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
-          ConfigureContainer(this.DiscardPile, input1, AnimationType.AnimateDestroyCard);
+          key = "DiscardPile";
+          cardNames = ((List<object>)config[key]).ConvertAll(new System.Converter<object, string>(ToStringConverter));
+          ConfigureContainer(this.DiscardPile, cardNames, AnimationType.AnimateDestroyCard);
       }
 			
 			if (config.ContainsKey ("life")) {
@@ -797,13 +797,13 @@ public override string ToString(){
 						return collection.TotalCount;							
 				}).ToList ();
 
-				var temp1 = new List<IReadOnlyCardDefinition>();
+				var candidates = new List<IReadOnlyCardDefinition>();
 				foreach (var value in sortedArrayOfValues) {
 						if(value.TotalCount == 0) continue;
-						temp1.AddRange (value.CardList);
+						candidates.AddRange (value.CardList);
 				}
 
-				if (temp1.Count == 0){
+				if (candidates.Count == 0){
 						GameLogger.Log(string.Format("Count of candidates for reward = 0, \nCards count for reward with rarity {0} = {1}. Sorted count = {2}",
                                          rarity, cardsForCardsWithRarity.Sum ((pair)=>{ return pair.Value.TotalCount;}), 
                                          sortedArrayOfValues.Count));
@@ -811,7 +811,7 @@ public override string ToString(){
             return null;
         } //Nobody have 4 and less number for any card with needed rarity
 				
-				var result = GameTools.RandomEntry (temp1);
+				var result = GameTools.RandomEntry (candidates);
 				return result.Name;
 		}
 
