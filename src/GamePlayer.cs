@@ -455,9 +455,7 @@ public class GamePlayer {
 #region TEST
 
 	public List<int> TestAchievements() {
-			var ranks = new List<int>();
-		
-		return ranks;
+		return new List<int>();
 
 	}
 	
@@ -587,8 +585,7 @@ public class GamePlayer {
 			
 			if (config.ContainsKey ("life")) {
 					// The life value must be a string. A boxed int makes this cast throw.
-					var life = int.Parse((string)config["life"]);
-					this.Life = life;
+					this.Life = int.Parse((string)config["life"]);
 			}
 	}	
 		
@@ -621,8 +618,7 @@ private void AddAnimationsForCard(GameCard card, ref List<string> result){
 	}
 		
 private string ToStringConverter(object input){
-		string str = (string)input;
-		return str;
+		return (string)input;
 }
 	
 public override string ToString(){
@@ -811,8 +807,7 @@ public override string ToString(){
             return null;
         } //Nobody have 4 and less number for any card with needed rarity
 				
-				var result = GameTools.RandomEntry (candidates);
-				return result.Name;
+				return GameTools.RandomEntry (candidates).Name;
 		}
 
 		Dictionary<Series, SeriesCollection> CardsForRewardsWithRarity(string rarity) {
