@@ -800,8 +800,8 @@ public class GameView : MonoBehaviour
         }
         if (container is GameSlot)
         {
-            var card = container as GameSlot;
-            return GetSlotTransform(card.SlotIndex, card.TypeOfSlot);
+            var slot = container as GameSlot;
+            return GetSlotTransform(slot.SlotIndex, slot.TypeOfSlot);
         }
         // Container types not listed here return null.
         return null;
