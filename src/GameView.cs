@@ -70,8 +70,7 @@ public class GameView : MonoBehaviour
 
     static public GameView Create()
     {
-        GameView gameView = UIHelper.Instance.GetScreen<GameView>(PrefabName.GameView);
-        return gameView;
+        return UIHelper.Instance.GetScreen<GameView>(PrefabName.GameView);
     }
 
     public void Init(IGameListener listener, GamePlayer player, GamePlayer opponent)
@@ -816,9 +815,7 @@ public class GameView : MonoBehaviour
             return;
         }
 
-        bool isPlayer = (card.Player == PlayerUI.Player);
-
-        if (isPlayer)
+        if (card.Player == PlayerUI.Player)
         {
             // A new card view is placed under the deck button of its owner, so the draw animates
             // out of the deck.
