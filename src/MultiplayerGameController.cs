@@ -138,9 +138,9 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		// Only the opponent is updated, whatever isOpponent is; life is applied as the difference
 		// from its current value, e.g. 12 received against 20 held is ChangeLifeBy(-8).
 		int life = (int)updateData["Life"];
-		int pp = (int)updateData["Power"];
+		int powerPoints = (int)updateData["Power"];
 		_engine.PlayerOpponent.ChangeLifeBy(life - _engine.PlayerOpponent.Life);
-		_engine.PlayerOpponent.SetPowerPoints(pp);
+		_engine.PlayerOpponent.SetPowerPoints(powerPoints);
 	}
 
 	/// <summary>
