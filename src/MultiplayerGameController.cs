@@ -123,14 +123,12 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 
 	void IMultiplayerGame.DrawCard(int cardTag)
 	{
-		DrawCardCommand cmd = new DrawCardCommand(_engine, this, cardTag);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new DrawCardCommand(_engine, this, cardTag));
 	}
 
 	void IMultiplayerGame.PlaceCard(int cardTag, int index, int slot)
 	{
-		PlaceCardCommand cmd = new PlaceCardCommand(_engine, this, cardTag, index, slot);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new PlaceCardCommand(_engine, this, cardTag, index, slot));
 	}
 
 	void IMultiplayerGame.UpdatePlayer(Dictionary<string, object> updateData, bool isOpponent)
@@ -151,46 +149,39 @@ public class MultiplayerGameController : GameController, INetworkCommandsBridge,
 		StopTimer();
 		StartTimer();
 
-		RoundChangeCommand cmd = new RoundChangeCommand(_engine, this, roundState);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new RoundChangeCommand(_engine, this, roundState));
 	}
 
 	void IMultiplayerGame.Attack()
 	{
 		StopTimer();
 
-		AttackCommand cmd = new AttackCommand(_engine);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new AttackCommand(_engine));
 	}
 
 	void IMultiplayerGame.OpponentCardActivated(int cardTag)
 	{
-		OpponentCardActivatedCommand cmd = new OpponentCardActivatedCommand(_engine, cardTag);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new OpponentCardActivatedCommand(_engine, cardTag));
 	}
 
 	void IMultiplayerGame.MoveElusiveCard(int cardTag, int index, int slot)
 	{
-		MoveElusiveCardCommand cmd = new MoveElusiveCardCommand(_engine, cardTag, index, slot);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new MoveElusiveCardCommand(_engine, cardTag, index, slot));
 	}
 
 	void IMultiplayerGame.MoveCardToDiscardPile(int cardTag)
 	{
-		MoveCardToDiscardPileCommand cmd = new MoveCardToDiscardPileCommand(_engine, cardTag);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new MoveCardToDiscardPileCommand(_engine, cardTag));
 	}
 
 	void IMultiplayerGame.DeckClicked()
 	{
-		DeckClickedCommand cmd = new DeckClickedCommand(_engine, this);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new DeckClickedCommand(_engine, this));
 	}
 
 	void IMultiplayerGame.TargetCard(int cardTag, int slotIndex, int slotType)
 	{
-		TargetCardCommand cmd = new TargetCardCommand(_engine, this, cardTag, slotIndex, slotType);
-		_commandsQueue.Enqueue(cmd);
+		_commandsQueue.Enqueue(new TargetCardCommand(_engine, this, cardTag, slotIndex, slotType));
 	}
 
 	void IMultiplayerGame.OpponentSurrended()
