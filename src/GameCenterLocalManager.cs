@@ -97,7 +97,7 @@ public class GameCenterLocalManager
 		// PlayerName and PlayerId return null, which string concatenation prints as empty.
 		GameLogger.Log("Welcome " + PlayerName + "(" + PlayerId + ")");
 		// The loaded scores are discarded; the call only starts the load.
-		MainController.StartPersonalCoroutine(LoadScores(ints => { }));
+		MainController.StartPersonalCoroutine(LoadScores(scores => { }));
 		if (_successConnectAction != null)
 		{
 			_successConnectAction(true);
