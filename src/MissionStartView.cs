@@ -182,10 +182,8 @@ public class MissionStartView : MonoBehaviour
 		_missionDescriptionLabel.text = _missionData.MissionDescription;
 
 		// Rewards are shown only while GetBattleState returns false for this battle.
-		bool needToShowRewards = !MainController.GameData.Player.GetBattleState(MainController.CurrentStoryId, 
-			MainController.CurrentCampaignId, MainController.CurrentBattleNumber);
-
-		if (needToShowRewards)
+		if (!MainController.GameData.Player.GetBattleState(MainController.CurrentStoryId, 
+			MainController.CurrentCampaignId, MainController.CurrentBattleNumber))
 		{
 			NGUITools.SetActive(_rewardsContainerWidget.gameObject, true);
 			// Throws if the MissionType text matches no enum name.
