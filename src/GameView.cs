@@ -70,8 +70,7 @@ public class GameView : MonoBehaviour
 
     static public GameView Create()
     {
-        GameView gameView = UIHelper.Instance.GetScreen<GameView>(PrefabName.GameView);
-        return gameView;
+        return UIHelper.Instance.GetScreen<GameView>(PrefabName.GameView);
     }
 
     public void Init(IGameListener listener, GamePlayer player, GamePlayer opponent)
@@ -800,8 +799,8 @@ public class GameView : MonoBehaviour
         }
         if (container is GameSlot)
         {
-            var card = container as GameSlot;
-            return GetSlotTransform(card.SlotIndex, card.TypeOfSlot);
+            var slot = container as GameSlot;
+            return GetSlotTransform(slot.SlotIndex, slot.TypeOfSlot);
         }
         // Container types not listed here return null.
         return null;
@@ -816,9 +815,7 @@ public class GameView : MonoBehaviour
             return;
         }
 
-        bool isPlayer = (card.Player == PlayerUI.Player);
-
-        if (isPlayer)
+        if (card.Player == PlayerUI.Player)
         {
             // A new card view is placed under the deck button of its owner, so the draw animates
             // out of the deck.
