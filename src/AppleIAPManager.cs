@@ -32,11 +32,11 @@ public class AppleIAPManager : IAPManagerInterface {
 
 	public void RequestProductsData(Action<Dictionary<string, ProductDataAdapter>> completionHandler)
 	{
-		var s = new string[]{};
+		var androidSkus = new string[]{};
 
 		// iosSKU is copied to an array at request time; an Init during the request doesn't change
 		// what is requested.
-		IAP.requestProductData(iosSKU.ToArray(), s, (List<IAPProduct> productList) => {
+		IAP.requestProductData(iosSKU.ToArray(), androidSkus, (List<IAPProduct> productList) => {
 
 			var productsData = new Dictionary<string, ProductDataAdapter>();
 
