@@ -58,13 +58,13 @@ public class AdsManager
 			// A null or empty priority list means no ad is available.
 			if (ParseData.AdsPriority != null && ParseData.AdsPriority.Count > 0)
 			{
-				foreach (string current in ParseData.AdsPriority)
+				foreach (string partner in ParseData.AdsPriority)
 				{
-					if (this.CheckAvailable(current))
+					if (this.CheckAvailable(partner))
 					{
 						return true;
 					}
-					GameLogger.Log("Ad is not awailable for partner " + current);
+					GameLogger.Log("Ad is not awailable for partner " + partner);
 				}
 			}
 			GameLogger.Log("Ads is not available for any of partners");
@@ -147,11 +147,11 @@ public class AdsManager
 		GameLogger.Log("AdsManager: partners list = " + ParseData.AdsPriority.ToPrintString<string>());
 		// List order is the priority; the first available partner wins, and an empty string means
 		// none.
-		foreach (string current in ParseData.AdsPriority)
+		foreach (string partner in ParseData.AdsPriority)
 		{
-			if (this.CheckAvailable(current))
+			if (this.CheckAvailable(partner))
 			{
-				return current;
+				return partner;
 			}
 		}
 		GameLogger.Log("Ad is not available for any of partners.");
