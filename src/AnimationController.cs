@@ -213,8 +213,7 @@ public class AnimationController : MonoBehaviour
 						GameObject parentForCard = null;
 						if (animationEffect.MoveFrom != null)
 						{
-							Transform parent = _gameView.GetContainerTransform(animationEffect.MoveFrom);
-							parentForCard = parent.gameObject;
+							parentForCard = _gameView.GetContainerTransform(animationEffect.MoveFrom).gameObject;
 						}
 						else
 						{
@@ -311,8 +310,6 @@ public class AnimationController : MonoBehaviour
 
 	private IEnumerator WaitForAnimationsEnded()
 	{
-		int anims = _runningAnimationTypes.Count;
-
 		// In the attack and draw phases the batch is only given a fixed 0.2 s or 0.7 s, so the
 		// next batch can start while animations still run and the counter is not checked.
 		if (IsAttackPhase)
@@ -389,7 +386,7 @@ public class AnimationController : MonoBehaviour
 		{
 			// The fade and scale are started without waiting for any animation callback; the view
 			// is destroyed only when the scale tween ends.
-			TweenAlpha tA = TweenAlpha.Begin(cView.gameObject, 1, 0); // to be sure animation ok, not wait callback from animation
+			TweenAlpha.Begin(cView.gameObject, 1, 0); // to be sure animation ok, not wait callback from animation
 
 			TweenScale tS = TweenScale.Begin(cView.gameObject, 1, new Vector3(1.5f, 1.5f, 1.5f));
 			// The view leaves the view list right away, so it is not found again while it fades.
@@ -429,7 +426,7 @@ public class AnimationController : MonoBehaviour
 			Transform dpTransform = _gameView.IsPlayerCardView(cardView) ? _gameView.PlayerUI.DiscardedDeck.transform : _gameView.OpponentUI.DiscardedDeck.transform;
 			UI2DSprite discardedCardImage = dpTransform.GetComponent<UI2DSprite>();
 
-			UIGrid parentGrid = ((Component) cardView.transform.parent).GetComponent<UIGrid>();
+			UIGrid parentGrid = cardView.transform.parent.GetComponent<UIGrid>();
 
 			Transform backCardSide = cardView.CardContent.transform.FindChild("Back");
 			NGUITools.SetActive(backCardSide.gameObject, false);
