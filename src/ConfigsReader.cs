@@ -135,9 +135,7 @@ public class ConfigsReader {
 
 	private string LoadConfigFromPersistentPath(string configName)
 	{
-		string data = string.Empty;
-		data = SecurePlayerPrefs.GetString(configName);
-		return data;
+		return SecurePlayerPrefs.GetString(configName);
 	}
 
 	private XmlDocument LoadPlistFile(string configXml)
@@ -161,8 +159,7 @@ public class ConfigsReader {
 	{
 		// Expects the root element to hold a dict as its first dict child. Without one,
 		// ParseXmlNode receives null.
-		XmlNode rootDocumentNode = xmlDocument.DocumentElement["dict"];
-		return ParseXmlNode(rootDocumentNode);
+		return ParseXmlNode(xmlDocument.DocumentElement["dict"]);
 	}
 
 	private Dictionary<string, object> ParseXmlNode(XmlNode node)
@@ -243,8 +240,7 @@ public class ConfigsReader {
 	{
 		string readerContent = LoadConfigFromStreamingAssets(pathToAnimationConfig);
 		XmlDocument xmlDocument = LoadPlistFile(readerContent);	
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 	
 	public Dictionary<string, object> ReadAnimationConfigFromResources(string pathToAnimationConfig)
@@ -261,8 +257,7 @@ public class ConfigsReader {
 			return null;
 		}
 		
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 
 	public Dictionary<string, string> ReadAudioMappingConfig()
@@ -286,8 +281,7 @@ public class ConfigsReader {
 		string pathToConfig = "Tests/" + confName + ".plist";
 		string readerContent = LoadConfigFromStreamingAssets(pathToConfig);
 		XmlDocument xmlDocument = LoadPlistFile(readerContent);
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 
 	public List<string> GetListOfTestScenarios()
@@ -353,8 +347,6 @@ public class ConfigsReader {
 		int storyCounter = 1;
 		foreach (var story in storiesDic)
 		{
-			string campaignType = story.Key;
-			
 			Dictionary<string, object> storyData = story.Value as Dictionary<string, object>;
 			StoryData curStoryData = new StoryData();
 			curStoryData.StoryTitle = storyData["title"].ToString();
@@ -723,8 +715,6 @@ public class ConfigsReader {
 		int storyNumber = 0;
 		foreach (var story in storiesDic)
 		{
-			string campaignType = story.Key;
-			
 			Dictionary<string, object> campaignsDic = story.Value as Dictionary<string, object>;
 			foreach (var campaign in campaignsDic)
 			{
@@ -784,7 +774,7 @@ public class ConfigsReader {
 		// -1 marks a life value that was not configured.
 		int playerLife =  !playerConfig.ContainsKey("Life") ? -1 : int.Parse(playerConfig["Life"] as string);
 
-		PlayerData result = new PlayerData
+		return new PlayerData
 			{
 				Life = playerLife,
 				BackRow = backRowList,
@@ -792,7 +782,6 @@ public class ConfigsReader {
 				Deck = deckList,
 				Hand = handList
 			};
-		return result;
 	}
 
 	public void ReadStoreConfig()
