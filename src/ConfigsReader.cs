@@ -181,21 +181,21 @@ public class ConfigsReader {
 				if (nextChildNode.Name.Equals("array"))
 				{
 					List<object> newList = new List<object>();
-					foreach (XmlNode ch in nextChildNode.ChildNodes)
+					foreach (XmlNode itemNode in nextChildNode.ChildNodes)
 					{
-						object o = null;
-						if (ch.Name.Equals("dict"))
+						object item = null;
+						if (itemNode.Name.Equals("dict"))
 						{
-							o = ParseXmlNode(ch);
+							item = ParseXmlNode(itemNode);
 						}
 						else
 						{
 							// Anything in an array that is not a dict is stored as its inner text,
 							// so a nested array becomes one flat string.
-							o = ch.InnerText;
+							item = itemNode.InnerText;
 						}
 						
-						newList.Add(o);
+						newList.Add(item);
 					}
 					valueObject = newList;
 				}
@@ -398,11 +398,11 @@ public class ConfigsReader {
 						List<CardType> cardTypes = new List<CardType>();
 						// Each item is cast to string, so a non-string item throws
 						// InvalidCastException. Unknown type names are dropped silently.
-						foreach (string s in restrictedCardTypes)
+						foreach (string typeName in restrictedCardTypes)
 						{
-							CardType ct = CardDatabase.GetCardTypeByString(s);
-							if (ct != CardType.Unknown)
-								cardTypes.Add(ct);
+							CardType cardType = CardDatabase.GetCardTypeByString(typeName);
+							if (cardType != CardType.Unknown)
+								cardTypes.Add(cardType);
 						}
 						
 						campaignData.RestrictedCardTypes.AddRange(cardTypes);
@@ -507,7 +507,7 @@ public class ConfigsReader {
 					};
 			}
 
-			CampaignMissionData dat = new CampaignMissionData
+			CampaignMissionData missionData = new CampaignMissionData
 			{
 				TutorialMode =
 					!missionDic.ContainsKey("TutorialMode") ? 
@@ -536,7 +536,7 @@ public class ConfigsReader {
 				Tutorial = tutData ?? new TutorialCampaignData()
 			};
 
-			resultMissionList.Add(dat);
+			resultMissionList.Add(missionData);
 		} //endFor by mission
 		
 		return resultMissionList;
@@ -905,14 +905,14 @@ public class ConfigsReader {
 		AdConfig.Talmevel.BaseUrl = nodeTalmevel["baseURL"].Value;
 		AdConfig.Talmevel.Property = nodeTalmevel["property"].Value;
 
-		foreach (JSONNode t in nodeTalmevel["awards"].AsArray)
+		foreach (JSONNode award in nodeTalmevel["awards"].AsArray)
 		{
 			// Awards are appended, so reading the config twice duplicates them.
 			AdConfig.Talmevel.Awards.Add(new AdConfig.TalmevelConfig.TalmevelAwards
 			{
-				Id = t["id"].Value,
-				Currency = t["currency"].Value,
-				Value = t["value"]
+				Id = award["id"].Value,
+				Currency = award["currency"].Value,
+				Value = award["value"]
 			});
 		}
 
