@@ -114,8 +114,8 @@ public class DebugLogWriter : MonoBehaviour
             }
         
             var debugLogArchiveFiles = GetDebugLogFiles("*.zip");
-            foreach (string s in debugLogArchiveFiles) {
-                File.Delete(s);
+            foreach (string archiveFile in debugLogArchiveFiles) {
+                File.Delete(archiveFile);
             }
         } catch (Exception e) {
             GameLogger.LogError("Exception during RemoveUnnecessaryLogs. Message: " + e.Message);
@@ -133,8 +133,7 @@ public class DebugLogWriter : MonoBehaviour
     
     public static string[] GetDebugLogFiles()
     {
-        var logFiles = Directory.GetFiles(Application.persistentDataPath, "*debuglog.*");
-        return logFiles;
+        return Directory.GetFiles(Application.persistentDataPath, "*debuglog.*");
     }
     
     public static Dictionary<string, string> GetDebugFilesText(){
