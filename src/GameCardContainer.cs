@@ -65,8 +65,7 @@ public class GameCardContainer : ICardContainer
 
     public List<GameCard> CardsMatchingName(string cardName)
     {
-        var innerCards = Cards.Where(c => c.Name.Equals(cardName)).ToList();
-        return innerCards;
+        return Cards.Where(c => c.Name.Equals(cardName)).ToList();
     }
 
     public List<GameCard> CardsWithNamesContaining(string someName)
