@@ -183,8 +183,6 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
         // animations finish.
         _gameView.BlockAllActions(true);
 
-        List<string> cardsAnimations = new List<string>();
-
         UIHelper.Instance.ShowPreloadPanel(true);
 
         int playerCardsCount = _engine.PlayerSelf.Deck.Cards.Count;
@@ -463,19 +461,19 @@ public class GameController : IDisposable, IUpdatable, IGameListener, IEngineLis
     {
         List<string> animations = new List<string>();
 
-        foreach (var item in cards)
+        foreach (var card in cards)
         {
-            if (!string.IsNullOrEmpty(item.Animation))
+            if (!string.IsNullOrEmpty(card.Animation))
             {
-                animations.Add(item.Animation);
+                animations.Add(card.Animation);
             }
-            if (!string.IsNullOrEmpty(item.AnimationSelf))
+            if (!string.IsNullOrEmpty(card.AnimationSelf))
             {
-                animations.Add(item.AnimationSelf);
+                animations.Add(card.AnimationSelf);
             }
-            if (!string.IsNullOrEmpty(item.AnimationMelee))
+            if (!string.IsNullOrEmpty(card.AnimationMelee))
             {
-                animations.Add(item.AnimationMelee);
+                animations.Add(card.AnimationMelee);
             }
         }
         return animations;
