@@ -203,8 +203,7 @@ public class PrimaryCompareFunctions
 
         GameLogger.Log(string.Format("HasLowerHealth compare func: {0}", GameTools.GetStringForList(cards)));
         // Keeps cards strictly weaker than the filter's Health value; ties are excluded.
-        List<GameCard> result = new List<GameCard>(cards.Where(c => _engine.CurrentCardFilter.Health > c.Health));
-        return result;
+        return new List<GameCard>(cards.Where(c => _engine.CurrentCardFilter.Health > c.Health));
     }
 
     List<GameCard> HasLowerStrength(List<GameCard> cards)
@@ -212,8 +211,7 @@ public class PrimaryCompareFunctions
         if (cards.Count == 0) { return new List<GameCard>(); }
 
         GameLogger.Log(string.Format("HasLowerStrength compare func: {0}", GameTools.GetStringForList(cards)));
-        List<GameCard> result = new List<GameCard>(cards.Where(c => _engine.CurrentCardFilter.Strength > c.Strength));
-        return result;
+        return new List<GameCard>(cards.Where(c => _engine.CurrentCardFilter.Strength > c.Strength));
     }
 
     List<GameCard> StrengthUnder5(List<GameCard> cards)
