@@ -27,7 +27,7 @@ public class StorageImportTest : MonoBehaviour
         {
             // The ratio runs from 0 to 1 for the slider. The check on total avoids dividing by
             // zero before a run starts.
-            progressBar.value = (float)(progress / total);
+            progressBar.value = progress / total;
         }
         else
         {
@@ -85,10 +85,8 @@ public class StorageImportTest : MonoBehaviour
             .OrderByDescending("updatedAt");
 
 
-        return ParseQueryCoroutine(query.FindAsync(), (t) =>
+        return ParseQueryCoroutine(query.FindAsync(), (users) =>
         {
-            var users = t;
-
             // Counters are reset only by the first batch, so later batches add to the same totals.
             if (skip == 0)
             {
@@ -98,8 +96,7 @@ public class StorageImportTest : MonoBehaviour
             }
             foreach (ParseUser user in users)
             {
-                var res = testUser(user);
-                if (res)
+                if (testUser(user))
                 {
                     success++;
                 }
@@ -125,10 +122,8 @@ public class StorageImportTest : MonoBehaviour
     {
         var query = ParseUser.Query.WhereEqualTo("username", username);
 
-        return ParseQueryCoroutine(query.FindAsync(), (t) =>
+        return ParseQueryCoroutine(query.FindAsync(), (users) =>
         {
-            var users = t;
-
             foreach (ParseUser user in users)
             {
                 testUser(user);
@@ -161,30 +156,29 @@ public class StorageImportTest : MonoBehaviour
     /// </summary>
     bool testUser(ParseUser user)
     {
-        string test = user.Username;
+        string username = user.Username;
         try
         {
-            object legacyTemp = user["playerPlist"];
-            Dictionary<string, object> d = (Dictionary<string, object>)legacyTemp;
+            Dictionary<string, object> playerPlist = (Dictionary<string, object>)user["playerPlist"];
 
-            var h = convert(d);
-            var res = runTestOnUserData(h);
+            var legacyProfile = convert(playerPlist);
+            var res = runTestOnUserData(legacyProfile);
             if (res == false)
             {
                 // A failed load still counts as a success when the Player table has no rankELO
                 // key.
-                if (!(((System.Collections.Hashtable)h["Player"]).ContainsKey("rankELO")))
+                if (!(((System.Collections.Hashtable)legacyProfile["Player"]).ContainsKey("rankELO")))
                 {
                     res = true;
                 }
 
             }
-            Debug.Log("LoadData for user: " + test + " result:" + res);
+            Debug.Log("LoadData for user: " + username + " result:" + res);
             return res;
         }
         catch (Exception e)
         {
-            Debug.LogError("User :" + test + " error:" + e.Message + " callstac:" + e.StackTrace);
+            Debug.LogError("User :" + username + " error:" + e.Message + " callstac:" + e.StackTrace);
             Debug.LogError(e);
 
             return false;
@@ -201,7 +195,7 @@ public class StorageImportTest : MonoBehaviour
     {
         // Nested dictionaries are converted recursively. A null value makes GetType throw, and
         // testUser catches that.
-        var h = new System.Collections.Hashtable();
+        var hashtable = new System.Collections.Hashtable();
         // These names must match the runtime's type names exactly, including the mscorlib version.
         string profileType = "System.Collections.Generic.Dictionary`2[[System.String, mscorlib, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089],[System.Object, mscorlib, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]], mscorlib, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
         string profileListType = "System.Collections.Generic.List`1[[System.Object, mscorlib, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]]";
@@ -211,14 +205,12 @@ public class StorageImportTest : MonoBehaviour
             var type = kp.Value.GetType();
             if (type.AssemblyQualifiedName == profileType)
             {
-                h[kp.Key] = convert((Dictionary<string, object>)kp.Value);
+                hashtable[kp.Key] = convert((Dictionary<string, object>)kp.Value);
             }
             else if (type.FullName == "System.Int64")
             {
-                long l = (long)kp.Value;
                 // Longs are narrowed to int without a range check.
-                var n = (int)l;
-                h[kp.Key] = n;
+                hashtable[kp.Key] = (int)(long)kp.Value;
             }
             else if (type.FullName == profileListType)
             {
@@ -227,20 +219,18 @@ public class StorageImportTest : MonoBehaviour
 
                 // List elements are copied as they are, and dictionaries inside a list are not
                 // converted.
-                ArrayList arListThing = new ArrayList(listThing);
-
-                h[kp.Key] = arListThing;
+                hashtable[kp.Key] = new ArrayList(listThing);
             }
             else
             {
-                h[kp.Key] = kp.Value;
+                hashtable[kp.Key] = kp.Value;
                 if (type.FullName != "System.String")
                 {
                     Debug.Log("Not String");
                 }
             }
         }
-        return h;
+        return hashtable;
     }
 
     private bool runTestOnUserData(System.Collections.Hashtable legacyProfile)
