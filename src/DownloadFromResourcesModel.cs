@@ -107,8 +107,7 @@ public class DownloadFromResourcesModel : IUpdatable {
         string _fullname = Path.Combine(folderToWrite, SerializedFileName);
 
         if (File.Exists(_fullname)) {
-            string outString = File.ReadAllText(_fullname);
-            return JsonFx.Json.JsonReader.Deserialize<DownloadFromResourcesModel>(outString);
+            return JsonFx.Json.JsonReader.Deserialize<DownloadFromResourcesModel>(File.ReadAllText(_fullname));
         } else {
             return new DownloadFromResourcesModel();
         }
