@@ -135,9 +135,7 @@ public class ConfigsReader {
 
 	private string LoadConfigFromPersistentPath(string configName)
 	{
-		string data = string.Empty;
-		data = SecurePlayerPrefs.GetString(configName);
-		return data;
+		return SecurePlayerPrefs.GetString(configName);
 	}
 
 	private XmlDocument LoadPlistFile(string configXml)
@@ -161,8 +159,7 @@ public class ConfigsReader {
 	{
 		// Expects the root element to hold a dict as its first dict child. Without one,
 		// ParseXmlNode receives null.
-		XmlNode rootDocumentNode = xmlDocument.DocumentElement["dict"];
-		return ParseXmlNode(rootDocumentNode);
+		return ParseXmlNode(xmlDocument.DocumentElement["dict"]);
 	}
 
 	private Dictionary<string, object> ParseXmlNode(XmlNode node)
@@ -184,21 +181,21 @@ public class ConfigsReader {
 				if (nextChildNode.Name.Equals("array"))
 				{
 					List<object> newList = new List<object>();
-					foreach (XmlNode ch in nextChildNode.ChildNodes)
+					foreach (XmlNode itemNode in nextChildNode.ChildNodes)
 					{
-						object o = null;
-						if (ch.Name.Equals("dict"))
+						object item = null;
+						if (itemNode.Name.Equals("dict"))
 						{
-							o = ParseXmlNode(ch);
+							item = ParseXmlNode(itemNode);
 						}
 						else
 						{
 							// Anything in an array that is not a dict is stored as its inner text,
 							// so a nested array becomes one flat string.
-							o = ch.InnerText;
+							item = itemNode.InnerText;
 						}
 						
-						newList.Add(o);
+						newList.Add(item);
 					}
 					valueObject = newList;
 				}
@@ -243,8 +240,7 @@ public class ConfigsReader {
 	{
 		string readerContent = LoadConfigFromStreamingAssets(pathToAnimationConfig);
 		XmlDocument xmlDocument = LoadPlistFile(readerContent);	
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 	
 	public Dictionary<string, object> ReadAnimationConfigFromResources(string pathToAnimationConfig)
@@ -261,8 +257,7 @@ public class ConfigsReader {
 			return null;
 		}
 		
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 
 	public Dictionary<string, string> ReadAudioMappingConfig()
@@ -286,8 +281,7 @@ public class ConfigsReader {
 		string pathToConfig = "Tests/" + confName + ".plist";
 		string readerContent = LoadConfigFromStreamingAssets(pathToConfig);
 		XmlDocument xmlDocument = LoadPlistFile(readerContent);
-		Dictionary<string, object> contentDictionary = DictionaryFromPlist(xmlDocument);
-		return contentDictionary;
+		return DictionaryFromPlist(xmlDocument);
 	}
 
 	public List<string> GetListOfTestScenarios()
@@ -353,8 +347,6 @@ public class ConfigsReader {
 		int storyCounter = 1;
 		foreach (var story in storiesDic)
 		{
-			string campaignType = story.Key;
-			
 			Dictionary<string, object> storyData = story.Value as Dictionary<string, object>;
 			StoryData curStoryData = new StoryData();
 			curStoryData.StoryTitle = storyData["title"].ToString();
@@ -406,11 +398,11 @@ public class ConfigsReader {
 						List<CardType> cardTypes = new List<CardType>();
 						// Each item is cast to string, so a non-string item throws
 						// InvalidCastException. Unknown type names are dropped silently.
-						foreach (string s in restrictedCardTypes)
+						foreach (string typeName in restrictedCardTypes)
 						{
-							CardType ct = CardDatabase.GetCardTypeByString(s);
-							if (ct != CardType.Unknown)
-								cardTypes.Add(ct);
+							CardType cardType = CardDatabase.GetCardTypeByString(typeName);
+							if (cardType != CardType.Unknown)
+								cardTypes.Add(cardType);
 						}
 						
 						campaignData.RestrictedCardTypes.AddRange(cardTypes);
@@ -515,7 +507,7 @@ public class ConfigsReader {
 					};
 			}
 
-			CampaignMissionData dat = new CampaignMissionData
+			CampaignMissionData missionData = new CampaignMissionData
 			{
 				TutorialMode =
 					!missionDic.ContainsKey("TutorialMode") ? 
@@ -544,7 +536,7 @@ public class ConfigsReader {
 				Tutorial = tutData ?? new TutorialCampaignData()
 			};
 
-			resultMissionList.Add(dat);
+			resultMissionList.Add(missionData);
 		} //endFor by mission
 		
 		return resultMissionList;
@@ -723,8 +715,6 @@ public class ConfigsReader {
 		int storyNumber = 0;
 		foreach (var story in storiesDic)
 		{
-			string campaignType = story.Key;
-			
 			Dictionary<string, object> campaignsDic = story.Value as Dictionary<string, object>;
 			foreach (var campaign in campaignsDic)
 			{
@@ -784,7 +774,7 @@ public class ConfigsReader {
 		// -1 marks a life value that was not configured.
 		int playerLife =  !playerConfig.ContainsKey("Life") ? -1 : int.Parse(playerConfig["Life"] as string);
 
-		PlayerData result = new PlayerData
+		return new PlayerData
 			{
 				Life = playerLife,
 				BackRow = backRowList,
@@ -792,7 +782,6 @@ public class ConfigsReader {
 				Deck = deckList,
 				Hand = handList
 			};
-		return result;
 	}
 
 	public void ReadStoreConfig()
@@ -916,14 +905,14 @@ public class ConfigsReader {
 		AdConfig.Talmevel.BaseUrl = nodeTalmevel["baseURL"].Value;
 		AdConfig.Talmevel.Property = nodeTalmevel["property"].Value;
 
-		foreach (JSONNode t in nodeTalmevel["awards"].AsArray)
+		foreach (JSONNode award in nodeTalmevel["awards"].AsArray)
 		{
 			// Awards are appended, so reading the config twice duplicates them.
 			AdConfig.Talmevel.Awards.Add(new AdConfig.TalmevelConfig.TalmevelAwards
 			{
-				Id = t["id"].Value,
-				Currency = t["currency"].Value,
-				Value = t["value"]
+				Id = award["id"].Value,
+				Currency = award["currency"].Value,
+				Value = award["value"]
 			});
 		}
 
